@@ -1,0 +1,83 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Security.Principal;
+
+namespace Impersonation
+{
+	public class ImpersonationScope
+	{
+		[DllImport("advapi32.dll", EntryPoint = "LogonUserA")]
+		public static extern int LogonUserA(string lpszUsername, string lpszDomain, string lpszPassword, int dwLogonType, int dwLogonProvider, ref IntPtr phToken);
+
+		[DllImport("advapi32.dll", EntryPoint = "DuplicateToken", CharSet = CharSet.Auto, SetLastError = true)]
+		public static extern int DuplicateToken(IntPtr hToken, int impersonationLevel, ref IntPtr hNewToken);
+
+		[DllImport("advapi32.dll", EntryPoint = "RevertToSelf", CharSet = CharSet.Auto, SetLastError = true)]
+		public static extern bool RevertToSelf();
+
+		[DllImport("Kernel32.dll", EntryPoint = "CloseHandle", CharSet = CharSet.Auto)]
+		public static extern bool CloseHandle(IntPtr handle);
+
+		/// <summary>
+		/// Returns true only when the thread is running as the new account; on any failure both
+		/// handles are closed and false is returned.
+		/// </summary>
+		public bool ImpersonateUser(string Domain, string Username, string Password)
+		{
+			IntPtr intPtr = IntPtr.Zero;
+			IntPtr zero = IntPtr.Zero;
+			// Drops any impersonation already on this thread so the logon runs as the process
+			// account.
+			if (ImpersonationScope.RevertToSelf())
+			{
+				// Logon type 2 is an interactive logon and provider 0 is the default one.
+				if (ImpersonationScope.LogonUserA(Username, Domain, Password, 2, 0, ref intPtr) != 0)
+				{
+					// Level 2 yields an impersonation token that Impersonate can use.
+					if (ImpersonationScope.DuplicateToken(intPtr, 2, ref zero) != 0)
+					{
+						WindowsIdentity identity = new WindowsIdentity(zero);
+						this.impersonationContext = identity.Impersonate();
+						if (this.impersonationContext != null)
+						{
+							// The handles can be closed once impersonation starts, because
+							// WindowsIdentity keeps its own copy of the token.
+							ImpersonationScope.CloseHandle(intPtr);
+							ImpersonationScope.CloseHandle(zero);
+							return true;
+						}
+					}
+				}
+			}
+			if (ImpersonationScope.HandleNotEqual(intPtr, IntPtr.Zero))
+			{
+				ImpersonationScope.CloseHandle(intPtr);
+			}
+			if (ImpersonationScope.HandleNotEqual(zero, IntPtr.Zero))
+			{
+				ImpersonationScope.CloseHandle(zero);
+			}
+			return false;
+		}
+
+		/// <summary>
+		/// Throws if no impersonation has begun, because the context is still null.
+		/// </summary>
+		public void Undo2()
+		{
+			ImpersonationScope.UndoImpersonation(this.impersonationContext);
+		}
+
+		internal static bool HandleNotEqual(IntPtr s, IntPtr ad)
+		{
+			return s != ad;
+		}
+
+		internal static void UndoImpersonation(object s)
+		{
+			((WindowsImpersonationContext)s).Undo();
+		}
+
+		private WindowsImpersonationContext impersonationContext;
+	}
+}

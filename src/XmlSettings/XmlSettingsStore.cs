@@ -1,0 +1,319 @@
+using System;
+using System.IO;
+using System.Xml;
+
+namespace XmlSettings
+{
+	public class XmlSettingsStore
+	{
+		public XmlSettingsStore(string s)
+		{
+			this.rootName = "options";
+			// Starts true, so every set call writes the whole file at once; clear it to batch
+			// changes and call Save2 yourself.
+			this.IsDirty = true;
+			this.filePath = s;
+			this.LoadOrCreateDocument();
+		}
+
+		public string FilePath()
+		{
+			return this.filePath;
+		}
+
+		public void Save2()
+		{
+			XmlSettingsStore.SaveDocument(this.Document, this.filePath);
+		}
+
+		public void LoadOrCreateDocument()
+		{
+			XmlDocument document = new XmlDocument();
+			// Resolver is cleared so loading the file never fetches external DTDs or entities.
+			document.XmlResolver = null;
+			if (XmlSettingsStore.FileExists(this.filePath))
+			{
+				document.Load(this.filePath);
+				// Assumes the first child is the XML declaration; a file without one fails this
+				// cast.
+				XmlDeclaration node = (XmlDeclaration)XmlSettingsStore.GetFirstChild(document);
+				object str = XmlSettingsStore.ToLowerText(node.Encoding);
+				// Only the in-memory declaration is changed here; the file itself is rewritten as
+				// utf-8 on the next save.
+				if (XmlSettingsStore.StringNotEquals(str, "utf-8"))
+				{
+					XmlSettingsStore.SetEncoding(node, "utf-8");
+				}
+			}
+			else
+			{
+				XmlDeclaration declaration = (XmlDeclaration)XmlSettingsStore.CreateXmlDeclaration2(document, "1.0", "utf-8", null);
+				XmlSettingsStore.AppendChild2(document, declaration);
+				XmlElement xmlNode = (XmlElement)XmlSettingsStore.CreateElement2(document, "", this.rootName, null);
+				XmlSettingsStore.AppendChild2(document, xmlNode);
+			}
+			this.Document = document;
+		}
+
+		public string GetString(string s, string ad)
+		{
+			return this.ReadValue(s, ad);
+		}
+
+		public int GetInt(string s, string ad)
+		{
+			// Missing or unparsable values give 0 rather than an error.
+			int result = 0;
+			string str = this.ReadValue(s, ad);
+			try
+			{
+				result = XmlSettingsStore.ToInt32(str);
+			}
+			catch
+			{
+			}
+			return result;
+		}
+
+		public bool GetBool(string s, string ad)
+		{
+			// Missing text or anything other than True or False gives false.
+			bool result = false;
+			string str = this.ReadValue(s, ad);
+			try
+			{
+				result = XmlSettingsStore.ToBoolean(str);
+			}
+			catch
+			{
+			}
+			return result;
+		}
+
+		public DateTime GetDateTime(string s, string ad)
+		{
+			// 2000-01-01 is what a missing or unparsable date returns.
+			DateTime result = new DateTime(2000, 1, 1);
+			string str = this.ReadValue(s, ad);
+			try
+			{
+				result = XmlSettingsStore.ToDateTime(str);
+			}
+			catch
+			{
+			}
+			return result;
+		}
+
+		public void SetString(string s, string ad, string ae)
+		{
+			this.WriteValue(s, ad, ae);
+		}
+
+		public void SetInt(string s, string ad, int ae)
+		{
+			// ToString uses the current culture, so a value written under one culture is read back
+			// under the same rules.
+			this.WriteValue(s, ad, ae.ToString());
+		}
+
+		public void SetBool(string s, string ad, bool ae)
+		{
+			// Stored as True or False, the form the reader accepts.
+			this.WriteValue(s, ad, ae.ToString());
+		}
+
+		public void SetDateTime(string s, string ad, DateTime ae)
+		{
+			// Written in a fixed sortable form, such as 2024-03-05 14:07:09, which the reader
+			// parses back.
+			this.WriteValue(s, ad, ae.ToString("yyyy-MM-dd HH:mm:ss"));
+		}
+
+		/// <summary>
+		/// Section and key are put straight into an XPath, so they must be valid XML names with no
+		/// slash; a missing node gives an empty string.
+		/// </summary>
+		private string ReadValue(string s, string ad)
+		{
+			string text2 = "";
+			XmlNode xmlNode = (XmlNode)XmlSettingsStore.SelectNode(this.Document, XmlSettingsStore.ConcatStrings(new string[]
+			{
+				this.rootName,
+				"/",
+				s,
+				"/",
+				ad
+			}));
+			if (xmlNode != null)
+			{
+				text2 = (string)XmlSettingsStore.GetInnerText(xmlNode);
+			}
+			return text2;
+		}
+
+		public void RemoveValue(string s, string ad)
+		{
+			XmlNode xmlNode = (XmlNode)XmlSettingsStore.SelectNode(this.Document, XmlSettingsStore.ConcatStrings(new string[]
+			{
+				this.rootName,
+				"/",
+				s,
+				"/",
+				ad
+			}));
+			// Removing a key that does not exist does nothing, and the file is not saved here.
+			if (xmlNode == null)
+			{
+				return;
+			}
+			XmlNode xmlNode2 = this.Document.SelectSingleNode((string)XmlSettingsStore.ConcatPath(this.rootName, "/", s));
+			if (xmlNode2 != null)
+			{
+				XmlSettingsStore.RemoveChild2(xmlNode2, xmlNode);
+			}
+		}
+
+		/// <summary>
+		/// Creates the section and key elements on first write, so the file only ever holds keys
+		/// that were set.
+		/// </summary>
+		private void WriteValue(string s, string ad, string ae)
+		{
+			XmlNode xmlNode2 = (XmlNode)XmlSettingsStore.SelectNode(this.Document, XmlSettingsStore.ConcatStrings(new string[]
+			{
+				this.rootName,
+				"/",
+				s,
+				"/",
+				ad
+			}));
+			if (xmlNode2 == null)
+			{
+				XmlNode xmlNode = (XmlNode)XmlSettingsStore.SelectNode(this.Document, this.rootName + "/" + s);
+				if (xmlNode == null)
+				{
+					xmlNode = (XmlNode)XmlSettingsStore.CreateElement2(this.Document, null, s, null);
+					((XmlNode)XmlSettingsStore.GetDocumentElement(this.Document)).AppendChild(xmlNode);
+				}
+				xmlNode2 = (XmlNode)XmlSettingsStore.CreateElement2(this.Document, null, ad, null);
+				XmlSettingsStore.SetInnerText(xmlNode2, ae);
+				xmlNode.AppendChild(xmlNode2);
+			}
+			else
+			{
+				XmlSettingsStore.SetInnerText(xmlNode2, ae);
+			}
+			// Saving happens only after the value is in the tree, so a failed save still leaves
+			// the new value in memory.
+			if (!this.IsDirty)
+			{
+				return;
+			}
+			this.Save2();
+		}
+
+		internal static void SaveDocument(object s, object ad)
+		{
+			((XmlDocument)s).Save((string)ad);
+		}
+
+		internal static bool FileExists(object s)
+		{
+			return File.Exists((string)s);
+		}
+
+		internal static object GetFirstChild(object s)
+		{
+			return ((XmlNode)s).FirstChild;
+		}
+
+		internal static object ToLowerText(object s)
+		{
+			return ((string)s).ToLower();
+		}
+
+		internal static bool StringNotEquals(object s, object ad)
+		{
+			return (string)s != (string)ad;
+		}
+
+		internal static void SetEncoding(object s, object ad)
+		{
+			((XmlDeclaration)s).Encoding = (string)ad;
+		}
+
+		internal static object CreateXmlDeclaration2(object s, object ad, object ae, object af)
+		{
+			return ((XmlDocument)s).CreateXmlDeclaration((string)ad, (string)ae, (string)af);
+		}
+
+		internal static object AppendChild2(object s, object ad)
+		{
+			return ((XmlNode)s).AppendChild((XmlNode)ad);
+		}
+
+		internal static object CreateElement2(object s, object ad, object ae, object af)
+		{
+			return ((XmlDocument)s).CreateElement((string)ad, (string)ae, (string)af);
+		}
+
+		internal static int ToInt32(object s)
+		{
+			return Convert.ToInt32((string)s);
+		}
+
+		internal static bool ToBoolean(object s)
+		{
+			return Convert.ToBoolean((string)s);
+		}
+
+		internal static DateTime ToDateTime(object s)
+		{
+			return Convert.ToDateTime((string)s);
+		}
+
+		internal static object ConcatStrings(object s)
+		{
+			return string.Concat((string[])s);
+		}
+
+		internal static object SelectNode(object s, object ad)
+		{
+			return ((XmlNode)s).SelectSingleNode((string)ad);
+		}
+
+		internal static object GetInnerText(object s)
+		{
+			return ((XmlNode)s).InnerText;
+		}
+
+		internal static object ConcatPath(object s, object ad, object ae)
+		{
+			return string.Concat((string)s, (string)ad, (string)ae);
+		}
+
+		internal static object RemoveChild2(object s, object ad)
+		{
+			return ((XmlNode)s).RemoveChild((XmlNode)ad);
+		}
+
+		internal static void SetInnerText(object s, object ad)
+		{
+			((XmlNode)s).InnerText = (string)ad;
+		}
+
+		internal static object GetDocumentElement(object s)
+		{
+			return ((XmlDocument)s).DocumentElement;
+		}
+
+		public XmlDocument Document;
+
+		private string rootName;
+
+		private string filePath;
+
+		public bool IsDirty;
+	}
+}
