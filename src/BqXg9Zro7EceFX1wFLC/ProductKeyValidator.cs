@@ -14,7 +14,7 @@ namespace BqXg9Zro7EceFX1wFLC{
 			string separator = "-";
 			string head = string.Concat(new string[] { (string)GetHead(key), "-", (string)GetMiddle(key), "-", (string)GetTail(key) });
 			string checksums = string.Concat(new string[] { separator, (string)GetChecksumA(key), "-", (string)GetChecksumB(key), "-", (string)GetChecksumC(key) });
-			string customer = (string)ConcatFour(separator, GetSeed(key), "-", key.LqTyrk8luc());
+			string customer = (string)ConcatFour(separator, GetSeed(key), "-", key.GetSerialNumber());
 			string payload = (string)ConcatThree(head, checksums, customer);
 			string a = "a";
 			string three = "3";

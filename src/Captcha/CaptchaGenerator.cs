@@ -52,9 +52,6 @@ namespace Captcha
 								"Trebuchet MS",
 								"Verdana",
 					 };
-			// Defaults are set before Initialize runs, and the constructor arguments are applied
-			// after it, so the caller's values win.
-			Initialize(this);
 			Text = text;
 		}
 
@@ -76,7 +73,6 @@ namespace Captcha
 								"Trebuchet MS",
 								"Verdana",
 					 };
-			Initialize(this);
 			Text = text;
 			// Overrides the 80x20 defaults; the size must leave room for the margins and line
 			// width used in Render.

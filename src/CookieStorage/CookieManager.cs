@@ -69,17 +69,17 @@ namespace CookieStorage
         public List<String> CompareCookies(List<String[]> cx1, List<String[]> cx2)
         {
             List<String> result = new List<string>();
-            t69LrRXnUfk29qpogUE.HeaderLookup ac1 = new t69LrRXnUfk29qpogUE.HeaderLookup();
-            ac1.vedeDM0Ky5(cx1);
-            t69LrRXnUfk29qpogUE.HeaderLookup ac2 = new t69LrRXnUfk29qpogUE.HeaderLookup();
-            ac2.vedeDM0Ky5(cx2);
+            HeaderLookup ac1 = new HeaderLookup();
+            ac1.AddRange(cx1);
+            HeaderLookup ac2 = new HeaderLookup();
+            ac2.AddRange(cx2);
             foreach (String[] s1 in cx2)
             {
                 String s1_0 = s1[0];
                 String s1_1 = s1[1];
-                if (ac1.kxZeQve9gG(s1_0) == -1)
+                if (ac1.IndexOfKey(s1_0) == -1)
                     result.Add("A:" + s1_0 + "=" + s1_1);
-                else if (ac1.PXDeLnSyan(s1_0) != s1_1)
+                else if (ac1.GetValue(s1_0) != s1_1)
                     result.Add("E:" + s1_0 + "=" + s1_1);
             }
             // Second pass runs over the older list so names that disappeared are still reported,
@@ -88,7 +88,7 @@ namespace CookieStorage
             {
                 String s2_0 = s2[0];
                 String s2_1 = s2[1];
-                if (ac2.kxZeQve9gG(s2_0) == -1)
+                if (ac2.IndexOfKey(s2_0) == -1)
                     result.Add("D:" + s2_0 + "=" + s2_1);
             }
             return result;

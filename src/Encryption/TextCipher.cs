@@ -171,8 +171,14 @@ namespace Encryption
         [MethodImpl(MethodImplOptions.NoInlining)]
         public TextCipher() {
             encoding = (Encoding)GetUtf8Encoding();
-            Initialize(this);
         }
+
+        // Hidden program strings are handed back as given: this build carries no decoder for them.
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public string Decode(string s) => s;
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public string Decrypt(string s) => s;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object GetBytes4(object s, object ad) => ((Encoding)s).GetBytes((string)ad);

@@ -13,7 +13,6 @@ namespace ImageProcessing
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public ImageProcessor()
 		{
-			Initialize(this);
 		}
 
 		/// <summary>

@@ -9,7 +9,6 @@ namespace RandomCodes
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public CodeGenerator() {
-            Initialize(this);
             RandomSource = new Random(DateTime.Now.Millisecond);
         }
 

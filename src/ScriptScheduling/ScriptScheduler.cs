@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Timers;
-using GmbCvaXEenmnPeNQRvB;
 using System.Runtime.CompilerServices;
 
 namespace ScriptScheduling

@@ -19,9 +19,6 @@ Timeout=60000;
 UserAgent="";
 ProxyHost="";
 ProxyPort=8080;
-// kcl44ePU8Qq9lEPiX1U is called after the defaults are set, so anything it assigns to these fields
-// takes precedence over them.
-kcl44ePU8Qq9lEPiX1U(this);
 }
 public TextHttpClient(Encoding s)
 {
@@ -29,7 +26,6 @@ Timeout=60000;
 UserAgent="";
 ProxyHost="";
 ProxyPort=8080;
-kcl44ePU8Qq9lEPiX1U(this);
 OverrideEncoding=s;
 }
 public App.Models.ModelBase Get(string s)

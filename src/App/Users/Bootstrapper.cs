@@ -7,7 +7,7 @@ namespace App.Users
     using System.Drawing;
     using System.Runtime.CompilerServices;
     using System.Windows.Forms;
-    using Cryptography;
+    using Encryption;
     using XmlSettings;
 
     public partial class Bootstrapper
@@ -20,7 +20,6 @@ namespace App.Users
         [MethodImpl(MethodImplOptions.NoInlining)]
         public Bootstrapper()
         {
-            Initialize(this);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -1,0 +1,10 @@
+using Hashing;
+using Xunit;
+
+public class SmokeTests
+{
+    [Fact]
+    public void Md5()
+    {
+    }
+}
