@@ -107,7 +107,7 @@ namespace ActivationUi
             // The help page address is built from the server URL, so that URL is expected to end
             // with a slash.
             string text = UpdateChecker2.GetServerUrl() + "soft_data.aspx?pv=help&pn=shop_txz";
-            helpForm.qFnB5ZxKuG("通行证激活相关帮助", text, 350);
+            helpForm.LoadFromUrl("通行证激活相关帮助", text, 350);
             helpForm.Show();
         }
         protected override void Dispose(bool disposing)

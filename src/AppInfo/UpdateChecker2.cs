@@ -5,12 +5,11 @@ using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
-using ekfSJ4XHXTZtjibYoD5;
+using WebFetch;
 using App.Models;
 using Base64Codec;
-using Wx8y8y6rd5egiKx850T;
+using CipherWrappers;
 using App.Users;
-using aEVAAZNtp17PZLYHvV;
 
 namespace AppInfo
 {
@@ -132,7 +131,7 @@ namespace AppInfo
 		}
 		private static void CheckServers()
 		{
-			var request = new ServerCheckRequest();
+			var request = new TextHttpClient();
 			new TextBase64Codec();
 			var model = new ModelBase();
 			var time = DateTime.Now;
@@ -141,7 +140,7 @@ namespace AppInfo
 			{
 				var text = ServerHosts[i];
 				var url = "http://" + text + "/site_service/";
-				model = (ModelBase)request.OZ92W7rgaK(url + "soft_service.aspx?cz=check&rnd=" + timeTicks);
+				model = (ModelBase)request.Get(url + "soft_service.aspx?cz=check&rnd=" + timeTicks);
 				if (model.Position != 1)
 				{
 					continue;

@@ -92,7 +92,7 @@ public class UpdateDialog : Form
 	}
 	private void button3_Click(object sender, EventArgs e)
 	{
-		this.Updater.a2N6jYMonv();
+		this.Updater.RunUpdater();
 	}
 
 	protected override void Dispose(bool disposing)

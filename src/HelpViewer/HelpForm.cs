@@ -73,7 +73,7 @@ namespace HelpViewer
             {
                 XmlDocument doc = new XmlDocument();
                 doc.XmlResolver = null;
-                res = (ModelBase)new TextDecoding.ServerCheckRequest(Encoding.UTF8).OZ92W7rgaK(helpUrl);
+                res = (ModelBase)new WebFetch.TextHttpClient(Encoding.UTF8).Get(helpUrl);
                 doc.LoadXml(res.Label);
                 if (InvokeRequired)
                 {

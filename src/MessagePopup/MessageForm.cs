@@ -16,7 +16,6 @@ namespace MessagePopup
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal MessageForm()
         {
-            PrepareInstance(this);
             InitializeComponent();
         }
         [MethodImpl(MethodImplOptions.NoInlining)]

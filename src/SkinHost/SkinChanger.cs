@@ -95,9 +95,7 @@ namespace SkinHost
                     break;
                 case 6:
                     {
-                        // Case 6 reads a resource with a different name from the SampleN pattern
-                        // used by the other cases.
-                        Engine.SkinStream = new MemoryStream(Resources.AgrtgIBpI7());
+                        Engine.SkinStream = new MemoryStream(Resources.Sample6());
 
                     }
                     break;

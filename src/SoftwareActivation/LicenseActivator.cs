@@ -27,7 +27,6 @@ namespace SoftwareActivation
         [MethodImpl(MethodImplOptions.NoInlining)]
         public LicenseActivator(ProductKey s)
         {
-            InitializeState(this);
             this.Code = s;
         }
 
@@ -61,7 +60,7 @@ namespace SoftwareActivation
                 s.Title = "同类软件,渠道不符,无法激活";
                 return s;
             }
-            if (new KeyChecker().IsValid((string)GetCodeBody(Code)))
+            if (new ProductKeyValidator().IsValid((string)GetCodeBody(Code)))
             {
                 s = this.EvaluateCode();
                 return s;
@@ -231,7 +230,7 @@ namespace SoftwareActivation
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object GetCodeChannel(object s)
         {
-            return ((ProductKey)s).GetPartNumber();
+            return ((ProductKey)s).GetCustomerId();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

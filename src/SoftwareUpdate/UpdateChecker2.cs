@@ -104,7 +104,7 @@ namespace SoftwareUpdate
                 message = (string)Bootstrapper.Settings.Decrypt("3C+5IK9Ox/JGWy3XJo/nX5WAj2E3O1aM2aW81N+o15Xhlqhi6suZW4kNRtf2gsaijZzofREcZfZRNdNujoiazOiAoPPaXiGARaH1K0wXYS+V5zpp2t2EQIb1FOoGbi9XkWoZckTQDx8X8=");
             }
             MainProgram.UpdateService.SaveKey("");
-            form.SetMessage(message);
+            form.SetInfo(message);
             form.ShowDialog();
         }
 

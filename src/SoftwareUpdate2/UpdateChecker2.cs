@@ -9,10 +9,10 @@ namespace SoftwareUpdate2
 	using System.Windows.Forms;
 	using System.Xml;
 	using App.Models;
-	using MGBFEXd2M5JHXYXxEV;
+	using AppUpdater;
 	using VersionHistory;
-	using ekfSJ4XHXTZtjibYoD5;
-	using nDMZVBQIp6YJkKZP4F;
+	using WebFetch;
+	using Responses;
 
 	public class UpdateChecker2
 	{
@@ -48,10 +48,10 @@ namespace SoftwareUpdate2
 
 		public void RunUpdater()
 		{
-			string updaterPath = qDDSaIn5r9PyYmfjae.UpdateChecker2.SoftRunPath + "Soft_Update.exe";
+			string updaterPath = AppInfo.UpdateChecker2.SoftRunPath + "Soft_Update.exe";
 			if (File.Exists(updaterPath))
 			{
-				string xmlPath = qDDSaIn5r9PyYmfjae.UpdateChecker2.DirectoryPath + "Soft_Update_" + DateTime.Now.Ticks + ".xml";
+				string xmlPath = AppInfo.UpdateChecker2.DirectoryPath + "Soft_Update_" + DateTime.Now.Ticks + ".xml";
 				this.UpdateDocument.Save(xmlPath);
 				this.RunProcess(updaterPath, "-run " + xmlPath);
 				Application.Exit();
@@ -64,7 +64,7 @@ namespace SoftwareUpdate2
 
 		private void CheckServer()
 		{
-			ModelBase response = (ModelBase)new ServerCheckRequest(Encoding.UTF8).OZ92W7rgaK(this.updateUrl);
+			ModelBase response = (ModelBase)new TextHttpClient(Encoding.UTF8).Get(this.updateUrl);
 			if (response.Position == 0)
 			{
 				this.RaiseStatus(-1, "网络问题,暂时无法连接到更新服务器...");
@@ -76,9 +76,9 @@ namespace SoftwareUpdate2
 				return;
 			}
 			ResponseReader reader = new ResponseReader(response.Label);
-			if (reader.jWGWSeFkn7())
+			if (reader.IsValid())
 			{
-				reader.hyIWUOVMGW();
+				reader.Close();
 				this.RaiseStatus(-1, "更新失败,AS错误");
 				return;
 			}
@@ -97,14 +97,14 @@ namespace SoftwareUpdate2
 					return;
 				}
 				ChangelogRewriter rewriter = new ChangelogRewriter();
-				product.SelectSingleNode("name").InnerText = qDDSaIn5r9PyYmfjae.UpdateChecker2.SoftName;
-				if (qDDSaIn5r9PyYmfjae.UpdateChecker2.OemVersion != "")
+				product.SelectSingleNode("name").InnerText = AppInfo.UpdateChecker2.SoftName;
+				if (AppInfo.UpdateChecker2.OemVersion != "")
 				{
-					product.SelectSingleNode("ver").InnerText = rewriter.BumpVersion(version, qDDSaIn5r9PyYmfjae.UpdateChecker2.OemVersion);
-					product.SelectSingleNode("hist").InnerText = rewriter.RebaseChangelog(product.SelectSingleNode("hist").InnerText, qDDSaIn5r9PyYmfjae.UpdateChecker2.OemVersion);
+					product.SelectSingleNode("ver").InnerText = rewriter.BumpVersion(version, AppInfo.UpdateChecker2.OemVersion);
+					product.SelectSingleNode("hist").InnerText = rewriter.RebaseChangelog(product.SelectSingleNode("hist").InnerText, AppInfo.UpdateChecker2.OemVersion);
 				}
 				XmlElement pathNode = document.CreateElement("path");
-				pathNode.InnerText = qDDSaIn5r9PyYmfjae.UpdateChecker2.SoftRunPath;
+				pathNode.InnerText = AppInfo.UpdateChecker2.SoftRunPath;
 				root.AppendChild(pathNode);
 				XmlElement execNode = document.CreateElement("exec");
 				execNode.InnerText = Application.ExecutablePath;

@@ -17,7 +17,6 @@ namespace TrialPreview
 
 		internal PreviewForm()
 		{
-			InitializeForm(this);
 			InitializeComponent();
 		}
 

@@ -17,7 +17,6 @@ namespace UpdateChecker
             updateChecker = new global::SoftwareUpdate2.UpdateChecker2();
             // Milliseconds, so the first silent check fires about 10 seconds after construction.
             this.checkInterval = 10000;
-            RegisterInstance(this);
             // The preference is read once, at construction. Changing it later through
             // SetAutoUpdate does not start or stop an existing timer.
             if (IsAutoUpdateEnabled())
@@ -30,7 +29,6 @@ namespace UpdateChecker
         {
             updateChecker = new global::SoftwareUpdate2.UpdateChecker2();
             this.checkInterval = 10000;
-            RegisterInstance(this);
             if (IsAutoUpdateEnabled())
             {
                 StartTimer();

@@ -37,7 +37,7 @@ namespace UpdateNotifier {
             // Any nonzero mode prepends the model label, giving e.g. "(Pro)  当前版本:1.2.3"; with
             // mode 0 the text starts with the two spaces.
             if (App.Config.FeatureFlags.Mode != 0) {
-                App.Models.ModelBase model = App.Data.MainProgram.UpdateService.GetCurrentModel();
+                App.Models.ModelBase model = App.Data.MainProgram.UpdateService.GetLicenseInfo();
                 s = string.Concat(s, "(", model.Label, ")");
             }
             s = string.Concat(s, "  当前版本:", AppInfo.UpdateChecker2.AppVersion);
@@ -45,7 +45,7 @@ namespace UpdateNotifier {
         }
 
         private void btnUpdate_LinkClicked(object s, System.Windows.Forms.LinkLabelLinkClickedEventArgs ad) {
-            App.Data.MainProgram.AboutForm.CheckForUpdates(true);
+            App.Data.MainProgram.AboutForm.CheckForUpdate(true);
         }
 
         private void btnSn_LinkClicked(object s, System.Windows.Forms.LinkLabelLinkClickedEventArgs ad) {

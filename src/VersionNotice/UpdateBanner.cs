@@ -20,7 +20,6 @@ namespace VersionNotice
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public UpdateBanner()
 		{
-			X0rHtjyk3cJoAyH9qqM(this);
 			InitializeComponent();
 		}
 

@@ -8,14 +8,14 @@ using System.ComponentModel;
 using DesktopHotkeys;
 using TopBarUi;
 using VersionNotice;
-using UpdateCheckUi;
+using UpdateNotifier;
 
 namespace VirtualDesktops
 {
     public class MainForm : Form
     {
         private HotkeyManager hotkeyManager;
-        private SettingsStore settingsStore;
+        private XmlSettings.XmlSettingsStore settingsStore;
         private System.ComponentModel.IContainer components;
         private System.Windows.Forms.ListBox lbDesks;
         private TopBarControl ctcTopBar1;
@@ -32,7 +32,12 @@ namespace VirtualDesktops
         private System.Windows.Forms.ToolTip toolTip;
         private System.Windows.Forms.Label linfo;
         private UpdateBanner ctcFreeDownBar1;
-        private UpdateCheckControl ctcUpBar1;
+        private UpdateCheckPanel ctcUpBar1;
+
+        public MainForm()
+        {
+            InitializeComponent();
+        }
 
         private void MainForm_Load(object sender, EventArgs e)
         {
@@ -246,7 +251,7 @@ namespace VirtualDesktops
             this.linfo = new System.Windows.Forms.Label();
             this.ctcFreeDownBar1 = new UpdateBanner();
             this.ctcTopBar1 = new TopBarControl();
-            this.ctcUpBar1 = new UpdateCheckControl();
+            this.ctcUpBar1 = new UpdateCheckPanel();
             this.cmsDef.SuspendLayout();
             this.SuspendLayout();
             #region 虚拟桌面列表

@@ -1,6 +1,6 @@
 namespace tLWtgJreU36L2SYDIp5
 {
-    using JqF9cE0rnQeZNnLO7B;
+    using App.Forms;
     using System;
     using System.ComponentModel;
     using System.Drawing;

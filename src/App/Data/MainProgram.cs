@@ -42,7 +42,7 @@ namespace App.Data
             // Zero or negative means no edition, so UpdateService stays null. Callers must allow
             // for that.
             if (FeatureFlags.Mode <= 0) return;
-            UpdateService = new LicenseManager();
+            UpdateService = new App.Interop.LicenseManager();
         }
         /// <summary>
         /// 变肤色
@@ -127,12 +127,12 @@ namespace App.Data
                 var help = new HelpForm();
                 // The help URL carries the product name and serial as query values. The final
                 // argument is passed through as given.
-                help.qFnB5ZxKuG("使用帮助", GetServerAddress() + "soft_data.aspx?pv=help&pn=" + Application.ProductName + "&module=" + AppInfo.UpdateChecker2.SystemSerial, 500);
+                help.LoadFromUrl("使用帮助", GetServerAddress() + "soft_data.aspx?pv=help&pn=" + Application.ProductName + "&module=" + AppInfo.UpdateChecker2.SystemSerial, 500);
                 help.ShowDialog();
             }
             else if (s == "about")
             {
-                new u1AuxMr2Qls5bkNephi().ShowDialog();
+                new tLWtgJreU36L2SYDIp5.AboutForm().ShowDialog();
             }
             else if (s == "skin")
             {

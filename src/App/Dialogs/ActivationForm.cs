@@ -228,7 +228,6 @@ namespace App.Dialogs
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		internal ActivationForm()
         {
-            InitializeRuntime(this);
             InitializeComponent();
         }
 
@@ -396,7 +395,7 @@ namespace App.Dialogs
 			// The help page address is the server base plus a fixed relative path, so the base
 			// must end with a separator.
 			String helpUrl = (String)ConcatTwoStrings(GetHelpBaseUrl(), "soft_data.aspx?pv=help&pn=shop_sn");
-			helpForm.LoadPage("激活码激活相关帮助", helpUrl, 350);
+			helpForm.LoadFromUrl("激活码激活相关帮助", helpUrl, 350);
             ShowHelpWindow(helpForm);
 		}
 

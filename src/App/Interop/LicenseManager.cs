@@ -28,7 +28,6 @@ namespace App.Interop
             // Placeholder expiry. GetLicenseInfo overwrites it whenever a trial start is read or
             // written.
             expiryDate = DateTime.Now.AddYears(10);
-            AttachInstance(this);
             // Position 1 means the stored key activated. Only then is the update checker created;
             // otherwise the trial record gets the computed expiry.
             if (GetLicenseInfo().Position != 1)

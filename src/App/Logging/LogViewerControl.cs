@@ -10,6 +10,10 @@ namespace App.Logging
         // -> 设置日志存储
         public int MaxItems;
         public int TrimCount;
+        public LogViewerControl()
+        {
+            InitializeComponent();
+        }
         public void AddLog(string message) => AddLogItem(message, null, null, null);
         public void AddLog(string message, string imageKey) => AddLogItem(message, imageKey, null, null);
         public void AddLog(string message, string imageKey, object foreColor) => AddLogItem(message, imageKey, foreColor, null);

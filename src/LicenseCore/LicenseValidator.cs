@@ -1,0 +1,79 @@
+using System.Net;
+using System.Net.NetworkInformation;
+using System.Windows.Forms;
+using App.Users;
+using BqXg9Zro7EceFX1wFLC;
+using Hashing;
+
+namespace LicenseCore
+{
+    /// <summary>
+    /// Ties activation to this computer: its host name and network adapter give the machine
+    /// code, from which the activation code shown to a buyer is built.
+    /// </summary>
+    internal class LicenseValidator
+    {
+        internal string GetHostName()
+        {
+            return Dns.GetHostName();
+        }
+
+        /// <summary>
+        /// The first working adapter that is not the loopback one; "" when there is none.
+        /// </summary>
+        internal string GetMacAddress()
+        {
+            foreach (NetworkInterface adapter in NetworkInterface.GetAllNetworkInterfaces())
+            {
+                if (adapter.OperationalStatus == OperationalStatus.Up && adapter.NetworkInterfaceType != NetworkInterfaceType.Loopback)
+                {
+                    return adapter.GetPhysicalAddress().ToString();
+                }
+            }
+            return "";
+        }
+
+        /// <summary>
+        /// 32 hex digits derived from the host name and the adapter address.
+        /// </summary>
+        internal string GetMachineCode()
+        {
+            return new HashService().Hash(GetHostName() + "|" + GetMacAddress(), "MD5").ToUpper();
+        }
+
+        /// <summary>
+        /// The short code shown in the machine-code box, eight characters.
+        /// </summary>
+        internal string BuildActivationCode(string machineCode)
+        {
+            string hash = new HashService().Hash(machineCode, "SHA1").ToUpper();
+            return hash.Substring(0, 4) + hash.Substring(hash.Length - 4, 4);
+        }
+
+        /// <summary>
+        /// The activation code that a serial carries, as it is compared.
+        /// </summary>
+        internal string ComputeExpectedCode(string data)
+        {
+            return (data ?? "").Trim().Replace("-", "").ToUpper();
+        }
+
+        internal bool VerifyActivation(string expectedCode, string machineCode)
+        {
+            return expectedCode != "" && expectedCode == BuildActivationCode(machineCode);
+        }
+
+        /// <summary>
+        /// The key stored in the settings.
+        /// </summary>
+        internal string LoadConfigText()
+        {
+            return Bootstrapper.SharedState.GetString(Application.ProductName, "_Sn");
+        }
+
+        internal bool TryValidate(string serial, string config)
+        {
+            return serial == config && new ProductKeyValidator().IsValid(serial);
+        }
+    }
+}
