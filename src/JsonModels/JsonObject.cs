@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace JsonModels
 {
     [Serializable]
-    public class JsonObject : Dictionary<string, ValueModel.IJsonValue>, KIuko76NuldxDEId3WK.IJsonObject, ValueModel.IJsonValue
+    public class JsonObject : Dictionary<string, ValueModel.IJsonValue>, ValueModel.IJsonObject, ValueModel.IJsonValue
     {
         /// <summary>
         /// Ordinal keys make lookups case-sensitive and culture-independent, so "Port" and "port"
@@ -96,9 +96,9 @@ namespace JsonModels
             s.WriteEndObject();
         }
 
-        public CS03wA6dLCHdo7W5FRi.JsonType JsonTypeCode
+        public Json.Types.JsonType JsonTypeCode
         {
-            get => CS03wA6dLCHdo7W5FRi.JsonType.Object;
+            get => Json.Types.JsonType.Object;
         }
     }
 }

@@ -6,7 +6,7 @@ namespace YrjSWT6ojRN6eNWXrym
 {
     [Serializable]
     [DebuggerDisplay("{_value}")]
-    public sealed class JsonBoolean : TT96y66zJjvcGV6MWLm.JsonValueBase, gt8eeK6S6DhvjXmhcdx.IJsonBoolean, zW5PUw6TSh0yHcQbILe.IJsonValue, IEquatable<gt8eeK6S6DhvjXmhcdx.IJsonBoolean>, IEquatable<bool>
+    public sealed class JsonBoolean : Json.Values.JsonValueBase, ValueModel.IJsonBoolean, ValueModel.IJsonValue, IEquatable<ValueModel.IJsonBoolean>, IEquatable<bool>
     {
         private readonly bool _value;
         /// <summary>
@@ -19,13 +19,13 @@ namespace YrjSWT6ojRN6eNWXrym
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private JsonBoolean(bool value)
-            : base(CS03wA6dLCHdo7W5FRi.JsonType.Boolean)
+            : base(Json.Types.JsonType.Boolean)
         {
             _value = value;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public bool Equals(gt8eeK6S6DhvjXmhcdx.IJsonBoolean other)
+        public bool Equals(ValueModel.IJsonBoolean other)
         {
             if (other != null)
                 return Value == GetInterfaceValue(other);
@@ -126,7 +126,7 @@ namespace YrjSWT6ojRN6eNWXrym
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static bool GetInterfaceValue(object value) => ((gt8eeK6S6DhvjXmhcdx.IJsonBoolean)value).Value;
+        internal static bool GetInterfaceValue(object value) => ((ValueModel.IJsonBoolean)value).Value;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static bool IsNotSameReference(object left, object right)

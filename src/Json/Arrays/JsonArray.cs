@@ -2,14 +2,13 @@ namespace Json.Arrays
 {
     using System;
     using System.Collections.ObjectModel;
-    using nasOyH6KS2dkulUEesc;
-    using CS03wA6dLCHdo7W5FRi;
+    using Json.Types;
     using Json.Writing;
     using Json.Values;
     using Json.Numbers;
     using Json.Conversion;
     using YrjSWT6ojRN6eNWXrym;
-    using zW5PUw6TSh0yHcQbILe;
+    using ValueModel;
 
     /// <summary>
     /// Every item added, inserted or replaced passes ValidateItem, so the collection never holds
@@ -25,7 +24,7 @@ namespace Json.Arrays
         /// </summary>
         public void AddBoolean(bool value)
         {
-            Add((IJsonValue)alJHA1641itmilTjsKT.FromBool(value));
+            Add((IJsonValue)JsonBoolean.FromBool(value));
         }
 
         public void AddByte(byte value)

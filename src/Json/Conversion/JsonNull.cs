@@ -8,10 +8,10 @@ namespace Json.Conversion
 {
     [Serializable]
     [DebuggerDisplay("JsonNull")]
-    public sealed class JsonNull : TT96y66zJjvcGV6MWLm.JsonValueBase, juG50D6pTMoHeqytxwh.IJsonNull, zW5PUw6TSh0yHcQbILe.IJsonValue, IEquatable<juG50D6pTMoHeqytxwh.IJsonNull>, IObjectReference
+    public sealed class JsonNull : Json.Values.JsonValueBase, ValueModel.IJsonNull, ValueModel.IJsonValue, IEquatable<ValueModel.IJsonNull>, IObjectReference
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private JsonNull() : base(CS03wA6dLCHdo7W5FRi.JsonType.Null)
+        private JsonNull() : base(Json.Types.JsonType.Null)
         {
         }
 
@@ -19,7 +19,7 @@ namespace Json.Conversion
         /// Every non-null IJsonNull counts as equal, since "no value" carries no state to compare.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public bool Equals(juG50D6pTMoHeqytxwh.IJsonNull other) => other != null;
+        public bool Equals(ValueModel.IJsonNull other) => other != null;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool EqualsJsonNull(JsonNull other) => other != null;
@@ -49,9 +49,9 @@ namespace Json.Conversion
         /// InvalidCastException.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static T AsNonNull<T>(zW5PUw6TSh0yHcQbILe.IJsonValue value) where T : zW5PUw6TSh0yHcQbILe.IJsonValue
+        public static T AsNonNull<T>(ValueModel.IJsonValue value) where T : ValueModel.IJsonValue
         {
-            if (value != null && value.JsonTypeCode != CS03wA6dLCHdo7W5FRi.JsonType.Null)
+            if (value != null && value.JsonTypeCode != Json.Types.JsonType.Null)
                 return (T)(object)value;
             return default(T);
         }

@@ -3,7 +3,6 @@ namespace Json.Indenting
     using System;
     using System.IO;
     using Json.Text;
-    using nsU4uD6RDN5rRo6mWbW;
 
     /// <summary>
     /// Adds a line break and tab indentation around each token written by the base writer.
@@ -49,7 +48,7 @@ namespace Json.Indenting
         /// <param name="state">The state.</param>
         protected override void PreWrite(WriteState state)
         {
-            eoHE7e6vZY0JNJucxBp.ContainerType scope;
+            JsonTextWriter.ContainerType scope;
             int level;
 
             // The base call runs first, so separators it writes come before the line break and
@@ -59,11 +58,11 @@ namespace Json.Indenting
             scope = GetCurrentContainer();
 
             // Inside an array every token starts on a new line.
-            if (scope == eoHE7e6vZY0JNJucxBp.ContainerType.Array)
+            if (scope == JsonTextWriter.ContainerType.Array)
             {
                 GetWriter().WriteLine();
             }
-            else if (scope == eoHE7e6vZY0JNJucxBp.ContainerType.Object && state != WriteState.Value)
+            else if (scope == JsonTextWriter.ContainerType.Object && state != WriteState.Value)
             {
                 // Inside an object a value stays on the member name's line; everything else starts
                 // a new line.
@@ -72,7 +71,7 @@ namespace Json.Indenting
 
             switch (state)
             {
-                case WriteState.MemberName:
+                case WriteState.Name:
                     WriteIndent();
                     return;
                 case WriteState.BeginObject:
@@ -86,7 +85,7 @@ namespace Json.Indenting
                     return;
                 case WriteState.Value:
                     // An object member value follows its name after one space, e.g. "name": 5.
-                    if (GetCurrentContainer() == eoHE7e6vZY0JNJucxBp.ContainerType.Object)
+                    if (GetCurrentContainer() == JsonTextWriter.ContainerType.Object)
                     {
                         GetWriter().Write(" ");
                         return;

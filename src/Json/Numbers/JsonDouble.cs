@@ -5,7 +5,7 @@ using System.Globalization;
 namespace Json.Numbers
 {
     [Serializable, DebuggerDisplay("{_value}")]
-    public sealed partial class JsonDouble : TT96y66zJjvcGV6MWLm.JsonValueBase,
+    public sealed partial class JsonDouble : Json.Values.JsonValueBase,
                                                             DoubleValues.IDoubleValue,
                                                             ValueModel.IJsonValue,
                                                             IComparable<DoubleValues.IDoubleValue>,

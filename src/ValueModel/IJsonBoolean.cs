@@ -1,0 +1,7 @@
+namespace ValueModel
+{
+    public interface IJsonBoolean
+    {
+        bool Value { get; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace ValueModel
+{
+    public interface IJsonObject
+    {
+    }
+}
