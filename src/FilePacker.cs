@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Text;
 using System.Xml;
+using FilePacking;
 
 public partial class FilePacker
 {
@@ -20,14 +21,13 @@ public partial class FilePacker
         SourceFolder = "";
         IncludeSubfolders = true;
         OutputPath = "";
-        eN0w9FkOwgFwc0e5WFL(this);
         // The trailing backslash lets the Replace below turn full paths into relative names. An
         // empty folder string makes Substring throw here.
         if (sourceFolder.Substring(sourceFolder.Length - 1, 1) != "\\")
         {
             sourceFolder += "\\";
         }
-        SourceFolder = sourceFolder;
+        SourceFolder = Path.GetFullPath(sourceFolder);
         OutputPath = outputPath;
         Version = version;
         XmlElement root = document.CreateElement(null, "xr", null);
