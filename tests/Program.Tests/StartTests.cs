@@ -1,0 +1,42 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+
+public class StartTests
+{
+    [Fact]
+    public void StartShowsMainWindowWithSettingsStamped()
+    {
+        // The test host is not the program's folder: the settings file is found in the user's data folder.
+        string dataFolder = App.Users.PathProvider.gKu6YZkVTo();
+        File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Soft_Sets.ini"), Path.Combine(dataFolder, "Soft_Sets.ini"), true);
+        Form main = null;
+        string title = "";
+        int previews = 0;
+        var seen = TestSupport.CloseWindows(
+            () => typeof(VirtualDesktops.MainForm).Assembly.EntryPoint.Invoke(null, null),
+            form =>
+            {
+                if (!(form is VirtualDesktops.MainForm)) return;
+                main = form;
+                title = form.Text;
+                previews = TestSupport.AllControls(form).Single(c => c.Name == "flpDef").Controls.Count;
+                Assert.Contains(TestSupport.AllControls(form), c => c is TopBarUi.TopBarControl);
+                Assert.Contains(TestSupport.AllControls(form), c => c is UpdateNotifier.UpdateCheckPanel);
+                Assert.Contains(TestSupport.AllControls(form), c => c is VersionNotice.UpdateBanner);
+                Application.Exit();
+            });
+        Assert.Equal("", string.Join("\n", seen.Where(s => !s.StartsWith(title))));
+        Assert.NotNull(main);
+        Assert.Equal(AppInfo.UpdateChecker2.SoftName + " - " + AppInfo.UpdateChecker2.CompanyName + "软件出品", title);
+        Assert.Equal(1, previews);
+        var settings = App.Users.Bootstrapper.SharedState;
+        string product = (string)App.Data.MainProgram.GetProductName();
+        Assert.Equal("True", settings.GetString(product, "_UpdateAuto"));
+        Assert.True(DateTime.Now - DateTime.Parse(settings.GetString(product, "_RunTime")) < TimeSpan.FromMinutes(1));
+        Assert.Equal(0, App.Config.FeatureFlags.Mode);
+        Assert.NotNull(App.Data.MainProgram.SkinNotifier.Engine);
+    }
+}
