@@ -80,6 +80,31 @@ public class DesktopTests
         Call(form, "WndProc", Message.Create(form.Handle, 0x312, (IntPtr)id, IntPtr.Zero));
 
     [Fact]
+    public void CloseHidesToTrayAndConfirmedExitClosesDesktopsAndHotkeys()
+    {
+        WithMainForm((form, manager) =>
+        {
+            Add(form);
+            form.Close();
+            Assert.False(form.Visible);
+            Assert.False(form.IsDisposed);
+            Call(form, "notifyIcon_MouseClick", null, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
+            Assert.True(form.Visible);
+            form.Visible = false;
+            Field<ToolStripMenuItem>(form, "cmsDef_Main").PerformClick();
+            Assert.True(form.Visible);
+            var asked = TestSupport.CloseWindows(() => Field<ToolStripMenuItem>(form, "cmsDef_Exit").PerformClick());
+            Assert.Contains("完全退出本软件后", asked.Single());
+            Assert.Single(manager.desktops);
+            TestSupport.CloseWindows(() => Field<Button>(form, "btnExit").PerformClick(),
+                box => TestSupport.AllControls(box).OfType<Button>().First(b => b.Text == "OK").PerformClick());
+            Assert.Empty(manager.desktops);
+            Assert.True(NativeDesktop.RegisterHotKey(IntPtr.Zero, 801, 3, (uint)Keys.Oemtilde));
+            NativeDesktop.UnregisterHotKey(IntPtr.Zero, 801);
+        });
+    }
+
+    [Fact]
     public void AddingDesktopsAddsPreviewsWarnsAtFourthAndRefusesTenth()
     {
         WithMainForm((form, manager) =>

@@ -30,6 +30,7 @@ public class StartTests
             });
         Assert.Equal("", string.Join("\n", seen.Where(s => !s.StartsWith(title))));
         Assert.NotNull(main);
+        ((DesktopHotkeys.HotkeyManager)typeof(VirtualDesktops.MainForm).GetField("hotkeyManager", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(main)).UnregisterHotkeys();
         Assert.Equal(AppInfo.UpdateChecker2.SoftName + " - " + AppInfo.UpdateChecker2.CompanyName + "软件出品", title);
         Assert.Equal(1, previews);
         var settings = App.Users.Bootstrapper.SharedState;
