@@ -55,12 +55,12 @@ namespace LicenseCore
         /// </summary>
         internal string ComputeExpectedCode(string data)
         {
-            return (data ?? "").Trim().Replace("-", "").ToUpper();
+            return data.Trim().ToUpper();
         }
 
         internal bool VerifyActivation(string expectedCode, string machineCode)
         {
-            return expectedCode != "" && expectedCode == BuildActivationCode(machineCode);
+            return expectedCode == BuildActivationCode(machineCode);
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Windows.Forms;
 using TrialPreview;
 
 namespace App.Interop
@@ -9,15 +10,28 @@ namespace App.Interop
     /// </summary>
     internal class TrialRecord
     {
-        internal DateTime Expiry;
+        private readonly DateTime expiry;
+
+        private readonly Timer noticeTimer = new Timer();
 
         internal TrialRecord(DateTime expiry)
         {
-            Expiry = expiry;
+            this.expiry = expiry;
+            // The notice waits for the message loop: its "激活为正版" button opens the activation
+            // window, which reads MainProgram.UpdateService, set only once the LicenseManager that
+            // builds this record is made.
+            noticeTimer.Interval = 100;
+            noticeTimer.Tick += OnNoticeTick;
+            noticeTimer.Enabled = true;
+        }
+
+        private void OnNoticeTick(object sender, EventArgs e)
+        {
+            noticeTimer.Enabled = false;
             new PreviewForm().ShowDialog();
-            if (Expiry < DateTime.Now)
+            if (expiry < DateTime.Now)
             {
-                Environment.Exit(0);
+                Application.Exit();
             }
         }
     }
