@@ -201,7 +201,8 @@ public class UpdateTests : IDisposable
         Environment.SetEnvironmentVariable("PATH", dir + ":" + savedPath);
         string opened = Recorder("IEXPLORE.EXE");
         FeatureFlags.Mode = 2;
-        TestSupport.CloseWindows(() => MainProgram.UpdateService = new App.Interop.LicenseManager());
+        bool notice = false;
+        TestSupport.CloseWindows(() => { MainProgram.UpdateService = new App.Interop.LicenseManager(); Pump(() => notice, 5); }, f => notice = true);
         var banner = new VersionNotice.UpdateBanner();
         var panel = new UpdateNotifier.UpdateCheckPanel();
         var form = new Form();
