@@ -50,6 +50,7 @@ namespace HelpViewer
             ApplyHeader(title, height);
             helpUrl = url;
             lblLoading.Visible = true;
+            CreateHandle(); // DownloadHelp hands its result over through Invoke, which needs the handle
             Thread t = new Thread(DownloadHelp);
             t.Priority = ThreadPriority.Normal;
             t.IsBackground = false;
