@@ -156,7 +156,8 @@ public class DialogTests
         var texts = new Dictionary<string, string>();
         WithOem(() =>
         {
-            Seen(MainProgram.InitializeApp);   // an edition's start shows its trial window
+            bool trial = false;   // an edition's start shows its trial window, once the message loop runs
+            Seen(() => { MainProgram.InitializeApp(); Pump(() => trial || serial == "0", 5000); }, f => trial = true);
             Seen(() => TopBar("关于"), f =>
             {
                 foreach (var name in new[] { "lInfo", "llUrl", "lblVer", "llSn" }) texts[name] = Get<Control>(f, name).Text + Get<Control>(f, name).Visible;
