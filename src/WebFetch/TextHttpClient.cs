@@ -61,6 +61,7 @@ if(AreEqual(charset.Substring(0,3),"iso")){encoding=(Encoding)GetDefaultEncoding
 }}else{encoding=OverrideEncoding;
 }StreamReader reader=new StreamReader((Stream)responseStream,encoding);
 result.Label=(string)ReadToEnd2(reader);
+reader.Close();
 // Position is set to 1 only after the whole body has been read, so 1 marks success and 0 marks
 // failure or skipped input.
 result.Position=1;
@@ -108,6 +109,7 @@ encoding=(Encoding)GetEncodingByName(GetCharacterSet(response));}
 }else{
 encoding=OverrideEncoding;
 }StreamReader reader=new StreamReader((Stream)responseStream,encoding);result.Label=(string)ReadToEnd2(reader);
+reader.Close();
 result.Position=1;
 }catch
 (Exception ex){result.Label=(string)ConcatText("错误：",GetMessage(ex));

@@ -82,6 +82,18 @@ public class NetTests : IDisposable
     }
 
     [Fact]
+    public void RepliesFreeTheirConnection()
+    {
+        // The server check and the update check GET the host before a licence call POSTs to it: each
+        // reply must give its connection back, or the POST waits for the timeout.
+        var client = new TextHttpClient(Encoding.UTF8) { Timeout = 5000 };
+        client.Get(server.Url + "text");
+        client.Get(server.Url + "text");
+        Assert.Equal(1, client.Post(server.Url + "echo", "a=1").Position);
+        Assert.Equal(1, client.Post(server.Url + "echo", "a=2").Position);
+    }
+
+    [Fact]
     public void Get_reads_an_iso_charset_with_the_default_encoding_and_skips_blank_addresses()
     {
         Assert.Equal(Encoding.Default.GetString(Encoding.UTF8.GetBytes("你好")), new TextHttpClient().Get(server.Url + "latin").Label);

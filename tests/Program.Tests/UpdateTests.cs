@@ -178,8 +178,13 @@ public class UpdateTests : IDisposable
         string args = Recorder("Soft_Update.exe");
         var main = new Form();
         main.Show();
-        box = null;
-        TestSupport.CloseWindows(() => { MainProgram.AboutForm.CheckForUpdate(false); Pump(() => box != null); Pump(() => File.Exists(args), 10); }, start);
+        // The dialog's "开始升级" runs RunUpdater on the dialog's thread, whose Application.Exit leaves Mono's
+        // windowing stuck for later tests: run it on the test's thread once the dialog has come and gone.
+        bool shown = false;
+        TestSupport.CloseWindows(() => { MainProgram.AboutForm.CheckForUpdate(false); Pump(() => shown); }, f => shown = true);
+        var updater = (SoftwareUpdate2.UpdateChecker2)typeof(UpdateChecker.UpdateChecker2).GetField("updateChecker", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(MainProgram.AboutForm);
+        updater.RunUpdater();
+        Pump(() => File.Exists(args), 10);
 
         string xmlPath = Directory.GetFiles(dir, "Soft_Update_*.xml").Single();
         Assert.Equal("-run " + xmlPath, File.ReadAllText(args).Trim());
@@ -190,6 +195,7 @@ public class UpdateTests : IDisposable
         Assert.Equal(dir, doc.SelectSingleNode("xr/path").InnerText);
         Assert.Equal(Application.ExecutablePath, doc.SelectSingleNode("xr/exec").InnerText);
         Assert.True(main.IsDisposed);
+        Pump(() => false, 1);   // let the quit message of the ending pass
     }
 
     [Fact]
