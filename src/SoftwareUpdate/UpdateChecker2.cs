@@ -83,7 +83,7 @@ namespace SoftwareUpdate
             string[] parts = response.Label.Split("|".ToCharArray());
             bindResult.Position = Convert.ToInt32(parts[0]);
             string serial = parts[2];
-            string newClientId = parts.Length > 3 ? parts[3] : clientId;
+            string newClientId = parts[3];
             if (newClientId != clientId)
             {
                 MainProgram.UpdateService.SaveKey(newClientId);

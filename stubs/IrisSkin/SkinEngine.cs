@@ -1,5 +1,5 @@
-// Stand-in for the skin library's SkinEngine: it keeps the component, the disable tag and the skin
-// stream that the program hands it, and skins nothing.
+// Stand-in for the skin library's SkinEngine: it keeps the disable tag and the skin stream that the
+// program hands it, and skins nothing.
 using System.ComponentModel;
 using System.IO;
 
@@ -9,10 +9,7 @@ namespace Sunisoft.IrisSkin
     {
         public SkinEngine(Component component)
         {
-            Component = component;
         }
-
-        public Component Component { get; }
 
         public int DisableTag { get; set; }
 

@@ -5,7 +5,6 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
@@ -49,17 +48,10 @@ public class DialogTests
         return seen;
     }
 
-    static int FreePort()
-    {
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        try { return ((IPEndPoint)probe.LocalEndpoint).Port; } finally { probe.Stop(); }
-    }
-
     // Runs test with the host of a site-service stand-in on 127.0.0.1; answer(path and query, body) replies.
     static void Serve(Func<string, string, string> answer, Action<string> test)
     {
-        int port = FreePort();
+        int port = LocalServer.FreePort();
         var listener = new HttpListener();
         listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
         listener.Start();
@@ -88,7 +80,7 @@ public class DialogTests
         string settings = TestSupport.NewSettings().FilePath();
         try
         {
-            string xml = "<xr><name>测试软件</name><comp>测试公司</comp><site>test.site</site><syssn>" + serial + "</syssn><syssv>" + (host ?? "127.0.0.1:" + FreePort()) + "</syssv></xr>";
+            string xml = "<xr><name>测试软件</name><comp>测试公司</comp><site>test.site</site><syssn>" + serial + "</syssn><syssv>" + (host ?? "127.0.0.1:" + LocalServer.FreePort()) + "</syssv></xr>";
             Updater.LoadConfig(new Crypto.SymmetricCipher().Encrypt(xml, "oemcode", "DES"));
             Updater.AppVersion = "1.2.3";
             typeof(Updater).GetField("serverUrl", Any).SetValue(null, "");
@@ -137,7 +129,7 @@ public class DialogTests
         Seen(() =>
         {
             var help = new HelpViewer.HelpForm();
-            help.LoadFromUrl("帮助", "http://127.0.0.1:" + FreePort() + "/help", 400);
+            help.LoadFromUrl("帮助", "http://127.0.0.1:" + LocalServer.FreePort() + "/help", 400);
             help.ShowDialog();
         }, f =>
         {
@@ -192,7 +184,7 @@ public class DialogTests
             system = Get<TextBox>(f, "txtInfo").Text;
             // The button asks two fixed outside hosts: here through a proxy on a closed local port, so no
             // request leaves the machine and the failure comes at once.
-            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + FreePort());
+            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + LocalServer.FreePort());
             try { boxes = Seen(() => Call(f, "btnConn_Click", null, EventArgs.Empty)); }
             finally { WebRequest.DefaultWebProxy = proxy; }
         }));

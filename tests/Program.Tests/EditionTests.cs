@@ -62,8 +62,10 @@ sealed class Edition : IDisposable
             while (true)
             {
                 HttpListenerContext c = listener.GetContext();
-                Requests.Enqueue(c.Request.RawUrl + " " + new StreamReader(c.Request.InputStream).ReadToEnd());
-                byte[] reply = Encoding.UTF8.GetBytes("0|" + Refusal + "|");
+                string request = c.Request.RawUrl + " " + new StreamReader(c.Request.InputStream).ReadToEnd();
+                Requests.Enqueue(request);
+                // The binding check reads a fourth field (the client id), as the site-service stand-in sends it.
+                byte[] reply = Encoding.UTF8.GetBytes("0|" + Refusal + "|" + (request.Contains("cz=snbindcheck") ? "|" : ""));
                 c.Response.OutputStream.Write(reply, 0, reply.Length);
                 c.Response.Close();
             }

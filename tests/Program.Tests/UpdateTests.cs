@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
 using System.Threading;
@@ -45,19 +44,10 @@ public class UpdateTests : IDisposable
         Directory.Delete(dir, true);
     }
 
-    static int FreePort()
-    {
-        var l = new TcpListener(IPAddress.Loopback, 0);
-        l.Start();
-        int port = ((IPEndPoint)l.LocalEndpoint).Port;
-        l.Stop();
-        return port;
-    }
-
     /// <summary>Serves answer(request) as UTF-8 text on a free port; returns "127.0.0.1:port".</summary>
     string Serve(Func<HttpListenerRequest, string> answer)
     {
-        int port = FreePort();
+        int port = LocalServer.FreePort();
         var listener = new HttpListener();
         listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
         listener.Start();
@@ -112,7 +102,7 @@ public class UpdateTests : IDisposable
     [Fact]
     public void ServerCheck_PicksFirstHostWhoseReplyCarriesTheToken()
     {
-        string closed = "127.0.0.1:" + FreePort();
+        string closed = "127.0.0.1:" + LocalServer.FreePort();
         string wrong = Serve(r => "0ok");
         Func<HttpListenerRequest, string> check = r => r.Url.AbsolutePath == "/site_service/soft_service.aspx" && r.QueryString["cz"] == "check" ? r.QueryString["rnd"] + "ok" : "";
         string first = Serve(check), second = Serve(check);
@@ -150,7 +140,7 @@ public class UpdateTests : IDisposable
     [InlineData(false, "<xr><P><ver>", "更新信息出错,更新终止...")]
     public void ManualCheck_FromBannerOrPanelLink_ShowsStatus(bool panel, string reply, string status)
     {
-        Oem(reply == null ? "127.0.0.1:" + FreePort() : Serve(r => reply.Replace("P>", Product + ">")));
+        Oem(reply == null ? "127.0.0.1:" + LocalServer.FreePort() : Serve(r => reply.Replace("P>", Product + ">")));
         MainProgram.AboutForm = new UpdateChecker.UpdateChecker2();
         Control link = panel ? (Control)new UpdateNotifier.UpdateCheckPanel() : new VersionNotice.UpdateBanner();
         string text = null;
@@ -202,7 +192,7 @@ public class UpdateTests : IDisposable
     public void BannerAndPanel_ShowVersionAndLicence_SiteLinkOpensSite()
     {
         Info.LaunchUpdater("虚拟桌面", "x53078a");
-        string site = "127.0.0.1:" + FreePort();
+        string site = "127.0.0.1:" + LocalServer.FreePort();
         Oem(site);
         Environment.SetEnvironmentVariable("PATH", dir + ":" + savedPath);
         string opened = Recorder("IEXPLORE.EXE");
