@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Text;
 using System.Xml;
-using FilePacking;
+using PgUs0hBBr9JY5DNxJCa;
 
 public partial class FilePacker
 {

@@ -4,7 +4,7 @@ using System.IO;
 using System.Text;
 using System.Xml;
 using System.Runtime.CompilerServices;
-using FilePacking;
+using PgUs0hBBr9JY5DNxJCa;
 
 namespace FilePack
 {

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace JsonModels
 {
     [Serializable]
-    public class JsonObject : Dictionary<string, ValueModel.IJsonValue>, ValueModel.IJsonObject, ValueModel.IJsonValue
+    public class JsonObject : Dictionary<string, ValueModel.IJsonValue>, KIuko76NuldxDEId3WK.IJsonObject, ValueModel.IJsonValue
     {
         /// <summary>
         /// Ordinal keys make lookups case-sensitive and culture-independent, so "Port" and "port"

@@ -1,5 +1,6 @@
 using System.Net;
 using System.Net.NetworkInformation;
+using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using App.Users;
 using BqXg9Zro7EceFX1wFLC;
@@ -13,6 +14,7 @@ namespace LicenseCore
     /// </summary>
     internal class LicenseValidator
     {
+        [MethodImpl(MethodImplOptions.NoInlining)]
         internal string GetHostName()
         {
             return Dns.GetHostName();
@@ -21,6 +23,7 @@ namespace LicenseCore
         /// <summary>
         /// The first working adapter that is not the loopback one; "" when there is none.
         /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
         internal string GetMacAddress()
         {
             foreach (NetworkInterface adapter in NetworkInterface.GetAllNetworkInterfaces())
@@ -36,6 +39,7 @@ namespace LicenseCore
         /// <summary>
         /// 32 hex digits derived from the host name and the adapter address.
         /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
         internal string GetMachineCode()
         {
             return new HashService().Hash(GetHostName() + "|" + GetMacAddress(), "MD5").ToUpper();
@@ -44,6 +48,7 @@ namespace LicenseCore
         /// <summary>
         /// The short code shown in the machine-code box, eight characters.
         /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
         internal string BuildActivationCode(string machineCode)
         {
             string hash = new HashService().Hash(machineCode, "SHA1").ToUpper();
@@ -53,11 +58,13 @@ namespace LicenseCore
         /// <summary>
         /// The activation code that a serial carries, as it is compared.
         /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
         internal string ComputeExpectedCode(string data)
         {
             return data.Trim().ToUpper();
         }
 
+        [MethodImpl(MethodImplOptions.NoInlining)]
         internal bool VerifyActivation(string expectedCode, string machineCode)
         {
             return expectedCode == BuildActivationCode(machineCode);
@@ -66,11 +73,13 @@ namespace LicenseCore
         /// <summary>
         /// The key stored in the settings.
         /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
         internal string LoadConfigText()
         {
             return Bootstrapper.SharedState.GetString(Application.ProductName, "_Sn");
         }
 
+        [MethodImpl(MethodImplOptions.NoInlining)]
         internal bool TryValidate(string serial, string config)
         {
             return serial == config && new ProductKeyValidator().IsValid(serial);

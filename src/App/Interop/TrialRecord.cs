@@ -14,6 +14,7 @@ namespace App.Interop
 
         private readonly Timer noticeTimer = new Timer();
 
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal TrialRecord(DateTime expiry)
         {
             this.expiry = expiry;
@@ -25,6 +26,7 @@ namespace App.Interop
             noticeTimer.Enabled = true;
         }
 
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void OnNoticeTick(object sender, EventArgs e)
         {
             noticeTimer.Enabled = false;

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
@@ -10,6 +11,7 @@ namespace App.Users
         /// <summary>
         /// The user's data folder for this program, created when missing.
         /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
         internal static string gKu6YZkVTo()
         {
             string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), Application.ProductName);

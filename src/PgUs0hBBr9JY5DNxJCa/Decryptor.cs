@@ -1,6 +1,6 @@
 using Encryption;
 
-namespace FilePacking
+namespace PgUs0hBBr9JY5DNxJCa
 {
     /// <summary>
     /// Encodes and decodes the file data of version-2 packs with the project's DES byte cipher
@@ -15,12 +15,14 @@ namespace FilePacking
         /// Encodes data for a version-2 pack. The format has one key, so <paramref name="key"/>
         /// (the callers pass 0) selects nothing.
         /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public byte[] zAbcrcDh05(byte[] data, int key)
         {
             return cipher.EncryptDesBytes(data, PackKey);
         }
 
         /// <summary>Decodes what zAbcrcDh05 wrote; null when the bytes do not decode.</summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public byte[] DecryptData(byte[] data)
         {
             return (byte[])cipher.DecryptDesBytes(data, PackKey).Value;

@@ -1,4 +1,4 @@
-namespace ValueModel
+namespace juG50D6pTMoHeqytxwh
 {
     public interface IJsonNull
     {

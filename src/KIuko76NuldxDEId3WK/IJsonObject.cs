@@ -1,4 +1,4 @@
-namespace ValueModel
+namespace KIuko76NuldxDEId3WK
 {
     public interface IJsonObject
     {

@@ -1,4 +1,4 @@
-namespace ValueModel
+namespace gt8eeK6S6DhvjXmhcdx
 {
     public interface IJsonBoolean
     {
