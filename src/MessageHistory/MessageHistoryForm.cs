@@ -10,18 +10,12 @@ namespace MessageHistory
     public class MessageHistoryForm : Form
     {
         private ListView lvMessages;
+        private ColumnHeader chTime;
+        private ColumnHeader chText;
 
         public MessageHistoryForm()
         {
-            lvMessages = new ListView();
-            lvMessages.Dock = DockStyle.Fill;
-            lvMessages.View = View.Details;
-            lvMessages.FullRowSelect = true;
-            lvMessages.Columns.Add("时间", 130);
-            lvMessages.Columns.Add("内容", 300);
-            Controls.Add(lvMessages);
-            ClientSize = new Size(450, 200);
-            Text = "消息记录";
+            InitializeComponent();
         }
 
         public void AddMessages(List<string[]> messages)
@@ -30,6 +24,39 @@ namespace MessageHistory
             {
                 lvMessages.Items.Add(new ListViewItem(message));
             }
+        }
+
+        private void InitializeComponent()
+        {
+            lvMessages = new ListView();
+            chTime = new ColumnHeader();
+            chText = new ColumnHeader();
+            SuspendLayout();
+
+            lvMessages.Columns.AddRange(new ColumnHeader[]
+            {
+                chTime,
+                chText
+            });
+            lvMessages.Dock = DockStyle.Fill;
+            lvMessages.FullRowSelect = true;
+            lvMessages.Location = new Point(0, 0);
+            lvMessages.Name = "lvMessages";
+            lvMessages.Size = new Size(450, 200);
+            lvMessages.TabIndex = 0;
+            lvMessages.View = View.Details;
+
+            chTime.Text = "时间";
+            chTime.Width = 130;
+
+            chText.Text = "内容";
+            chText.Width = 300;
+
+            ClientSize = new Size(450, 200);
+            Controls.Add(lvMessages);
+            Name = "MessageHistoryForm";
+            Text = "消息记录";
+            ResumeLayout(false);
         }
     }
 }

@@ -16,20 +16,7 @@ namespace VirtualDesktops
 
         public DesktopPreview()
         {
-            ia7wYRRVy = new PictureBox();
-            lblId = new Label();
-            ia7wYRRVy.Location = new Point(3, 3);
-            ia7wYRRVy.Size = new Size(112, 84);
-            ia7wYRRVy.SizeMode = PictureBoxSizeMode.StretchImage;
-            ia7wYRRVy.Cursor = Cursors.Hand;
-            ia7wYRRVy.Click += new EventHandler(OnPreviewClick);
-            lblId.Location = new Point(3, 90);
-            lblId.Size = new Size(112, 16);
-            lblId.TextAlign = ContentAlignment.MiddleCenter;
-            Controls.Add(ia7wYRRVy);
-            Controls.Add(lblId);
-            Size = new Size(118, 108);
-            Click += new EventHandler(OnPreviewClick);
+            InitializeComponent();
         }
 
         internal void fxRUJBLtF(Desktop desktop)
@@ -44,6 +31,34 @@ namespace VirtualDesktops
             {
                 NativeDesktop.DnJY67Zi1(LUHNcBuiR.Handle);
             }
+        }
+
+        private void InitializeComponent()
+        {
+            ia7wYRRVy = new PictureBox();
+            lblId = new Label();
+            SuspendLayout();
+
+            ia7wYRRVy.Cursor = Cursors.Hand;
+            ia7wYRRVy.Location = new Point(3, 3);
+            ia7wYRRVy.Name = "ia7wYRRVy";
+            ia7wYRRVy.Size = new Size(112, 84);
+            ia7wYRRVy.SizeMode = PictureBoxSizeMode.StretchImage;
+            ia7wYRRVy.TabIndex = 0;
+            ia7wYRRVy.Click += new EventHandler(OnPreviewClick);
+
+            lblId.Location = new Point(3, 90);
+            lblId.Name = "lblId";
+            lblId.Size = new Size(112, 16);
+            lblId.TabIndex = 1;
+            lblId.TextAlign = ContentAlignment.MiddleCenter;
+
+            Controls.Add(ia7wYRRVy);
+            Controls.Add(lblId);
+            Name = "DesktopPreview";
+            Size = new Size(118, 108);
+            Click += new EventHandler(OnPreviewClick);
+            ResumeLayout(false);
         }
     }
 }
