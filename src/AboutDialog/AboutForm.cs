@@ -50,8 +50,9 @@ namespace AboutDialog
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void AboutForm_FormClosing(object s, FormClosingEventArgs ad)
 		{
-			// Closing this window ends the whole program, not just the form.
-			Application.Exit();
+			// Closing this window ends the whole program, not just the form; the closing that
+			// Application.Exit itself raises is let through.
+			if (ad.CloseReason != CloseReason.ApplicationExitCall) Application.Exit();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -50,7 +50,8 @@ namespace HelpViewer
             ApplyHeader(title, height);
             helpUrl = url;
             lblLoading.Visible = true;
-            CreateHandle(); // DownloadHelp hands its result over through Invoke, which needs the handle
+            // DownloadHelp hands its result over through Invoke, which needs the handle
+            CreateHandle();
             Thread t = new Thread(DownloadHelp);
             t.Priority = ThreadPriority.Normal;
             t.IsBackground = false;
@@ -146,7 +147,7 @@ namespace HelpViewer
         private void ShowDescription( string title, string text )
         {
             string html = "";
-            if ( webDef.Document.Body != null )
+            if ( webDef.Document != null && webDef.Document.Body != null )
             {
                 html += "<span style=\"color: #003300; font-size: 11pt;\"><strong>" + title + "</strong></span><hr style=\"height:1px;\">";
                 html += "<span style=\"line-height: 20pt;font-size: 11pt;\">" + text.Replace("\r\n", "<br />") + "</span>";

@@ -28,7 +28,7 @@ namespace Launcher
             }
 
             UpdateChecker2.LaunchUpdater("虚拟桌面", "x53078a");
-            MainProgram.LoadSettings();
+            if (!MainProgram.LoadSettings()) return;
             MainProgram.InitializeApp();
 
             // The bundled icon is assigned only when no Soft_Scob.ic file sits in the run path.

@@ -121,11 +121,11 @@ namespace StringUtilities
 					arrayList.Add(getValue);
 				}
 				nowIndex = oldIndex;
-				// Stepping one character past the match lets the next search find the following
-				// separator; an empty separator would match at every index.
+				// Stepping past the whole match lets the next search find the following separator,
+				// not one overlapping it; an empty separator, which matches at every index, steps one.
 				if (oldIndex + 1 <= s.Length)
 				{
-					oldIndex++;
+					oldIndex += Math.Max(strA.Length, 1);
 				}
 				else
 				{

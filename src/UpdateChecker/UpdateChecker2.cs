@@ -70,11 +70,13 @@ namespace UpdateChecker
             dialog.Updater = updateChecker;
             // The dialog is subscribed before StartCheck so that status changes raised early in
             // the check still reach its text.
-            SubscribeStatusChanged(updateChecker, new global::SoftwareUpdate2.UpdateChecker2.StatusHandler(dialog.SetStatusText));
-            updateChecker.StartCheck(BuildCheckUrl());
-            // ShowDialog blocks until the user closes the dialog. The check itself was already
-            // started above.
+            global::SoftwareUpdate2.UpdateChecker2.StatusHandler handler = new global::SoftwareUpdate2.UpdateChecker2.StatusHandler(dialog.SetStatusText);
+            SubscribeStatusChanged(updateChecker, handler);
+            // The check starts once the dialog is shown, so no status closes it before. ShowDialog
+            // blocks until the user closes the dialog; then a later check no longer writes to it.
+            dialog.Shown += delegate { updateChecker.StartCheck(BuildCheckUrl()); };
             ShowForm(dialog);
+            updateChecker.StatusChanged -= handler;
         }
 
         private string BuildCheckUrl()

@@ -199,6 +199,7 @@ namespace VirtualDesktops
             // whose close reason the FormClosing handler lets through.
             hotkeyManager.CloseDesktops();
             hotkeyManager.UnregisterHotkeys();
+            notifyIcon.Dispose();
             Application.Exit();
         }
 

@@ -96,9 +96,12 @@ public class DesktopTests
             var asked = TestSupport.CloseWindows(() => Field<ToolStripMenuItem>(form, "cmsDef_Exit").PerformClick());
             Assert.Contains("完全退出本软件后", asked.Single());
             Assert.Single(manager.desktops);
+            bool trayGone = false;
+            Field<NotifyIcon>(form, "notifyIcon").Disposed += delegate { trayGone = true; };
             TestSupport.CloseWindows(() => Field<Button>(form, "btnExit").PerformClick(),
                 box => TestSupport.AllControls(box).OfType<Button>().First(b => b.Text == "OK").PerformClick());
             Assert.Empty(manager.desktops);
+            Assert.True(trayGone);
             Assert.True(NativeDesktop.RegisterHotKey(IntPtr.Zero, 801, 3, (uint)Keys.Oemtilde));
             NativeDesktop.UnregisterHotKey(IntPtr.Zero, 801);
         });

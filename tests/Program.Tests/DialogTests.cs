@@ -104,6 +104,7 @@ public class DialogTests
                 var tree = Get<TreeView>(f, "treDef");
                 Pump(() => tree.Nodes.Count > 0, 10000);
                 shown = tree.Nodes.Cast<TreeNode>().Select(n => n.Text + ":" + n.Nodes.Count).ToArray();
+                tree.SelectedNode = tree.Nodes[1].Nodes[0];   // a topic's text goes to the text pane
             }), "0", host));
         Assert.StartsWith("/site_service/soft_data.aspx?pv=help&pn=", asked);
         Assert.Equal(new[] { "首页:0", "功能:1" }, shown);

@@ -308,20 +308,18 @@ public class EditionTests
             Get<System.Windows.Forms.Timer>(checker, "checkTimer").Dispose();
             bool counting = false;
             string info = "";
+            Form notice = null;
             var seen = TestSupport.CloseWindows(
                 () => checker.GetType().GetMethod("CheckSerialBinding", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(checker, null),
                 f =>
                 {
-                    // The countdown's end and the closing both call Application.Exit, which under
-                    // Mono re-enters FormClosing until the stack overflows: stop both first.
                     var countdown = Get<System.Windows.Forms.Timer>(f, "closeTimer");
                     counting = countdown.Enabled && (string)countdown.Tag == "60";
-                    countdown.Stop();
-                    MethodInfo closing = f.GetType().GetMethod("AboutForm_FormClosing", BindingFlags.Instance | BindingFlags.NonPublic);
-                    f.FormClosing -= (FormClosingEventHandler)Delegate.CreateDelegate(typeof(FormClosingEventHandler), f, closing);
                     info = Get<Label>(f, "lblInfo").Text;
+                    notice = f;
                 });
             Assert.StartsWith("提示 - 虚拟桌面|", seen.Single());
+            Assert.True(notice.IsDisposed);   // closing it ended the program (Application.Exit disposes every window)
             Assert.True(counting);
             Assert.NotEqual("...", info);
             Assert.Single(e.Requests, r => r.Contains("cz=snbindcheck&ec="));

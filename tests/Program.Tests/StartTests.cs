@@ -9,7 +9,7 @@ public class StartTests
     [Fact]
     public void StartShowsMainWindowWithSettingsStamped()
     {
-        // The test host is not the program's folder: the settings file is found in the user's data folder.
+        // The test host is not the program's folder: the settings file is found in the data folder (tests/run makes it a temporary one).
         string dataFolder = App.Users.PathProvider.gKu6YZkVTo();
         File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Soft_Sets.ini"), Path.Combine(dataFolder, "Soft_Sets.ini"), true);
         Form main = null;
@@ -41,5 +41,13 @@ public class StartTests
         Assert.True(DateTime.Now - DateTime.Parse(settings.GetString(product, "_RunTime")) < TimeSpan.FromMinutes(1));
         Assert.Equal(0, App.Config.FeatureFlags.Mode);
         Assert.NotNull(App.Data.MainProgram.SkinNotifier.Engine);
+    }
+
+    [Fact]
+    public void StartWithoutSettingsTellsOpensSiteAndEnds()
+    {
+        File.Delete(Path.Combine(App.Users.PathProvider.gKu6YZkVTo(), "Soft_Sets.ini"));
+        var seen = TestSupport.CloseWindows(() => typeof(VirtualDesktops.MainForm).Assembly.EntryPoint.Invoke(null, null));
+        Assert.Contains("缺少设置文件或是从太老的版本升级", seen.Single());
     }
 }

@@ -39,7 +39,7 @@ public class StringHelperTests
     {
         Assert.Equal(new[] { "a", "", "b" }, StringHelper.SplitByString(" a,,b ", ",", StringSplitOptions.None));
         Assert.Equal(new[] { "a", "b" }, StringHelper.SplitByString("a,,b", ",", StringSplitOptions.RemoveEmptyEntries));
-        Assert.Equal(new[] { "x", "y", "z" }, StringHelper.SplitByString("x::y::z", "::", StringSplitOptions.None));
+        Assert.Equal(new[] { "a", "b", "", "c" }, StringHelper.SplitByString("a||b||||c", "||", StringSplitOptions.None));
     }
 
     [Fact]

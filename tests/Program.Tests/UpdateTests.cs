@@ -21,7 +21,7 @@ public class UpdateTests : IDisposable
     static readonly FieldInfo[] InfoStatics = typeof(Info).GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
     readonly object[] saved = InfoStatics.Select(f => f.GetValue(null)).ToArray();
     readonly object[] savedMain = { Bootstrapper.SharedState, MainProgram.AboutForm, MainProgram.UpdateService, FeatureFlags.Mode };
-    readonly string savedPath = Environment.GetEnvironmentVariable("PATH");
+    readonly string savedDir = Environment.CurrentDirectory;
     readonly List<HttpListener> listeners = new List<HttpListener>();
     readonly string dir = Path.Combine(Path.GetTempPath(), "upd_" + Guid.NewGuid().ToString("N")) + "/";
     static readonly string Product = (string)UpdateChecker.UpdateChecker2.GetProductName(); // the program's name, not the test host's
@@ -39,7 +39,7 @@ public class UpdateTests : IDisposable
         MainProgram.AboutForm = (UpdateChecker.UpdateChecker2)savedMain[1];
         MainProgram.UpdateService = (App.Interop.LicenseManager)savedMain[2];
         FeatureFlags.Mode = (int)savedMain[3];
-        Environment.SetEnvironmentVariable("PATH", savedPath);
+        Environment.CurrentDirectory = savedDir;
         listeners.ForEach(l => l.Close());
         Directory.Delete(dir, true);
     }
@@ -138,23 +138,31 @@ public class UpdateTests : IDisposable
     [InlineData(false, null, "网络问题,暂时无法连接到更新服务器...")]
     [InlineData(false, "AS|1|", "更新失败,AS错误")]
     [InlineData(false, "<xr><P><ver>", "更新信息出错,更新终止...")]
-    public void ManualCheck_FromBannerOrPanelLink_ShowsStatus(bool panel, string reply, string status)
+    [InlineData(true, "<xr><P><ver>99.0</ver><name/><news/><info/><hist/></P></xr>", "软件发现有新版本，是否现在开始升级？")]
+    public void ManualCheck_FromBannerOrPanelLink_ShowsStatus_AgainAndAgain(bool panel, string reply, string status)
     {
         Oem(reply == null ? "127.0.0.1:" + LocalServer.FreePort() : Serve(r => reply.Replace("P>", Product + ">")));
         MainProgram.AboutForm = new UpdateChecker.UpdateChecker2();
         Control link = panel ? (Control)new UpdateNotifier.UpdateCheckPanel() : new VersionNotice.UpdateBanner();
-        string text = null;
 
-        TestSupport.CloseWindows(
-            () => link.GetType().GetMethod("btnUpdate_LinkClicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(link, new object[] { null, null }),
-            f => { Pump(() => !f.Controls["lblInfo"].Text.StartsWith("正在连接"), 10); text = f.Controls["lblInfo"].Text; });
-
-        Assert.Equal(status, text);
+        for (int i = 0; i < 2; i++)   // each check writes to its own dialog only
+        {
+            string text = null;
+            TestSupport.CloseWindows(
+                () => { link.GetType().GetMethod("btnUpdate_LinkClicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(link, new object[] { null, null }); Pump(() => text != null, 10); },
+                f =>
+                {
+                    Pump(() => !f.Controls["lblInfo"].Text.StartsWith("正在连接"), 10);
+                    // A newer version closes the status dialog and opens the options dialog.
+                    if (!f.Controls["lblInfo"].Text.StartsWith("发现服务器")) text = f.Controls["lblInfo"].Text;
+                });
+            Assert.Equal(status, text);
+        }
         Assert.NotEqual("", Bootstrapper.SharedState.GetString(Product, "_UpdateCheck"));
     }
 
     [Fact]
-    public void StartUpgrade_WithoutUpdater_Tells_WithUpdater_SavesFileHandsItOverAndEnds()
+    public void StartUpgrade_WithoutUpdater_Tells_UpdateFileCarriesOemVersionPathAndExe()
     {
         Info.SoftRunPath = Info.DirectoryPath = dir;
         Oem(Catalogue("99.1.0"), "0.1.0");
@@ -165,27 +173,61 @@ public class UpdateTests : IDisposable
         TestSupport.CloseWindows(() => { MainProgram.AboutForm.CheckForUpdate(false); Pump(() => box != null); }, start);
         Assert.StartsWith("|没有找到更新程序模块,更新终止...|", box.Single());
 
-        string args = Recorder("Soft_Update.exe");
-        var main = new Form();
-        main.Show();
-        // The dialog's "开始升级" runs RunUpdater on the dialog's thread, whose Application.Exit leaves Mono's
-        // windowing stuck for later tests: run it on the test's thread once the dialog has come and gone.
-        bool shown = false;
-        TestSupport.CloseWindows(() => { MainProgram.AboutForm.CheckForUpdate(false); Pump(() => shown); }, f => shown = true);
-        var updater = (SoftwareUpdate2.UpdateChecker2)typeof(UpdateChecker.UpdateChecker2).GetField("updateChecker", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(MainProgram.AboutForm);
-        updater.RunUpdater();
-        Pump(() => File.Exists(args), 10);
-
-        string xmlPath = Directory.GetFiles(dir, "Soft_Update_*.xml").Single();
-        Assert.Equal("-run " + xmlPath, File.ReadAllText(args).Trim());
-        var doc = new XmlDocument();
-        doc.Load(xmlPath);
+        var doc = ((SoftwareUpdate2.UpdateChecker2)typeof(UpdateChecker.UpdateChecker2).GetField("updateChecker", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(MainProgram.AboutForm)).UpdateDocument;
         Assert.Equal("99.2.0", doc.SelectSingleNode("xr/" + Product + "/ver").InnerText);
         Assert.Equal("虚拟桌面", doc.SelectSingleNode("xr/" + Product + "/name").InnerText);
         Assert.Equal(dir, doc.SelectSingleNode("xr/path").InnerText);
         Assert.Equal(Application.ExecutablePath, doc.SelectSingleNode("xr/exec").InnerText);
-        Assert.True(main.IsDisposed);
-        Pump(() => false, 1);   // let the quit message of the ending pass
+    }
+
+    /// <summary>
+    /// The hand-over ends the process, so it runs in a program of its own: a main window, and the update dialog
+    /// on a thread of its own, as the check shows it, whose "开始升级" is clicked.
+    /// </summary>
+    [Fact]
+    public void StartUpgrade_WithUpdater_SavesFileHandsItOverAndEndsTheProgram()
+    {
+        string args = Recorder("Soft_Update.exe");
+        string bin = AppDomain.CurrentDomain.BaseDirectory, exe = Path.Combine(bin, "upgrade_" + Guid.NewGuid().ToString("N") + ".exe");
+        File.WriteAllText(dir + "upgrade.cs", @"using System.Linq; using System.Threading; using System.Windows.Forms;
+static class Upgrade
+{
+    [System.STAThread] static void Main(string[] a)
+    {
+        AppInfo.UpdateChecker2.SoftRunPath = AppInfo.UpdateChecker2.DirectoryPath = a[0];
+        var updater = new SoftwareUpdate2.UpdateChecker2();
+        updater.UpdateDocument.LoadXml(""<xr><ver>99.1</ver></xr>"");
+        var main = new Form();
+        main.Shown += delegate
+        {
+            var t = new Thread(() =>
+            {
+                var dialog = new AppUpdater.UpdateDialog { Updater = updater };
+                dialog.ShowUpdateOptions();
+                dialog.Shown += delegate { dialog.Controls.OfType<Button>().Single(b => b.Text == ""开始升级"").PerformClick(); };
+                dialog.ShowDialog();
+            });
+            t.SetApartmentState(ApartmentState.STA);
+            t.Start();
+        };
+        Application.Run(main);
+    }
+}");
+        try
+        {
+            Process.Start("mcs", "-out:" + exe + " -r:" + Path.Combine(bin, "Free_Desktop.exe") + " -r:System.Windows.Forms -r:System.Xml " + dir + "upgrade.cs").WaitForExit();
+            var run = Process.Start("mono", exe + " " + dir);
+            bool ended = run.WaitForExit(20000);
+            if (!ended) run.Kill();
+
+            Assert.True(ended);
+            Assert.Equal(0, run.ExitCode);
+            Pump(() => File.Exists(args), 10);
+            string xmlPath = Directory.GetFiles(dir, "Soft_Update_*.xml").Single();
+            Assert.Equal("-run " + xmlPath, File.ReadAllText(args).Trim());
+            Assert.Equal("99.1", new XmlDocument { InnerXml = File.ReadAllText(xmlPath) }.SelectSingleNode("xr/ver").InnerText);
+        }
+        finally { File.Delete(exe); }
     }
 
     [Fact]
@@ -194,7 +236,7 @@ public class UpdateTests : IDisposable
         Info.LaunchUpdater("虚拟桌面", "x53078a");
         string site = "127.0.0.1:" + LocalServer.FreePort();
         Oem(site);
-        Environment.SetEnvironmentVariable("PATH", dir + ":" + savedPath);
+        Environment.CurrentDirectory = dir;   // the program's browser is looked for here first
         string opened = Recorder("IEXPLORE.EXE");
         FeatureFlags.Mode = 2;
         bool notice = false;

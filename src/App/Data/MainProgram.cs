@@ -61,7 +61,7 @@ namespace App.Data
             App.Users.Bootstrapper.OpenUrl(s);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static void LoadSettings()
+        public static bool LoadSettings()
         {
             // The run path is tried first and the directory path second. The first existing file
             // wins.
@@ -72,11 +72,11 @@ namespace App.Data
             else if (File.Exists(strWayIni)) { settingsPath = strWayIni; }
             else
             {
-                // Application.Exit only posts the shutdown and does not return from this method.
-                // Execution continues and builds a store from an empty path.
+                // Application.Exit only posts the shutdown: return false, so the start stops here.
                 MessageBox.Show("缺少设置文件或是从太老的版本升级，\r\n请重新下载最新版本进行安装。");
                 OpenWebPageCommand("http://" + AppInfo.UpdateChecker2.SiteName);
                 Application.Exit();
+                return false;
             }
             // Every later read and write in the program goes through this shared store.
             Bootstrapper.SharedState = new XmlSettingsStore(settingsPath);
@@ -112,7 +112,9 @@ namespace App.Data
                 // missing write permission on the install folder.
                 ShowWarning("当前安装的目录修改文件权限不足,这是因为您的新版的操作系统所导致.\r\n请尝试把此软件安装到其他盘运行(如:D盘等没安装操作系统的盘)", "运行提示", MessageBoxButtons.OK, MessageBoxIcon.Information);
                 Application.Exit();
+                return false;
             }
+            return true;
         }
         /// <summary>
         /// 显示帮助信息
