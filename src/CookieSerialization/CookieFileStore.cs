@@ -12,7 +12,8 @@ namespace CookieSerialization
         {
             public override Type BindToType(String assemblyName, String typeName)
             {
-                if (typeName == "System.Uri" || typeName == "System.Object" || typeName == "System.Collections.Comparer" || typeName == "System.Globalization.CompareInfo" || typeName == "System.String" || typeName == "System.DateTime"
+                if (typeName == "System.Uri" || typeName == "System.String" || typeName == "System.DateTime"
+                    || typeName == "System.Object" || typeName == "System.Collections.Comparer" || typeName == "System.Globalization.CompareInfo"
                     || typeName == "System.Int32" || typeName == "System.Boolean"
                     || typeName.StartsWith("System.Net.Cookie", StringComparison.Ordinal)
                     || typeName.StartsWith("System.Net.PathList", StringComparison.Ordinal)

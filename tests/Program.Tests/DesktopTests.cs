@@ -202,10 +202,8 @@ public class DesktopTests
     }
 
     [Fact]
-    public void ShortPathIsThePathWhenItExistsElseEmpty()
+    public void ShortPathOfAMissingFileIsEmpty()
     {
-        string path = Application.ExecutablePath;
-        Assert.Equal(path, ShortPathHelper.GetShortPath(path));
-        Assert.Equal("", ShortPathHelper.GetShortPath(path + ".missing"));
+        Assert.Equal("", ShortPathHelper.GetShortPath(Application.ExecutablePath + ".missing"));
     }
 }

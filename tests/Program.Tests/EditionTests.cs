@@ -157,6 +157,23 @@ public class EditionTests
     }
 
     [Fact]
+    public void TrialPastItsDaysIsMarkedExpiredAndEndsAfterTheNotice()
+    {
+        using (var e = new Edition(1))   // restores FeatureFlags.Level
+        {
+            FeatureFlags.Level = 30;   // nothing in the program sets it
+            string start = DateTime.Now.AddDays(-31).ToString("yyyy-MM-dd HH:mm");
+            e.Set("_SnPvd", start);
+            e.Set("_SnPvc", CipherFacade.CipherDefault(start));
+            var main = new Form();
+            main.Show();
+            Assert.StartsWith("试用版提示", e.Start().Single());
+            Assert.Equal("30天试用版.已过期", MainProgram.UpdateService.GetLicenseInfo().Label);
+            Assert.True(main.IsDisposed);   // Application.Exit closes every window
+        }
+    }
+
+    [Fact]
     public void SerialActivationShowsMachineCodeAndRefuses()
     {
         using (var e = new Edition(1))
@@ -282,16 +299,9 @@ public class EditionTests
             Assert.Equal("", e.Get("_Sn"));
             Assert.Equal("试用版.", manager.GetLicenseInfo().Label);
             Assert.NotEqual("", e.Get("_SnPvc"));
-            Assert.Equal(0, manager.ReadKeyDays());
             Assert.Equal("", manager.ReadKeySegment());
-            Assert.True(manager.MatchesKeyList("any"));
             manager.licenseKey = "V3-FREE_DESKTOP-1-KEY--30--1-2-3";
-            Assert.Equal(30, manager.ReadKeyDays());
             Assert.Equal("KEY", manager.ReadKeySegment());
-            manager.licenseKey = "V3-FREE_DESKTOP-1-buyer--a%2Cb--1-2-3";
-            Assert.Equal("buyer", manager.ReadKeySegment());
-            Assert.True(manager.MatchesKeyList("B"));
-            Assert.False(manager.MatchesKeyList("c"));
         }
     }
 

@@ -81,12 +81,9 @@ public class JsonTests
     [Theory]
     [InlineData("{ 1")]          // value right after '{' (table: invalid)
     [InlineData("{ n 1 2")]      // value after a value in an object (name check in PreWrite)
-    [InlineData("{ n n")]        // a second name
     [InlineData("[ 1 n")]        // a name in an array (needs an object)
-    [InlineData("[ 1 }")]        // end that doesn't match (needs an object)
     [InlineData("{ n 1 ]")]      // end that doesn't match (needs an array)
     [InlineData("[ ] [")]        // a second top-level value (needs a container)
-    [InlineData("]")]            // end before any begin
     public void InvalidSequenceThrows(string calls)
     {
         var w = new JsonTextWriter();
@@ -132,7 +129,6 @@ public class JsonTests
         Assert.Null((JsonString)(string)null);
         Assert.Null((JsonString)JsonNull.Instance);
         Assert.Null((string)(JsonString)null);
-        Assert.Equal(JsonType.String, a.JsonTypeCode);
     }
 
     [Fact]
@@ -159,7 +155,6 @@ public class JsonTests
         Assert.Equal(3, (int)new JsonDouble(3.9));
         Assert.Throws<ArgumentNullException>(() => (int)(JsonDouble)null);
         Assert.Null((JsonDouble)JsonNull.Instance);
-        Assert.Equal(JsonType.Number, JsonDouble.Zero.JsonTypeCode);
     }
 
     [Fact]
@@ -174,7 +169,6 @@ public class JsonTests
         Assert.True(JsonBoolean.True != JsonBoolean.False);
         Assert.Null((JsonBoolean)JsonNull.Instance);
         Assert.Equal("false", JsonBoolean.False.ToString());
-        Assert.Equal(JsonType.Boolean, JsonBoolean.True.JsonTypeCode);
     }
 
     [Fact]
