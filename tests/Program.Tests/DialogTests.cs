@@ -232,6 +232,8 @@ public class DialogTests
     [Fact]
     public void CrashHandlerOpensErrorFeedback()
     {
+        // The program's start runs Bootstrapper's static setup, which installs the handler.
+        System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(Bootstrapper).TypeHandle);
         try { throw new InvalidOperationException("坏了"); }
         catch (Exception e) { Application.OnThreadException(e); }
         var form = Open<SoftwareFeedback.FeedbackForm>();

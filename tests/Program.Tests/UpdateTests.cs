@@ -153,8 +153,9 @@ public class UpdateTests : IDisposable
                 f =>
                 {
                     Pump(() => !f.Controls["lblInfo"].Text.StartsWith("正在连接"), 10);
-                    // A newer version closes the status dialog and opens the options dialog.
-                    if (!f.Controls["lblInfo"].Text.StartsWith("发现服务器")) text = f.Controls["lblInfo"].Text;
+                    // A newer version closes the status dialog itself and opens the options dialog.
+                    if (f.Controls["lblInfo"].Text.StartsWith("发现服务器")) Pump(() => !f.Visible, 10);
+                    else text = f.Controls["lblInfo"].Text;
                 });
             Assert.Equal(status, text);
         }
