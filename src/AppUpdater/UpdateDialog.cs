@@ -40,10 +40,11 @@ public class UpdateDialog : Form
 		{
 			label1.Text = message;
 		}
-		// Mode 1 closes the dialog after the message is set; any other value leaves it open.
+		// Mode 1 closes the dialog after the message is set, on the UI thread too; any other value
+		// leaves it open.
 		if (mode == 1)
 		{
-			this.Close();
+			this.Invoke(new MethodInvoker(this.Close));
 		}
 	}
 	private void UpdateDialog_Load(object sender, EventArgs e)

@@ -45,6 +45,9 @@ namespace VirtualDesktops
             this.Text = this.Text.Replace("{on}", AppInfo.UpdateChecker2.SoftName).Replace("{sn}", AppInfo.UpdateChecker2.CompanyName);
             notifyIcon.Icon = (Icon)global::telraRen.Free_Desktop.Properties.Resources.icon;
             notifyIcon.Text = this.Text;
+            // The hand-over to the updater ends the process from the update thread (Environment.Exit):
+            // the tray icon is taken away on this window's thread first.
+            AppDomain.CurrentDomain.ProcessExit += delegate { if (!IsDisposed) Invoke(new MethodInvoker(notifyIcon.Dispose)); };
             // Hotkeys are bound to this window's handle, so registration must happen after the
             // handle exists, and before RefreshDesktopList, which reads hotkeyManager.
             hotkeyManager = new HotkeyManager(this.Handle);
