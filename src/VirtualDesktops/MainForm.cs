@@ -57,10 +57,11 @@ namespace VirtualDesktops
 
         private void MainForm_FormClosing(object sender, FormClosingEventArgs e)
         {
-            // Only Application.Exit lets the form close; every other close reason hides it to the
-            // tray and cancels, so desktops and hotkeys stay alive.
+            // Only Application.Exit lets the form close, and takes the tray icon with it; every other
+            // close reason hides it to the tray and cancels, so desktops and hotkeys stay alive.
             if (e.CloseReason == CloseReason.ApplicationExitCall)
             {
+                notifyIcon.Dispose();
                 return;
             }
             this.Visible = false;
@@ -202,7 +203,6 @@ namespace VirtualDesktops
             // whose close reason the FormClosing handler lets through.
             hotkeyManager.CloseDesktops();
             hotkeyManager.UnregisterHotkeys();
-            notifyIcon.Dispose();
             Application.Exit();
         }
 
