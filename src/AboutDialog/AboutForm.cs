@@ -37,7 +37,7 @@ namespace AboutDialog
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void btnClose_Click(object s, EventArgs ad)
 		{
-			Application.Exit();
+			Environment.Exit(0);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -50,9 +50,9 @@ namespace AboutDialog
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void AboutForm_FormClosing(object s, FormClosingEventArgs ad)
 		{
-			// Closing this window ends the whole program, not just the form; the closing that
-			// Application.Exit itself raises is let through.
-			if (ad.CloseReason != CloseReason.ApplicationExitCall) Application.Exit();
+			// Closing this window ends the whole program, not just the form. It is shown on the binding
+			// check's own thread, where Application.Exit would not end the main window's loop.
+			Environment.Exit(0);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -64,7 +64,7 @@ namespace AboutDialog
 			// before the program exits, about 61 seconds in.
 			if (Convert.ToInt32(closeTimer.Tag) == 0)
 			{
-				Application.Exit();
+				Environment.Exit(0);
 				return;
 			}
 			closeTimer.Tag = Convert.ToInt32(closeTimer.Tag) - 1;

@@ -318,7 +318,6 @@ public class EditionTests
             Get<System.Windows.Forms.Timer>(checker, "checkTimer").Dispose();
             bool counting = false;
             string info = "";
-            Form notice = null;
             var seen = TestSupport.CloseWindows(
                 () => checker.GetType().GetMethod("CheckSerialBinding", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(checker, null),
                 f =>
@@ -326,15 +325,53 @@ public class EditionTests
                     var countdown = Get<System.Windows.Forms.Timer>(f, "closeTimer");
                     counting = countdown.Enabled && (string)countdown.Tag == "60";
                     info = Get<Label>(f, "lblInfo").Text;
-                    notice = f;
+                    // Closing it ends the process (the test below): here it is only taken away.
+                    f.FormClosing -= (FormClosingEventHandler)Delegate.CreateDelegate(typeof(FormClosingEventHandler), f, "AboutForm_FormClosing");
                 });
             Assert.StartsWith("提示 - 虚拟桌面|", seen.Single());
-            Assert.True(notice.IsDisposed);   // closing it ended the program (Application.Exit disposes every window)
             Assert.True(counting);
             Assert.NotEqual("...", info);
             Assert.Single(e.Requests, r => r.Contains("cz=snbindcheck&ec="));
             Assert.Equal("", e.Get("_Sn"));
             Assert.NotEqual("", e.Get("_SnCheck"));
+        }
+    }
+
+    /// <summary>
+    /// The notice's "关 闭" ends the program when the check runs on a thread of its own, as its timer starts it,
+    /// beside a main window: in a program of its own, as the ending is Environment.Exit.
+    /// </summary>
+    [Fact]
+    public void PiracyNoticeOnTheCheckThreadEndsTheProgram()
+    {
+        using (var e = new Edition(1))
+        {
+            int? exit = TestSupport.RunDriver(@"using System; using System.Linq; using System.Reflection; using System.Threading; using System.Windows.Forms;
+static class Refused
+{
+    [STAThread] static void Main(string[] a)
+    {
+        const BindingFlags Hidden = BindingFlags.Instance | BindingFlags.NonPublic;
+        App.Users.Bootstrapper.SharedState = new XmlSettings.XmlSettingsStore(a[0]);
+        AppInfo.UpdateChecker2.ServerHosts = new[] { a[1] };
+        App.Data.MainProgram.UpdateService = (App.Interop.LicenseManager)Activator.CreateInstance(typeof(App.Interop.LicenseManager), true);
+        object checker = Activator.CreateInstance(typeof(App.Interop.LicenseManager).Assembly.GetType(""SoftwareUpdate.UpdateChecker2""), Hidden, null, new object[] { ""KEY"" }, null);
+        var main = new Form();
+        var closer = new System.Windows.Forms.Timer { Interval = 200, Enabled = true };
+        closer.Tick += delegate
+        {
+            Form notice = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Name == ""ifrmPirate"" && f.Visible);
+            if (notice == null) return;
+            closer.Stop();
+            notice.BeginInvoke(new MethodInvoker(((Button)notice.Controls[""btnClose""]).PerformClick));
+        };
+        main.Shown += delegate { new Thread(() => checker.GetType().GetMethod(""CheckSerialBinding"", Hidden).Invoke(checker, null)).Start(); };
+        Application.Run(main);
+    }
+}", Bootstrapper.SharedState.FilePath() + " " + AppInfo.UpdateChecker2.ServerHosts[0]);
+
+            Assert.Equal(0, exit);
+            Assert.Single(e.Requests, r => r.Contains("cz=snbindcheck&ec="));
         }
     }
 }

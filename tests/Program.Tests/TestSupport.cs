@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -42,6 +43,26 @@ static class TestSupport
         try { action(); Application.DoEvents(); }
         finally { timer.Stop(); timer.Dispose(); }
         return seen;
+    }
+
+    /// <summary>
+    /// An ending through Environment.Exit can't be reached in the test host: compiles source against the program,
+    /// beside it (where its stand-in libraries are), and runs it under mono with args. Returns its exit code, or
+    /// null when it has not ended within 20 s.
+    /// </summary>
+    public static int? RunDriver(string source, string args)
+    {
+        string bin = AppDomain.CurrentDomain.BaseDirectory, name = Path.Combine(bin, "driver_" + Guid.NewGuid().ToString("N"));
+        File.WriteAllText(name + ".cs", source);
+        try
+        {
+            Process.Start("mcs", "-out:" + name + ".exe -r:" + Path.Combine(bin, "Free_Desktop.exe") + " -r:System.Windows.Forms -r:System.Xml " + name + ".cs").WaitForExit();
+            var run = Process.Start("mono", name + ".exe " + args);
+            if (run.WaitForExit(20000)) return run.ExitCode;
+            run.Kill();
+            return null;
+        }
+        finally { File.Delete(name + ".exe"); File.Delete(name + ".cs"); }
     }
 
     public static IEnumerable<Control> AllControls(Control root)

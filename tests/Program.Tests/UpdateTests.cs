@@ -189,8 +189,7 @@ public class UpdateTests : IDisposable
     public void StartUpgrade_WithUpdater_SavesFileHandsItOverAndEndsTheProgram()
     {
         string args = Recorder("Soft_Update.exe");
-        string bin = AppDomain.CurrentDomain.BaseDirectory, exe = Path.Combine(bin, "upgrade_" + Guid.NewGuid().ToString("N") + ".exe");
-        File.WriteAllText(dir + "upgrade.cs", @"using System.Linq; using System.Threading; using System.Windows.Forms;
+        int? exit = TestSupport.RunDriver(@"using System.Linq; using System.Threading; using System.Windows.Forms;
 static class Upgrade
 {
     [System.STAThread] static void Main(string[] a)
@@ -213,22 +212,13 @@ static class Upgrade
         };
         Application.Run(main);
     }
-}");
-        try
-        {
-            Process.Start("mcs", "-out:" + exe + " -r:" + Path.Combine(bin, "Free_Desktop.exe") + " -r:System.Windows.Forms -r:System.Xml " + dir + "upgrade.cs").WaitForExit();
-            var run = Process.Start("mono", exe + " " + dir);
-            bool ended = run.WaitForExit(20000);
-            if (!ended) run.Kill();
+}", dir);
 
-            Assert.True(ended);
-            Assert.Equal(0, run.ExitCode);
-            Pump(() => File.Exists(args), 10);
-            string xmlPath = Directory.GetFiles(dir, "Soft_Update_*.xml").Single();
-            Assert.Equal("-run " + xmlPath, File.ReadAllText(args).Trim());
-            Assert.Equal("99.1", new XmlDocument { InnerXml = File.ReadAllText(xmlPath) }.SelectSingleNode("xr/ver").InnerText);
-        }
-        finally { File.Delete(exe); }
+        Assert.Equal(0, exit);
+        Pump(() => File.Exists(args), 10);
+        string xmlPath = Directory.GetFiles(dir, "Soft_Update_*.xml").Single();
+        Assert.Equal("-run " + xmlPath, File.ReadAllText(args).Trim());
+        Assert.Equal("99.1", new XmlDocument { InnerXml = File.ReadAllText(xmlPath) }.SelectSingleNode("xr/ver").InnerText);
     }
 
     [Fact]
