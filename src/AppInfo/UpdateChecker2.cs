@@ -125,7 +125,7 @@ namespace AppInfo
 				serverUrl = "http://" + ServerHosts[0] + "/site_service/";
 				var thread = new Thread(CheckServers);
 				thread.Priority = ThreadPriority.Normal;
-				thread.IsBackground = false;
+				thread.IsBackground = true;
 				thread.Start();
 			}
 		}

@@ -27,7 +27,7 @@ namespace CrashReporter
 			Exception exception = e.Exception;
 			string text = string.Concat("线程级错误:", this.GetSystemInfo(), "\r\n\r\n");
 			text = string.Concat(text, exception.ToString(), "\r\n\r\n");
-			text = string.Concat(text, exception.TargetSite.ToString(), "\r\n\r\n");
+			text = string.Concat(text, exception.TargetSite, "\r\n\r\n");
 			text = string.Concat(text, exception.Source, "\r\n\r\n");
 			text = string.Concat(text, exception.Message, "\r\n\r\n");
 			this.ShowErrorForm(text);
@@ -45,10 +45,12 @@ namespace CrashReporter
 			}
 			string text = string.Concat("进程级错误:", this.GetSystemInfo(), "\r\n\r\n");
 			text = string.Concat(text, ex.ToString(), "\r\n\r\n");
-			text = string.Concat(text, ex.TargetSite.ToString(), "\r\n\r\n");
+			text = string.Concat(text, ex.TargetSite, "\r\n\r\n");
 			text = string.Concat(text, ex.Source, "\r\n\r\n");
 			text = string.Concat(text, ex.Message, "\r\n\r\n");
-			this.ShowErrorForm(text);
+			// The process ends when this handler returns, and this thread may have no message loop: the
+			// report runs one of its own until it is closed.
+			Application.Run(this.ShowErrorForm(text));
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -77,11 +79,12 @@ namespace CrashReporter
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void ShowErrorForm(string s)
+		private SoftwareFeedback.FeedbackForm ShowErrorForm(string s)
 		{
 			SoftwareFeedback.FeedbackForm feedbackForm = new SoftwareFeedback.FeedbackForm();
 			feedbackForm.Show();
 			feedbackForm.BeginFeedback(-1, s);
+			return feedbackForm;
 		}
 	}
 }

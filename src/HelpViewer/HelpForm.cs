@@ -94,7 +94,7 @@ namespace HelpViewer
             AddNodes(null, doc.DocumentElement);
             lblLoading.Visible = false;
             scDef.Visible = true;
-            if (treDef.Nodes.Count > 1)
+            if (treDef.Nodes.Count > 0)
                 treDef.SelectedNode = treDef.Nodes[0];
         }
         private void AddNodes(TreeNode parent, XmlNode xmlNode)

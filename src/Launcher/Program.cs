@@ -37,9 +37,9 @@ namespace Launcher
                 UpdateChecker2.AppIcon = Resources.icon;
             }
 
-            // Any occurrence of "-vd" in the full command line, including the executable path,
-            // opens the compact desktop window instead of the main window.
-            bool flag_Text = Environment.CommandLine.IndexOf("-vd") > -1;
+            // A "-vd" argument (the executable path itself is not looked at) opens the compact desktop
+            // window instead of the main window.
+            bool flag_Text = Array.IndexOf(Environment.GetCommandLineArgs(), "-vd", 1) > -1;
             if (flag_Text)
             {
                 Application.Run(new VirtualDesktopForm());

@@ -87,21 +87,20 @@ namespace SoftwareFeedback
 
                 // feedbackType is whatever BeginFeedback last stored; if BeginFeedback was never
                 // called it is 0, which matches none of the three prompt branches.
-                var url = serverUrl + "soft_update.aspx?cz=ret" + "&type=" + feedbackType + "&pname=" + productName + "&ver1=" + productVersion + "&ver2=" + runtimeVersion;
+                var url = serverUrl + "soft_update.aspx?cz=ret" + "&type=" + feedbackType + "&pname=" + Uri.EscapeDataString(productName) + "&ver1=" + Uri.EscapeDataString(productVersion) + "&ver2=" + runtimeVersion;
 
-                // Only the text field is escaped; productName and productVersion go into the query
-                // string raw, so characters like & or spaces in them change the URL. The body is
-                // form-encoded as a single "text" field.
-                new WebFetch.TextHttpClient(System.Text.Encoding.UTF8).Post(url, "text=" + Uri.EscapeDataString(txtRet.Text));
-                lRet.Text = "已经成功提交给了服务器.";
+                // Product name and version are escaped in the query string, and the body is
+                // form-encoded as a single "text" field. A post that gets no reply counts as failed.
+                var ret = new WebFetch.TextHttpClient(System.Text.Encoding.UTF8).Post(url, "text=" + Uri.EscapeDataString(txtRet.Text));
+                lRet.Text = ret.Position == 1 ? "已经成功提交给了服务器." : "无法连接到服务器.";
             }
             else
             {
             	lRet.Text = "无法连接到服务器.";
             }
 
-            // The status label is hidden again before Close, so the success or failure text set
-            // just above stays visible only as long as the close takes.
+            // A failure stays shown, with the text kept for another try; a sent text closes the form.
+            if (lRet.Text != "已经成功提交给了服务器.") return;
             lRet.Visible = false;
             this.Close();
 

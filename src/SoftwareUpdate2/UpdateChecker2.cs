@@ -53,7 +53,7 @@ namespace SoftwareUpdate2
 			{
 				string xmlPath = AppInfo.UpdateChecker2.DirectoryPath + "Soft_Update_" + DateTime.Now.Ticks + ".xml";
 				this.UpdateDocument.Save(xmlPath);
-				this.RunProcess(updaterPath, "-run " + xmlPath);
+				this.RunProcess(updaterPath, "-run \"" + xmlPath + "\"");
 				Environment.Exit(0);
 			}
 			else

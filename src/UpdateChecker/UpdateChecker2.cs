@@ -77,6 +77,7 @@ namespace UpdateChecker
             dialog.Shown += delegate { updateChecker.StartCheck(BuildCheckUrl()); };
             ShowForm(dialog);
             updateChecker.StatusChanged -= handler;
+            dialog.Dispose();
         }
 
         private string BuildCheckUrl()

@@ -57,9 +57,15 @@ namespace VirtualDesktops
 
         private void MainForm_FormClosing(object sender, FormClosingEventArgs e)
         {
-            // Only Application.Exit lets the form close, and takes the tray icon with it; every other
-            // close reason hides it to the tray and cancels, so desktops and hotkeys stay alive.
-            if (e.CloseReason == CloseReason.ApplicationExitCall)
+            // Only Application.Exit and the end of the Windows session let the form close, and take the
+            // tray icon with it; the session's end first releases desktops and hotkeys, as the exit button
+            // does. Every other close reason hides it to the tray and cancels, so desktops and hotkeys stay alive.
+            if (e.CloseReason == CloseReason.WindowsShutDown)
+            {
+                hotkeyManager.CloseDesktops();
+                hotkeyManager.UnregisterHotkeys();
+            }
+            if (e.CloseReason == CloseReason.ApplicationExitCall || e.CloseReason == CloseReason.WindowsShutDown)
             {
                 notifyIcon.Dispose();
                 return;

@@ -1,5 +1,5 @@
 // Stand-in for the maker's updater program Soft_Update.exe, which can't be had here. The program starts it as
-// "Soft_Update.exe -run <update file>" (SoftwareUpdate2.UpdateChecker2.RunUpdater) and ends; the file is the
+// "Soft_Update.exe -run \"<update file>\"" (SoftwareUpdate2.UpdateChecker2.RunUpdater) and ends; the file is the
 // catalogue entry <xr><Product><ver/><name/>...</Product><path/><exec/></xr>. This reads the file and prints
 // the product and version it names, and updates nothing.
 using System;
@@ -10,16 +10,13 @@ static class Program
 {
     static int Main(string[] args)
     {
-        if (args.Length < 2 || args[0] != "-run")
+        if (args.Length != 2 || args[0] != "-run")
         {
             Console.Error.WriteLine("usage: Soft_Update.exe -run <update file>");
             return 1;
         }
-        string file = string.Join(" ", args, 1, args.Length - 1);
-        // Mono splits the argument string by shell rules, which drop the "\" before the file name that the
-        // program's folder path ends with: put the separator back.
-        int name = file.LastIndexOf("Soft_Update_");
-        if (!File.Exists(file) && name > 0) file = file.Substring(0, name) + "/" + file.Substring(name);
+        // The program's folder paths end in "\", which is "/" here.
+        string file = args[1].Replace('\\', '/');
         var doc = new XmlDocument();
         doc.Load(file);
         foreach (XmlNode product in doc.DocumentElement.ChildNodes)

@@ -108,6 +108,21 @@ public class DesktopTests
     }
 
     [Fact]
+    public void SessionEndLetsTheWindowCloseAndReleasesDesktopsAndHotkeys()
+    {
+        WithMainForm((form, manager) =>
+        {
+            Add(form);
+            var closing = new FormClosingEventArgs(CloseReason.WindowsShutDown, false);
+            Call(form, "MainForm_FormClosing", form, closing);
+            Assert.False(closing.Cancel);
+            Assert.Empty(manager.desktops);
+            Assert.True(NativeDesktop.RegisterHotKey(IntPtr.Zero, 801, 3, (uint)Keys.Oemtilde));
+            NativeDesktop.UnregisterHotKey(IntPtr.Zero, 801);
+        });
+    }
+
+    [Fact]
     public void AddingDesktopsAddsPreviewsWarnsAtFourthAndRefusesTenth()
     {
         WithMainForm((form, manager) =>

@@ -226,7 +226,9 @@ public class DialogTests
         var label = Get<Label>(form, "lRet");
         WithOem(() => Call(form, "BtnRet_Click", null, EventArgs.Empty), "0", "");   // no server hosts
         Assert.Equal("无法连接到服务器.", label.Text);
-        Assert.True(form.IsDisposed);
+        Assert.True(label.Visible);   // the failure stays shown, with the text kept for another try
+        Assert.Equal("建议", Get<TextBox>(form, "txtRet").Text);
+        form.Close();
     }
 
     [Fact]
@@ -242,6 +244,34 @@ public class DialogTests
         Assert.Equal("错误反馈机制.", title);
         Assert.StartsWith("线程级错误:本软件识标:", report);
         Assert.Contains("System.InvalidOperationException: 坏了", report);
+    }
+
+    [Fact]
+    public void CrashOnAWorkerThreadShowsAReportThatAnswers()
+    {
+        // The process ends when the process-level handler returns: the report must run its own loop first.
+        // The driver's main window reaches the report through Invoke, which answers only on a running loop.
+        int? exit = TestSupport.RunDriver(@"using System; using System.Linq; using System.Threading; using System.Windows.Forms;
+static class Crash
+{
+    [STAThread] static void Main()
+    {
+        System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(App.Users.Bootstrapper).TypeHandle);
+        var main = new Form();
+        var finder = new System.Windows.Forms.Timer { Interval = 200, Enabled = true };
+        finder.Tick += delegate
+        {
+            Form report = Application.OpenForms.OfType<SoftwareFeedback.FeedbackForm>().FirstOrDefault(f => f.Visible);
+            if (report == null) return;
+            finder.Stop();
+            new Thread(() => report.Invoke(new MethodInvoker(() =>
+                Environment.Exit(report.Controls[""txtRet""].Text.StartsWith(""进程级错误:"") ? 0 : 3)))).Start();
+        };
+        main.Shown += delegate { new Thread(() => { throw new InvalidOperationException(""坏了""); }).Start(); };
+        Application.Run(main);
+    }
+}", "");
+        Assert.Equal(0, exit);
     }
 
     [Fact]

@@ -90,11 +90,11 @@ public class UpdateTests : IDisposable
 
     static string Texts(Form f) => string.Join("|", TestSupport.AllControls(f).Where(c => c.Visible && c.Text != "").Select(c => c.Text));
 
-    /// <summary>An executable script standing in for a program the code starts; it writes its arguments to name.args.</summary>
+    /// <summary>An executable script standing in for a program the code starts; it writes its arguments to name.args, one a line.</summary>
     string Recorder(string name)
     {
         string path = dir + name;
-        File.WriteAllText(path, "#!/bin/sh\necho \"$@\" > \"" + path + ".args\"\n");
+        File.WriteAllText(path, "#!/bin/sh\nprintf '%s\\n' \"$@\" > \"" + path + ".args\"\n");
         Process.Start("chmod", "+x " + path).WaitForExit();
         return path + ".args";
     }
@@ -188,13 +188,15 @@ public class UpdateTests : IDisposable
     [Fact]
     public void StartUpgrade_WithUpdater_SavesFileHandsItOverAndEndsTheProgram()
     {
-        string args = Recorder("Soft_Update.exe");
+        string args = Recorder("Soft_Update.exe"), data = dir + "app data/";   // the data folder's path holds a space
+        Directory.CreateDirectory(data);
         int? exit = TestSupport.RunDriver(@"using System.Linq; using System.Threading; using System.Windows.Forms;
 static class Upgrade
 {
     [System.STAThread] static void Main(string[] a)
     {
-        AppInfo.UpdateChecker2.SoftRunPath = AppInfo.UpdateChecker2.DirectoryPath = a[0];
+        AppInfo.UpdateChecker2.SoftRunPath = a[0];
+        AppInfo.UpdateChecker2.DirectoryPath = a[1];
         var updater = new SoftwareUpdate2.UpdateChecker2();
         updater.UpdateDocument.LoadXml(""<xr><ver>99.1</ver></xr>"");
         var main = new Form();
@@ -212,12 +214,12 @@ static class Upgrade
         };
         Application.Run(main);
     }
-}", dir);
+}", dir + " \"" + data + "\"");
 
         Assert.Equal(0, exit);
         Pump(() => File.Exists(args), 10);
-        string xmlPath = Directory.GetFiles(dir, "Soft_Update_*.xml").Single();
-        Assert.Equal("-run " + xmlPath, File.ReadAllText(args).Trim());
+        string xmlPath = Directory.GetFiles(data, "Soft_Update_*.xml").Single();
+        Assert.Equal("-run\n" + xmlPath, File.ReadAllText(args).Trim());
         Assert.Equal("99.1", new XmlDocument { InnerXml = File.ReadAllText(xmlPath) }.SelectSingleNode("xr/ver").InnerText);
     }
 

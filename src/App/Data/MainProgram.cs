@@ -131,10 +131,11 @@ namespace App.Data
                 // argument is passed through as given.
                 help.LoadFromUrl("使用帮助", GetServerAddress() + "soft_data.aspx?pv=help&pn=" + Application.ProductName + "&module=" + AppInfo.UpdateChecker2.SystemSerial, 500);
                 help.ShowDialog();
+                help.Dispose();
             }
             else if (s == "about")
             {
-                new tLWtgJreU36L2SYDIp5.AboutForm().ShowDialog();
+                using (var about = new tLWtgJreU36L2SYDIp5.AboutForm()) about.ShowDialog();
             }
             else if (s == "skin")
             {

@@ -105,6 +105,7 @@ namespace App.Forms
             Microsoft.Win32.RegistryKey r = (RegRoot.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Run", false));
 
             string value = (string)r.GetValue(GetRunValueName(autoRunCommand), "");
+            r.Close();
             if (value.ToLower() == autoRunCommand.ToLower()) checkBox1.Checked = true;
             // A missing value reads as "" through the default, so the box stays unchecked.
             if (value == "")
@@ -148,6 +149,7 @@ namespace App.Forms
                     MessageBox.Show("写入注册表失败,请检查系统是否有某种安全软件拦截写注册表操作.", "提示", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 }
             }
+            r.Close();
             if (!result) return;
             MessageBox.Show("提示:这些设置已经成功保存..........", "", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
         }

@@ -229,8 +229,10 @@ namespace App.Forms
 							{
 								text = text + obj.ToString() + "\r\n";
 							}
+							registryKey2.Close();
 						}
 					}
+					registryKey.Close();
 				}
 			}
 			catch

@@ -87,7 +87,9 @@ namespace App.Users
             }
             // The Client key's Version value is read as major.minor, so 4.5 and later pass on
             // Minor >= 5; a missing Version value throws here rather than being treated as old.
-            if (new Version(key.GetValue("Version").ToString()).Minor >= 5)
+            string version = key.GetValue("Version").ToString();
+            key.Close();
+            if (new Version(version).Minor >= 5)
             {
                 return flag;
             }
@@ -112,6 +114,7 @@ namespace App.Users
             Icon icon = new Icon((Icon) GetInfoIcon(), 40, 40);
             string text = (string) ConcatStrings(new string[] { "微构架:Net4.5 CV ", AppInfo.UpdateChecker2.CompanyName, " ", AppInfo.UpdateChecker2.SoftName, " 版本:", AppInfo.UpdateChecker2.AppVersion });
             PathProvider.ShowDocument(IntPtr.Zero, AppInfo.UpdateChecker2.SoftName, text, icon.Handle);
+            icon.Dispose();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
