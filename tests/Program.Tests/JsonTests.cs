@@ -124,7 +124,8 @@ public class JsonTests
         Assert.True(a.Equals("abc"));
         Assert.Equal(a.GetHashCode(), b.GetHashCode());
         Assert.True(a.CompareTo("abd") < 0);
-        Assert.Equal(-1, a.CompareTo((ComparableValues.IStringValue)null));
+        Assert.Equal(1, a.CompareTo((ComparableValues.IStringValue)null));
+        Assert.Equal("\"\\u0007a\\u0000\"", JsonString.QuoteAndEscape("\aa\0"));
         Assert.Same(JsonString.Empty, (JsonString)"");
         Assert.Null((JsonString)(string)null);
         Assert.Null((JsonString)JsonNull.Instance);
@@ -151,7 +152,7 @@ public class JsonTests
         JsonDouble nan = double.NaN;
         Assert.False(nan == new JsonDouble(double.NaN));
         Assert.True(new JsonDouble(1).CompareTo(2.0) < 0);
-        Assert.Equal(-1, new JsonDouble(1).CompareTo((DoubleValues.IDoubleValue)null));
+        Assert.Equal(1, new JsonDouble(1).CompareTo((DoubleValues.IDoubleValue)null));
         Assert.Equal(3, (int)new JsonDouble(3.9));
         Assert.Throws<ArgumentNullException>(() => (int)(JsonDouble)null);
         Assert.Null((JsonDouble)JsonNull.Instance);

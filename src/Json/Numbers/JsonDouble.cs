@@ -72,9 +72,9 @@ namespace Json.Numbers
 
         public int CompareTo(DoubleValues.IDoubleValue s)
         {
-            // A null argument sorts after this instance, so a non-null value compares as smaller
+            // A null argument sorts before this instance, so a non-null value compares as larger
             // than null.
-            if (s == null) return -1;
+            if (s == null) return 1;
             return Value.CompareTo(s.Value);
         }
 
@@ -82,7 +82,7 @@ namespace Json.Numbers
         {
             // The cast to JsonDouble sends this comparison through the overloaded operator, which
             // treats null by reference.
-            if (s == (JsonDouble)null) return -1;
+            if (s == (JsonDouble)null) return 1;
             return Value.CompareTo(s.Value);
         }
 

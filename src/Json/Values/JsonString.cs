@@ -35,12 +35,12 @@ namespace Json.Values
         private string _escapedValue;
 
         /// <summary>
-        /// A null argument sorts after this instance, because -1 is returned.
+        /// This instance sorts after a null argument, because 1 is returned.
         /// </summary>
         public int CompareTo(IStringValue s)
         {
             if (s == null)
-                return -1;
+                return 1;
 
             return this.Value.CompareTo(s.Value);
         }
@@ -48,7 +48,7 @@ namespace Json.Values
         public int CompareToJson(JsonString s)
         {
             if ((object)s == (object)null)
-                return -1;
+                return 1;
 
             return this.Value.CompareTo(s.Value);
         }
@@ -115,7 +115,7 @@ namespace Json.Values
                         break;
 
                     default:
-                        if (placeHolder > 127)
+                        if (placeHolder > 127 || placeHolder < ' ')
                             sb.AppendFormat(@"\u{0}", ((int)placeHolder).ToString(@"X4"));
                         else
                             sb.Append(placeHolder);
@@ -246,7 +246,7 @@ namespace Json.Values
             for (i = 0; i < s.Length; i++)
             {
                 if (System.Array.IndexOf(JsonString.EscapeChars, s[i]) > -1
-                    || s[i] > 127)
+                    || s[i] > 127 || s[i] < ' ')
                     return true;
             }
 
