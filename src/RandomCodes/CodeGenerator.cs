@@ -9,7 +9,7 @@ namespace RandomCodes
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public CodeGenerator() {
-            RandomSource = new Random(DateTime.Now.Millisecond);
+            RandomSource = new Random(Guid.NewGuid().GetHashCode());
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -108,8 +108,8 @@ namespace StringUtilities
 				{
 					break;
 				}
-				// Every piece after the first begins with the separator itself, which the Replace
-				// below strips out.
+				// Each piece starts after the previous separator, whatever its letter case, so it
+				// holds no separator text.
 				getValue = s.Substring(nowIndex, oldIndex - nowIndex);
 				getValue = getValue.Replace(strA, "");
 				if (split_options == StringSplitOptions.None)
@@ -120,7 +120,7 @@ namespace StringUtilities
 				{
 					arrayList.Add(getValue);
 				}
-				nowIndex = oldIndex;
+				nowIndex = oldIndex + strA.Length;
 				// Stepping past the whole match lets the next search find the following separator,
 				// not one overlapping it; an empty separator, which matches at every index, steps one.
 				if (oldIndex + 1 <= s.Length)
@@ -157,24 +157,25 @@ namespace StringUtilities
 			{
 				return resultStr;
 			}
-			// If the replacement itself contains the target, the loop below could never end, so an
-			// error text is returned instead of a result.
-			if (strReplace.IndexOf(strBeReplace, StringComparison.OrdinalIgnoreCase) > -1)
+			// An empty target matches at every index, so the loop below could never end; an error
+			// text is returned instead of a result.
+			if (strBeReplace.Length == 0)
 			{
 				return "strReplace_Error:要替换的字符是替换为的字符的一部分,不能替换,请避免无限循环。";
 			}
 			bIndex = 0;
 			while (bIndex > -1)
 			{
-				bIndex = resultStr.IndexOf(strBeReplace, StringComparison.OrdinalIgnoreCase);
+				bIndex = resultStr.IndexOf(strBeReplace, bIndex, StringComparison.OrdinalIgnoreCase);
 				if (bIndex <= -1)
 				{
 					break;
 				}
-				// The matched text keeps its own casing, so the case-sensitive Replace swaps every
-				// copy written exactly that way; the loop repeats for other casings.
+				// Only this match is replaced and the search goes on after the replacement, so a
+				// replacement that holds the target is never matched again.
 				getValue = resultStr.Substring(bIndex, strBeReplace.Length);
-				resultStr = resultStr.Replace(getValue, strReplace);
+				resultStr = resultStr.Remove(bIndex, getValue.Length).Insert(bIndex, strReplace);
+				bIndex += strReplace.Length;
 			}
 			return resultStr;
 		}

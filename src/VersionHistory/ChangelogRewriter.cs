@@ -27,9 +27,9 @@ namespace VersionHistory
             }
             else
             {
-                // Three parts are added piecewise, for example "1.2.3" plus "0.1.5" gives "1.3.8".
-                // Any revision part is dropped.
-                version3 = new Version(GetMajor(version) + version2.Major, GetMinor(version) + GetMinor(version2), version.Build + GetBuild(version2));
+                // Three parts are added piecewise, for example "1.2.3" plus "0.1.5" gives "1.3.8";
+                // a shift with no build part adds 0 to it. Any revision part is dropped.
+                version3 = new Version(GetMajor(version) + version2.Major, GetMinor(version) + GetMinor(version2), version.Build + Math.Max(GetBuild(version2), 0));
             }
             return version3.ToString();
         }
@@ -80,20 +80,20 @@ namespace VersionHistory
                 string str3 = strArray[i].Trim();
                 if (this.IsVersion(str3.Trim()))
                 {
+                    if (str != "") list.Add(new string[] { str, str2 });
                     str = str3.Trim();
+                    str2 = "";
                 }
                 else
                 {
                     str2 = str2 + str3 + "\n";
                 }
-                // An entry is closed as soon as a heading and at least one note line are both
-                // held, so only the first note line after a heading joins it. Later lines start
-                // the next entry's notes. A second heading before any note replaces the first.
-                if ((str != "") && (str2 != ""))
+                // An entry holds every note line up to the next heading, which closes it; the last
+                // entry, notes or none, is closed at the last line. Notes before any heading are
+                // dropped.
+                if ((str != "") && (i == strArray.Length - 1))
                 {
                     list.Add(new string[] { str, str2 });
-                    str = "";
-                    str2 = "";
                 }
             }
             return list;

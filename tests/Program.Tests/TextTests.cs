@@ -47,7 +47,9 @@ public class StringHelperTests
     {
         Assert.Equal("dog dog dog!", StringHelper.ReplaceAllIgnoreCase("Cat cat CAT!", "cat", "dog"));
         Assert.Equal("Cat", StringHelper.ReplaceAllIgnoreCase("Cat", "cat", "cat"));
-        Assert.StartsWith("strReplace_Error:", StringHelper.ReplaceAllIgnoreCase("cat", "cat", "Cats"));
+        Assert.Equal("Cats", StringHelper.ReplaceAllIgnoreCase("cat", "cat", "Cats"));
+        Assert.Equal("CAT CAT", StringHelper.ReplaceAllIgnoreCase("Cat cat", "cat", "CAT"));
+        Assert.StartsWith("strReplace_Error:", StringHelper.ReplaceAllIgnoreCase("cat", "", "x"));
     }
 
     [Fact]
@@ -77,10 +79,13 @@ public class UtilityTests
         Assert.Equal("2.3", r.BumpVersion("1.2", "1.1"));
         Assert.Equal("1.3.8", r.BumpVersion("1.2.3", "0.1.5"));
         Assert.Equal("1.2.4", r.BumpVersion("1.2.3.9", "0.0.1"));
+        Assert.Equal("1.3.3", r.BumpVersion("1.2.3", "0.1"));
+        Assert.Equal("1.3.0", r.BumpVersion("1.2.0", "0.1"));
         Assert.ThrowsAny<Exception>(() => r.BumpVersion("x", "1.0"));
-        string log = "1.0.0\r\n  first\r\n\r\n1.1.0\nsecond\n1.5\n2.0\nlast\n3";
-        Assert.Equal("    1.1.0\r\n    first\r\n\r\n    1.2.0\r\n    second\r\n\r\n    2.1\r\n    last\r\n\r\n",
-            r.RebaseChangelog(log, "0.1.0"));
+        string log = "early\n1.0.0\r\n  first\r\n\r\n1.1.0\nsecond\nmore\n1.5\n2.0\nlast\n3";
+        Assert.Equal("    1.1.0\r\n    first\r\n\r\n    1.2.0\r\n    second\r\n    more\r\n\r\n    1.6\r\n\r\n"
+            + "    2.1\r\n    last\r\n    3\r\n\r\n", r.RebaseChangelog(log, "0.1.0"));
+        Assert.Equal("    1.1\r\n\r\n", r.RebaseChangelog("1.0\n", "0.1"));
     }
 
     [Fact]
@@ -185,6 +190,9 @@ public class UtilityTests
         Assert.Matches("^[a-z]{40}$", g.RandomLetters(40));
         Assert.Equal("xxx", g.RandomFromAlphabet(3, "x"));
         Assert.Equal("", g.RandomAlphanumeric(0));
+        var g1 = new CodeGenerator();
+        var g2 = new CodeGenerator();
+        Assert.NotEqual(g1.RandomDigits(40), g2.RandomDigits(40));
     }
 
     [Fact]
