@@ -54,7 +54,7 @@ using System.Collections.Generic;
 					position = part.IndexOf(assignment,0);
 					if (position > -1) {
 						key = part.Substring(0, position);
-						value = part.Substring(position + 1, part.Length - position - 1);
+						value = part.Substring(position + assignment.Length, part.Length - position - assignment.Length);
 						Add(key,value);
 					}
 					index++;
@@ -125,17 +125,20 @@ using System.Collections.Generic;
 			/// </summary>
 			public void Sort() {
 				List<string> keys;
-				List<string[]> sorted;
-				int i,j;
+				List<string[]> sorted,rest;
+				int i,j,index;
 				string key,value;
 				keys=new List<string>() ;
 				sorted = new List<string[]>() ;
 				for (i = 0;i < Items.Count;i++)
 		    		keys.Add(Items[i][0]);
 				keys.Sort();
+				rest = new List<string[]>(Items);
 				for (j = 0; j < keys.Count;j++) {
 					key=keys[j];
-					value = GetValue(key);
+					index = rest.FindIndex(p => p[0] == key);
+					value = rest[index][1];
+					rest.RemoveAt(index);
 				        sorted.Add(new string[] { key, value});
 						}
 					Items = sorted;

@@ -34,10 +34,10 @@ namespace XmlSettings
 			if (XmlSettingsStore.FileExists(this.filePath))
 			{
 				document.Load(this.filePath);
-				// Assumes the first child is the XML declaration; a file without one fails this
-				// cast.
-				XmlDeclaration node = (XmlDeclaration)XmlSettingsStore.GetFirstChild(document);
-				object str = XmlSettingsStore.ToLowerText(node.Encoding);
+				// A file may start with its declaration or with none; without one there is no
+				// encoding to change.
+				XmlDeclaration node = XmlSettingsStore.GetFirstChild(document) as XmlDeclaration;
+				object str = node == null ? "utf-8" : XmlSettingsStore.ToLowerText(node.Encoding);
 				// Only the in-memory declaration is changed here; the file itself is rewritten as
 				// utf-8 on the next save.
 				if (XmlSettingsStore.StringNotEquals(str, "utf-8"))

@@ -31,6 +31,10 @@ public class HeaderLookupTests
         h.Remove("b");
         h.Remove("zz");
         Assert.Equal(new[] { "a", "c" }, h.Items.ConvertAll(p => p[0]));
+        var d = new HeaderLookup();
+        d.Parse("b=1&a=2&b=3");
+        d.Sort();
+        Assert.Equal(new[] { "a=2", "b=1", "b=3" }, d.Items.ConvertAll(p => p[0] + "=" + p[1]));
     }
 
     [Fact]

@@ -37,6 +37,13 @@ public class SettingsTests
             Assert.Equal(7, again.GetInt("App", "Skin"));
             Assert.True(again.GetBool("App", "Auto"));
             Assert.Equal(new DateTime(2024, 3, 5, 14, 7, 9), again.GetDateTime("Run", "Last"));
+
+            File.WriteAllText(path, "<options><App><Name>li</Name></App></options>");
+            Assert.Equal("li", new XmlSettingsStore(path).GetString("App", "Name"));
+            File.WriteAllText(path, "<!-- settings --><options><App><Name>li</Name></App></options>");
+            new XmlSettingsStore(path).SetInt("App", "Skin", 3);
+            Assert.Equal("li", new XmlSettingsStore(path).GetString("App", "Name"));
+            Assert.Equal(3, new XmlSettingsStore(path).GetInt("App", "Skin"));
         }
     }
 
