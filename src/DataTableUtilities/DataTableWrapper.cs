@@ -98,7 +98,7 @@ namespace DataTableUtilities
             }
             // No match leaves the array all null, so the entries are turned into "". A matched row
             // never gives null here, because ToString of DBNull is "".
-            if (values[0] == null)
+            if (count > 0 && values[0] == null)
             {
                 for (int j = 0; j < count; j++)
                 {

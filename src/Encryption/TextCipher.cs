@@ -81,6 +81,7 @@ namespace Encryption
             try {
                 af = DecryptDesBytes((byte[])FromBase64(s), ad);
             } catch {
+                ae.Description = "解密失败";
                 return ae;
             }
             ae.IsLocked = af.IsLocked;
@@ -158,6 +159,7 @@ namespace Encryption
             try {
                 af = DecryptRc2Bytes((byte[])FromBase64(s), ad);
             } catch {
+                ae.Description = "解密失败";
                 return ae;
             }
             ae.IsLocked = af.IsLocked;

@@ -25,6 +25,7 @@ namespace ScriptScheduling
             {
                 // Entries are name,kind,... ; kind is lower-cased so "ZS" and "zs" match alike.
                 string[] split = str.Split(",".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+                if (split.Length < 2) continue;
                 split[1] = split[1].ToLower();
                 scripts.Add(split);
             }
@@ -44,15 +45,16 @@ namespace ScriptScheduling
             {
                 firedMinutes.RemoveRange(0, 50);
             }
+            DateTime now = DateTime.Now;
             // Minute key such as 202401011305; several ticks land in one minute, so only the first
             // one fires scripts.
-            long minuteKey = Convert.ToInt64(DateTime.Now.ToString("yyyyMMddHHmm"));
+            long minuteKey = Convert.ToInt64(now.ToString("yyyyMMddHHmm"));
             if (firedMinutes.Contains(minuteKey))
                 return;
             firedMinutes.Add(minuteKey);
             // Compared as unpadded text, so the file must hold "5", not "05".
-            string hour = DateTime.Now.Hour.ToString();
-            string minute = DateTime.Now.Minute.ToString();
+            string hour = now.Hour.ToString();
+            string minute = now.Minute.ToString();
             string[] script;
             for (int i = 0; i < scripts.Count; i++)
             {
@@ -81,7 +83,7 @@ namespace ScriptScheduling
                     // Seconds are dropped on both sides: last run 10:00:40 with interval 5 is due
                     // from 10:05 on.
                     due = new DateTime(due.Year, due.Month, due.Day, due.Hour, due.Minute, 0);
-                    DateTime current = DateTime.Now;
+                    DateTime current = now;
                     current = new DateTime(current.Year, current.Month, current.Day, current.Hour, current.Minute, 0);
                     if (current >= due)
                     {

@@ -62,11 +62,13 @@ public class SchedulingTests
     }
 
     [Fact]
-    public void Entry_without_a_kind_stops_Start2()
+    public void Entry_without_a_kind_is_skipped_by_Start2()
     {
-        var scheduler = new ScriptScheduler { PollTimer = new System.Timers.Timer(), Logger = new TextLog() };
+        var timer = new System.Timers.Timer();
+        var scheduler = new ScriptScheduler { PollTimer = timer, Logger = new TextLog() };
         scheduler.ScriptLines.Add("lonely");
-        Assert.Throws<IndexOutOfRangeException>(() => scheduler.Start2());
-        Assert.Empty(scheduler.Logger.Lines);
+        try { scheduler.Start2(); Assert.True(timer.Enabled); }
+        finally { timer.Stop(); }
+        Assert.Equal(new[] { "Started, ScriptCount:1" }, scheduler.Logger.Lines.Select(l => l[1]));
     }
 }
