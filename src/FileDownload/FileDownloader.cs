@@ -28,7 +28,9 @@ namespace FileDownload
 
         public int GetPercent()
         {
-            // Multiplied in long before dividing, e.g. 5120 of 10240 bytes gives 50.
+            // Multiplied in long before dividing, e.g. 5120 of 10240 bytes gives 50. Before a
+            // download, or with no length given (-1), there is no total, and it gives 0.
+            if (_LargeFileSize <= 0) return 0;
             return Convert.ToInt32(_currFileLength * 100 / _LargeFileSize);
         }
 
@@ -58,6 +60,7 @@ namespace FileDownload
         {
             ActivationOutcomes.TitledModel dwnobj = new ActivationOutcomes.TitledModel();
             dwnobj.Title = sLocalFile;
+            _currFileLength = 0;
             HttpWebResponse rp = null;
             Stream resStream = null, fileStream = null;
             byte[] bufArray;
@@ -105,6 +108,12 @@ namespace FileDownload
                 // On any failure Position is left unset and Label carries the message; Completed
                 // still fires below.
                 dwnobj.Label = "错误：" + e.Message;
+            }
+            finally
+            {
+                if (fileStream != null) fileStream.Close();
+                if (resStream != null) resStream.Close();
+                if (rp != null) rp.Close();
             }
             //下载当前文件完成后触发事件
 

@@ -46,7 +46,7 @@ SetUserAgent(request,UserAgent);
 SetMethod(request,"GET");
 if(IsNotEqual(ProxyHost,"")){SetProxy(request,new WebProxy(ProxyHost,ProxyPort));
 }
-try{HttpWebResponse response=(HttpWebResponse)GetResponse2(request);
+try{using(HttpWebResponse response=(HttpWebResponse)GetResponse2(request)){
 object responseStream=GetResponseStream2(response);
 Encoding encoding;if(OverrideEncoding==null){
 string charset=((string)GetCharacterSet(response)??"").ToLower();
@@ -65,7 +65,7 @@ reader.Close();
 // Position is set to 1 only after the whole body has been read, so 1 marks success and 0 marks
 // failure or skipped input.
 result.Position=1;
-}
+}}
 catch(Exception ex){result.Label=(string)ConcatText("错误:",GetMessage(ex));
 }
 return result;
@@ -90,13 +90,13 @@ SetTimeout(request,Timeout);
 SetUserAgent(request,UserAgent);
 if(IsNotEqual(ProxyHost,"")){SetProxy(request,new WebProxy(ProxyHost,ProxyPort));
 }
-Stream requestStream=request.GetRequestStream();
+using(Stream requestStream=request.GetRequestStream()){
 requestStream.Write(data,0,data.Length);
-requestStream.Close();
+requestStream.Close();}
 // The inner catch covers response errors, while the outer one covers encoding and upload errors,
 // and both write the message into Label.
 try{
-HttpWebResponse response=(HttpWebResponse)request.GetResponse();
+using(HttpWebResponse response=(HttpWebResponse)request.GetResponse()){
 object responseStream=GetResponseStream2(response);
 Encoding encoding;
 if(OverrideEncoding==null){string charset=(response.CharacterSet??"").ToLower();
@@ -111,7 +111,7 @@ encoding=OverrideEncoding;
 }StreamReader reader=new StreamReader((Stream)responseStream,encoding);result.Label=(string)ReadToEnd2(reader);
 reader.Close();
 result.Position=1;
-}catch
+}}catch
 (Exception ex){result.Label=(string)ConcatText("错误：",GetMessage(ex));
 }}catch
 (Exception ex){result.Label="错误："+(string)GetMessage(ex);}

@@ -50,10 +50,12 @@ sealed class LocalServer : IDisposable
                 case "/latin": type = "text/plain; charset=iso-8859-1"; data = Encoding.UTF8.GetBytes("你好"); break;
                 case "/echo": data = Encoding.UTF8.GetBytes(req.HttpMethod + "|" + req.ContentType + "|" + body); break;
                 case "/files/a.bin": type = "application/octet-stream"; data = FileData; break;
+                case "/files/chunked.bin": ctx.Response.SendChunked = true; data = FileData; break;
+                case "/odd": type = "text/plain; charset=no-such-set"; data = Encoding.UTF8.GetBytes("odd"); break;
                 default: ctx.Response.StatusCode = 404; data = new byte[0]; break;
             }
             ctx.Response.ContentType = type;
-            ctx.Response.ContentLength64 = data.Length;
+            if (!ctx.Response.SendChunked) ctx.Response.ContentLength64 = data.Length;
             ctx.Response.OutputStream.Write(data, 0, data.Length);
             ctx.Response.Close();
         }
@@ -89,6 +91,10 @@ public class NetTests : IDisposable
         var client = new TextHttpClient(Encoding.UTF8) { Timeout = 5000 };
         client.Get(server.Url + "text");
         client.Get(server.Url + "text");
+        // A reply in a charset this machine doesn't know fails, and gives its connection back too.
+        var plain = new TextHttpClient { Timeout = 5000 };
+        Assert.Equal(0, plain.Get(server.Url + "odd").Position);
+        Assert.Equal(0, plain.Get(server.Url + "odd").Position);
         Assert.Equal(1, client.Post(server.Url + "echo", "a=1").Position);
         Assert.Equal(1, client.Post(server.Url + "echo", "a=2").Position);
     }
@@ -132,6 +138,7 @@ public class NetTests : IDisposable
         using (var dir = new TempDir())
         {
             var dl = new FileDownloader();
+            Assert.Equal(0, dl.GetPercent());
             dl.SetUrl(server.Url + "files/a.bin");
             long size = 0;
             var progress = new List<long>();
@@ -152,6 +159,21 @@ public class NetTests : IDisposable
             Assert.Equal(progress.OrderBy(p => p), progress);
             Assert.Equal(25000, progress.Last());
             Assert.Equal(100, dl.GetPercent());
+
+            // The same instance downloads again from a count of 0.
+            progress.Clear();
+            Assert.Equal(1, dl.DownloadToFolder(dir.Path + "/").Position);
+            Assert.Equal(25000, progress.Last());
+            Assert.Equal(25000, dl.GetDownloadedBytes());
+            Assert.Equal(100, dl.GetPercent());
+
+            // A reply without a length reports size -1 and a percent of 0.
+            var unsized = new FileDownloader();
+            unsized.SetUrl(server.Url + "files/chunked.bin");
+            Assert.Equal(1, unsized.DownloadFile(dir.File("c.bin")).Position);
+            Assert.Equal(LocalServer.FileData, File.ReadAllBytes(dir.File("c.bin")));
+            Assert.Equal(-1, unsized.GetTotalBytes());
+            Assert.Equal(0, unsized.GetPercent());
         }
     }
 
@@ -174,6 +196,12 @@ public class NetTests : IDisposable
 
             dl.SetUrl("nofolder");
             Assert.Equal("分析文件名错误.", dl.DownloadToFolder(dir.Path).Label);
+
+            // Downloads into a missing folder fail and give their connections back.
+            dl.SetUrl(server.Url + "files/a.bin");
+            Assert.StartsWith("错误：", dl.DownloadToFolder(dir.File("none") + "/").Label);
+            Assert.StartsWith("错误：", dl.DownloadToFolder(dir.File("none") + "/").Label);
+            Assert.Equal(1, new TextHttpClient { Timeout = 5000 }.Get(server.Url + "text").Position);
         }
     }
 }
