@@ -16,11 +16,14 @@ namespace FileUtilities {
 					Encoding encoding;
 					content="";
 					stream = new FileStream(path,FileMode.Open,FileAccess.Read);
-					encoding = GetEncoding(stream,Encoding.Default);
-					StreamReader reader = new StreamReader(stream,encoding);
-					content=reader.ReadToEnd();
-					reader.Close();
-					stream.Close();
+					try {
+						encoding = GetEncoding(stream,Encoding.Default);
+						StreamReader reader = new StreamReader(stream,encoding);
+						content=reader.ReadToEnd();
+						reader.Close();
+					} finally {
+						stream.Close();
+					}
 					return content;
 		}
 
@@ -39,12 +42,15 @@ namespace FileUtilities {
 						Directory.CreateDirectory(directory);
 					}
 					FileStream stream = new FileStream(path,FileMode.Create,FileAccess.Write);
-					StreamWriter writer = new StreamWriter(stream,encoding);
-					writer.Flush();
-					writer.Write(content);
-					writer.Flush();
-					writer.Close();
-					stream.Close();
+					try {
+						StreamWriter writer = new StreamWriter(stream,encoding);
+						writer.Flush();
+						writer.Write(content);
+						writer.Flush();
+						writer.Close();
+					} finally {
+						stream.Close();
+					}
 					return true;
 		}
 
@@ -92,14 +98,17 @@ namespace FileUtilities {
 		/// </summary>
 		public string FileToBase64(string path) {
 			FileStream stream;
-					stream=new FileStream(path, FileMode.Open);
-					byte[] data=new byte[stream.Length];
-					BinaryReader reader=new BinaryReader(stream);
-					reader.Read(data, 0, (int)stream.Length);
-					string base64=Convert.ToBase64String(data);
-					reader.Close();
-					stream.Close();
-					return base64;
+					stream=new FileStream(path, FileMode.Open, FileAccess.Read);
+					try {
+						byte[] data=new byte[stream.Length];
+						BinaryReader reader=new BinaryReader(stream);
+						reader.Read(data, 0, (int)stream.Length);
+						string base64=Convert.ToBase64String(data);
+						reader.Close();
+						return base64;
+					} finally {
+						stream.Close();
+					}
 		}
 
 		/// <summary>

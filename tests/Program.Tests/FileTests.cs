@@ -159,6 +159,9 @@ public class FileTests
             File.WriteAllBytes(dir.File("in.bin"), data);
             string b64 = h.FileToBase64(dir.File("in.bin"));
             Assert.Equal(Convert.ToBase64String(data), b64);
+            // A file this process holds open for reading converts too.
+            using (new FileStream(dir.File("in.bin"), FileMode.Open, FileAccess.Read, FileShare.Read))
+                Assert.Equal(b64, h.FileToBase64(dir.File("in.bin")));
             Assert.True(h.Base64ToFile(b64, dir.File("out.bin")));
             Assert.Equal(data, File.ReadAllBytes(dir.File("out.bin")));
             Assert.False(h.Base64ToFile("@@not base64", dir.File("bad.bin")));
