@@ -51,6 +51,14 @@ public class FilePackTests
                 Assert.Equal(f.Value, archive.ReadFile(f.Key.ToUpperInvariant()));
             }
             Assert.Null(archive.ReadFile("missing.txt"));
+
+            // A folder given relative to the current folder stores the same names.
+            string cwd = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = Path.GetDirectoryName(dir);
+            try { new FilePacker(Path.GetFileName(dir), output, version).Pack(); }
+            finally { Environment.CurrentDirectory = cwd; }
+            Assert.Equal(files.Keys.OrderBy(k => k), new PackedFileArchive(File.ReadAllBytes(output)).ReadAllFiles().Keys.OrderBy(k => k));
+            File.Delete(output);
         }
         finally
         {
