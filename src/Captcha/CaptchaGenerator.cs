@@ -133,7 +133,7 @@ namespace Captcha
 
 			// Border is drawn after the lines so they do not cover it, and before the text so the
 			// text stays on top.
-			graphics.DrawRectangle(new Pen(Color.Silver), 0, 0, Width - 1, Height - 1);
+			using (Pen border = new Pen(Color.Silver)) graphics.DrawRectangle(border, 0, 0, Width - 1, Height - 1);
 
 			Font font = new Font(GetRandomFont(), 12f);
 			// Text channels 0 to 99 are darker than the line colours, keeping it readable over the
@@ -160,6 +160,9 @@ namespace Captcha
 
 			DisposeFont(font);
 			DisposeBrush(brush);
+			DisposeBrush(background);
+			pen.Dispose();
+			format.Dispose();
 			// The bitmap is returned undisposed; the caller owns it and must dispose it.
 			graphics.Dispose();
 			return bitmap;

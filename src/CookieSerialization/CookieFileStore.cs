@@ -41,12 +41,18 @@ namespace CookieSerialization
             System.IO.FileStream fs = new System.IO.FileStream(path, System.IO.FileMode.Open, System.IO.FileAccess.Read);
             // The binder is attached only when reading, because it limits which types a stream may
             // create. Writing needs no check.
-            System.Net.CookieContainer cookies = (System.Net.CookieContainer)new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter() { Binder = new CookieTypeBinder() }.Deserialize(fs);
-            fs.Close();
-            return cookies;
+            try
+            {
+                System.Net.CookieContainer cookies = (System.Net.CookieContainer)new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter() { Binder = new CookieTypeBinder() }.Deserialize(fs);
+                return cookies;
+            }
+            finally
+            {
+                fs.Close();
+            }
         }
 
-        public String SerializeToString(System.Net.CookieContainer cookies) { System.IO.MemoryStream ms = new System.IO.MemoryStream(); new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(ms, cookies); Object obj = Convert.ToBase64String(ms.GetBuffer()); ms.Close(); return (String)obj; }
+        public String SerializeToString(System.Net.CookieContainer cookies) { System.IO.MemoryStream ms = new System.IO.MemoryStream(); new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(ms, cookies); Object obj = Convert.ToBase64String(ms.ToArray()); ms.Close(); return (String)obj; }
         /// <summary>
         /// Input must be Base64 as made by SerializeToString. Other text throws a FormatException
         /// before deserialization starts.

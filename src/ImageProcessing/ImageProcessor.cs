@@ -113,9 +113,14 @@ namespace ImageProcessing
 			FileStream file;
 			// FileMode.Create replaces any existing file at dfName.
 			file = new FileStream(dfName, FileMode.Create);
-			WriteStreamTo(stream, file);
-
-			CloseStream(file);
+			try
+			{
+				WriteStreamTo(stream, file);
+			}
+			finally
+			{
+				CloseStream(file);
+			}
 			CloseStream(stream);
 			return result;
 		}
@@ -134,18 +139,23 @@ namespace ImageProcessing
 			// Starting at maxLength forces at least one scale and encode, so the result is always
 			// smaller than the source even when the source already fits.
 			int length = maxLength;
+			Image original = srcImage;
 			// Stops only once the encoded size is strictly below maxLength. Each pass rescales the
 			// previous result, so sizes compound: at 80 percent, 1000 wide goes to 800, then 640,
 			// then 512.
 			while (length >= maxLength)
 			{
 				stream = new MemoryStream();
+				Image previous = srcImage;
 				srcImage = ScaleImage(srcImage, scalePercent);
+				// Each pass's own bitmap is freed once scaled again; the caller's image stays.
+				if (previous != original) DisposeImage(previous);
 				// Uses the source file's raw format each pass, so the output keeps the input's
 				// encoding.
 				srcImage.Save(stream, format);
 				length = LongToInt(GetStreamLength(stream));
 			}
+			DisposeImage(srcImage);
 			return stream;
 		}
 

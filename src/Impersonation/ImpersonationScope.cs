@@ -36,7 +36,7 @@ namespace Impersonation
 					// Level 2 yields an impersonation token that Impersonate can use.
 					if (ImpersonationScope.DuplicateToken(intPtr, 2, ref zero) != 0)
 					{
-						WindowsIdentity identity = new WindowsIdentity(zero);
+						this.identity = new WindowsIdentity(zero);
 						this.impersonationContext = identity.Impersonate();
 						if (this.impersonationContext != null)
 						{
@@ -61,11 +61,13 @@ namespace Impersonation
 		}
 
 		/// <summary>
-		/// Throws if no impersonation has begun, because the context is still null.
+		/// Throws if no impersonation has begun, because the context is still null. The identity,
+		/// which the thread refers to while it runs as the account, is released after the undo.
 		/// </summary>
 		public void Undo2()
 		{
 			ImpersonationScope.UndoImpersonation(this.impersonationContext);
+			this.identity.Dispose();
 		}
 
 		internal static bool HandleNotEqual(IntPtr s, IntPtr ad)
@@ -79,5 +81,6 @@ namespace Impersonation
 		}
 
 		private WindowsImpersonationContext impersonationContext;
+		private WindowsIdentity identity;
 	}
 }

@@ -34,12 +34,18 @@ namespace MultipartUpload
             }
             FileInfo fileInfo = new FileInfo(path);
             Stream stream = fileInfo.OpenRead();
-            byte[] array = new byte[fileInfo.Length];
-            // A single Read call; the length is converted to Int32, so a file over 2 GB throws
-            // rather than being truncated.
-            stream.Read(array, 0, Convert.ToInt32(fileInfo.Length));
-            stream.Close();
-            return array;
+            try
+            {
+                byte[] array = new byte[fileInfo.Length];
+                // A single Read call; the length is converted to Int32, so a file over 2 GB throws
+                // rather than being truncated.
+                stream.Read(array, 0, Convert.ToInt32(fileInfo.Length));
+                return array;
+            }
+            finally
+            {
+                stream.Close();
+            }
         }
 
         public byte[] BuildMultipartBody()
