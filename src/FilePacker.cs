@@ -59,81 +59,75 @@ public partial class FilePacker
         // CreateNew throws if the file exists, so the earlier delete is required.
         FileStream stream = new FileStream(OutputPath, FileMode.CreateNew, FileAccess.Write);
         BinaryWriter writer = new BinaryWriter(stream);
-        try
+        string header = "";
+        if (Version == 1)
         {
-            string header = "";
+            header = "aSfot_FilePack_Ver1:______________________________";
+        }
+        if (Version == 2)
+        {
+            header = "aSfot_FilePack_Ver2:______________________________";
+        }
+        // The header is ASCII, so the default UTF-8 BinaryWriter emits one byte per char, making
+        // it 50 bytes long. The patch at offset 20 relies on this.
+        writer.Write(header.ToCharArray(), 0, header.Length);
+        long totalSize = 0;
+        long totalStored = 0;
+        for (int i = 0; i < paths.Length; i++)
+        {
+            FileInfo file = new FileInfo(paths[i]);
+            if (!file.Exists)
+            {
+                continue;
+            }
+            XmlElement entry = document.CreateElement(null, "f", null);
+            entry.SetAttribute("n", paths[i].Substring(SourceFolder.Length));
+            entry.SetAttribute("c", file.CreationTime.ToString());
+            entry.SetAttribute("u", file.LastWriteTime.ToString());
+            entry.SetAttribute("h", file.GetHashCode().ToString());
+            // Recorded before the data is written, so it is the absolute file offset of this
+            // entry's bytes.
+            entry.SetAttribute("a", stream.Position.ToString());
+            entry.SetAttribute("s", file.Length.ToString());
+            byte[] data = new byte[0];
             if (Version == 1)
             {
-                header = "aSfot_FilePack_Ver1:______________________________";
+                data = File.ReadAllBytes(file.FullName);
             }
-            if (Version == 2)
+            else if (Version == 2)
             {
-                header = "aSfot_FilePack_Ver2:______________________________";
+                data = decryptor.zAbcrcDh05(File.ReadAllBytes(file.FullName), 0);
             }
-            // The header is ASCII, so the default UTF-8 BinaryWriter emits one byte per char, making
-            // it 50 bytes long. The patch at offset 20 relies on this.
-            writer.Write(header.ToCharArray(), 0, header.Length);
-            long totalSize = 0;
-            long totalStored = 0;
-            for (int i = 0; i < paths.Length; i++)
-            {
-                FileInfo file = new FileInfo(paths[i]);
-                if (!file.Exists)
-                {
-                    continue;
-                }
-                XmlElement entry = document.CreateElement(null, "f", null);
-                entry.SetAttribute("n", paths[i].Substring(SourceFolder.Length));
-                entry.SetAttribute("c", file.CreationTime.ToString());
-                entry.SetAttribute("u", file.LastWriteTime.ToString());
-                entry.SetAttribute("h", file.GetHashCode().ToString());
-                // Recorded before the data is written, so it is the absolute file offset of this
-                // entry's bytes.
-                entry.SetAttribute("a", stream.Position.ToString());
-                entry.SetAttribute("s", file.Length.ToString());
-                byte[] data = new byte[0];
-                if (Version == 1)
-                {
-                    data = File.ReadAllBytes(file.FullName);
-                }
-                else if (Version == 2)
-                {
-                    data = decryptor.zAbcrcDh05(File.ReadAllBytes(file.FullName), 0);
-                }
-                // For version 2, the encoded length can differ from the original size in "s", so
-                // readers need both.
-                entry.SetAttribute("e", data.Length.ToString());
-                totalSize += file.Length;
-                totalStored += data.Length;
-                filesNode.AppendChild(entry);
-                writer.Write(data);
-            }
-            XmlElement sizeElement = document.CreateElement(null, "s", null);
-            sizeElement.InnerText = totalSize.ToString();
-            XmlElement storedElement = document.CreateElement(null, "e", null);
-            storedElement.InnerText = totalStored.ToString();
-            XmlElement countElement = document.CreateElement(null, "c", null);
-            countElement.InnerText = filesNode.ChildNodes.Count.ToString();
-            infoNode.AppendChild(sizeElement);
-            infoNode.AppendChild(storedElement);
-            infoNode.AppendChild(countElement);
-            // Captured before the index is written, so it points at the first byte of the Base64 text
-            // that readers must seek to.
-            long indexPosition = stream.Position;
-            byte[] index = Encoding.UTF8.GetBytes(document.InnerXml);
-            string encodedIndex = Convert.ToBase64String(index, 0, index.Length);
-            writer.Write(Encoding.UTF8.GetBytes(encodedIndex));
-            char[] positionChars = indexPosition.ToString().ToCharArray();
-            // The header prefix up to and including the colon is 20 characters, so the index offset
-            // lands on the underscore padding. For example, an index at 1234 leaves "...Ver1:1234"
-            // followed by the remaining underscores.
-            stream.Position = 20;
-            writer.Write(positionChars);
-            writer.Close();
+            // For version 2, the encoded length can differ from the original size in "s", so
+            // readers need both.
+            entry.SetAttribute("e", data.Length.ToString());
+            totalSize += file.Length;
+            totalStored += data.Length;
+            filesNode.AppendChild(entry);
+            writer.Write(data);
         }
-        finally
-        {
-            stream.Close();
-        }
+        XmlElement sizeElement = document.CreateElement(null, "s", null);
+        sizeElement.InnerText = totalSize.ToString();
+        XmlElement storedElement = document.CreateElement(null, "e", null);
+        storedElement.InnerText = totalStored.ToString();
+        XmlElement countElement = document.CreateElement(null, "c", null);
+        countElement.InnerText = filesNode.ChildNodes.Count.ToString();
+        infoNode.AppendChild(sizeElement);
+        infoNode.AppendChild(storedElement);
+        infoNode.AppendChild(countElement);
+        // Captured before the index is written, so it points at the first byte of the Base64 text
+        // that readers must seek to.
+        long indexPosition = stream.Position;
+        byte[] index = Encoding.UTF8.GetBytes(document.InnerXml);
+        string encodedIndex = Convert.ToBase64String(index, 0, index.Length);
+        writer.Write(Encoding.UTF8.GetBytes(encodedIndex));
+        char[] positionChars = indexPosition.ToString().ToCharArray();
+        // The header prefix up to and including the colon is 20 characters, so the index offset
+        // lands on the underscore padding. For example, an index at 1234 leaves "...Ver1:1234"
+        // followed by the remaining underscores.
+        stream.Position = 20;
+        writer.Write(positionChars);
+        writer.Close();
+        stream.Close();
     }
 }
