@@ -21,8 +21,9 @@ public partial class FilePacker
         SourceFolder = "";
         IncludeSubfolders = true;
         OutputPath = "";
-        // The trailing backslash lets the Replace below turn full paths into relative names. An
-        // empty folder string makes Substring throw here.
+        // The trailing backslash makes the folder text end at a separator, so cutting its length
+        // off the paths found below leaves relative names. An empty folder string makes Substring
+        // throw here.
         if (sourceFolder.Substring(sourceFolder.Length - 1, 1) != "\\")
         {
             sourceFolder += "\\";
@@ -80,7 +81,7 @@ public partial class FilePacker
                 continue;
             }
             XmlElement entry = document.CreateElement(null, "f", null);
-            entry.SetAttribute("n", file.FullName.Replace(SourceFolder, ""));
+            entry.SetAttribute("n", paths[i].Substring(SourceFolder.Length));
             entry.SetAttribute("c", file.CreationTime.ToString());
             entry.SetAttribute("u", file.LastWriteTime.ToString());
             entry.SetAttribute("h", file.GetHashCode().ToString());
@@ -100,7 +101,7 @@ public partial class FilePacker
             // For version 2, the encoded length can differ from the original size in "s", so
             // readers need both.
             entry.SetAttribute("e", data.Length.ToString());
-            totalSize += data.Length;
+            totalSize += file.Length;
             totalStored += data.Length;
             filesNode.AppendChild(entry);
             writer.Write(data);
