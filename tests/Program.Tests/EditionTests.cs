@@ -148,11 +148,12 @@ public class EditionTests
             string start = DateTime.Now.AddDays(days).ToString("yyyy-MM-dd HH:mm");
             e.Set("_SnPvd", start);
             e.Set("_SnPvc", hashed ? CipherFacade.CipherDefault(start) : "forged");
+            DateTime before = DateTime.Now;   // the rewrite's clock reads no earlier
             Assert.Single(e.Start());
             string now = e.Get("_SnPvd");
             Assert.Equal(CipherFacade.CipherDefault(now), e.Get("_SnPvc"));
             if (kept) Assert.Equal(start, now);
-            else Assert.InRange((DateTime.Now - Convert.ToDateTime(now)).TotalMinutes, 2, 4);
+            else Assert.InRange((before - Convert.ToDateTime(now)).TotalMinutes, 2, 4);
         }
     }
 
