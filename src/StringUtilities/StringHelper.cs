@@ -111,7 +111,6 @@ namespace StringUtilities
 				// Each piece starts after the previous separator, whatever its letter case, so it
 				// holds no separator text.
 				getValue = s.Substring(nowIndex, oldIndex - nowIndex);
-				getValue = getValue.Replace(strA, "");
 				if (split_options == StringSplitOptions.None)
 				{
 					arrayList.Add(getValue);
