@@ -3,7 +3,7 @@ using System.Net.NetworkInformation;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using App.Users;
-using BqXg9Zro7EceFX1wFLC;
+using ProductKeys;
 using Hashing;
 
 namespace LicenseCore

@@ -5,7 +5,6 @@ using System.Xml;
 using ActivationOutcomes;
 using App.Models;
 using AppInfo;
-using BqXg9Zro7EceFX1wFLC;
 using CipherWrappers;
 using LicenseCore;
 using ProductKeys;

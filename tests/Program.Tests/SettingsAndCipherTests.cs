@@ -3,7 +3,6 @@ using System.IO;
 using System.Text;
 using Base64Codec;
 using BaseNumbering;
-using BqXg9Zro7EceFX1wFLC;
 using CipherWrappers;
 using Crypto;
 using Encryption;

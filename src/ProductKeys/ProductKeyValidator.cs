@@ -4,7 +4,7 @@ using System.Security.Cryptography;
 using System.Runtime.CompilerServices;
 using ProductKeys;
 
-namespace BqXg9Zro7EceFX1wFLC{
+namespace ProductKeys{
 	internal class ProductKeyValidator
 	{
 		[MethodImpl(MethodImplOptions.NoInlining)]
