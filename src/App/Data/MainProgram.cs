@@ -13,7 +13,6 @@ using App.Users;
 using XmlSettings;
 using App.Config;
 using HelpViewer;
-using tLWtgJreU36L2SYDIp5;
 namespace App.Data
 {
     /// <summary>
@@ -135,7 +134,7 @@ namespace App.Data
             }
             else if (s == "about")
             {
-                using (var about = new tLWtgJreU36L2SYDIp5.AboutForm()) about.ShowDialog();
+                using (var about = new App.Forms.AboutForm()) about.ShowDialog();
             }
             else if (s == "skin")
             {

@@ -1,6 +1,5 @@
-namespace tLWtgJreU36L2SYDIp5
+namespace App.Forms
 {
-    using App.Forms;
     using System;
     using System.ComponentModel;
     using System.Drawing;
