@@ -66,8 +66,8 @@ namespace DesktopHotkeys
 
         public void CloseDesktops()
         {
-            NativeDesktop.wvy5Z6AIw(currentDesktop.Handle);
-            NativeDesktop.DnJY67Zi1(currentDesktop.Handle);
+            NativeDesktop.SwitchDesktop(currentDesktop.Handle);
+            NativeDesktop.SetThreadDesktop(currentDesktop.Handle);
             foreach (Desktop desktop in desktops)
             {
                 NativeDesktop.CloseDesktop(desktop.Handle);

@@ -22,7 +22,7 @@ namespace VirtualDesktopNotice
         private void btnReturn_Click(object sender, EventArgs e)
         {
             IntPtr main = NativeDesktop.OpenDesktop("Default", 0, false, NativeDesktop.DesktopAllAccess);
-            NativeDesktop.wvy5Z6AIw(main);
+            NativeDesktop.SwitchDesktop(main);
         }
 
         private void InitializeComponent()

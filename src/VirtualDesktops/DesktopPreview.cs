@@ -27,9 +27,9 @@ namespace VirtualDesktops
 
         private void OnPreviewClick(object sender, EventArgs e)
         {
-            if (NativeDesktop.wvy5Z6AIw(LUHNcBuiR.Handle))
+            if (NativeDesktop.SwitchDesktop(LUHNcBuiR.Handle))
             {
-                NativeDesktop.DnJY67Zi1(LUHNcBuiR.Handle);
+                NativeDesktop.SetThreadDesktop(LUHNcBuiR.Handle);
             }
         }
 

@@ -94,8 +94,8 @@ namespace VirtualDesktops
             // named in the tooltip and label.
             if (hotkeyId == "801" || hotkeyId == "802")
             {
-                NativeDesktop.wvy5Z6AIw(hotkeyManager.currentDesktop.Handle);
-                NativeDesktop.DnJY67Zi1(hotkeyManager.currentDesktop.Handle);
+                NativeDesktop.SwitchDesktop(hotkeyManager.currentDesktop.Handle);
+                NativeDesktop.SetThreadDesktop(hotkeyManager.currentDesktop.Handle);
                 return;
             }
             // Id 810 closes the extra desktops and rebuilds the previews, so the list never shows
@@ -167,8 +167,8 @@ namespace VirtualDesktops
             // The list is cleared first so a repeated click does not append duplicates.
             lbDesks.Items.Clear();
             WindowFilterHandler handler = new WindowFilterHandler(OnDesktopEnumerated);
-            IntPtr station = NativeDesktop.z26263eBR();
-            NativeDesktop.zUn8bIyyI(station, handler, 0);
+            IntPtr station = NativeDesktop.GetProcessWindowStation();
+            NativeDesktop.EnumDesktops(station, handler, 0);
         }
 
         private void btnAdd_Click(object sender, EventArgs e)
@@ -378,9 +378,9 @@ namespace VirtualDesktops
             {
                 // The second call is made only when the first one reports success for this
                 // desktop's handle.
-                if (NativeDesktop.wvy5Z6AIw(Desktop.Handle))
+                if (NativeDesktop.SwitchDesktop(Desktop.Handle))
                 {
-                    NativeDesktop.DnJY67Zi1(Desktop.Handle);
+                    NativeDesktop.SetThreadDesktop(Desktop.Handle);
                 }
             }
         }

@@ -13,16 +13,16 @@ namespace VirtualDesktops
         internal const uint DesktopAllAccess = 0x01FF;
 
         [DllImport("user32.dll", EntryPoint = "SwitchDesktop")]
-        internal static extern bool wvy5Z6AIw(IntPtr hDesktop);
+        internal static extern bool SwitchDesktop(IntPtr hDesktop);
 
         [DllImport("user32.dll", EntryPoint = "SetThreadDesktop")]
-        internal static extern bool DnJY67Zi1(IntPtr hDesktop);
+        internal static extern bool SetThreadDesktop(IntPtr hDesktop);
 
         [DllImport("user32.dll", EntryPoint = "GetProcessWindowStation")]
-        internal static extern IntPtr z26263eBR();
+        internal static extern IntPtr GetProcessWindowStation();
 
         [DllImport("user32.dll", EntryPoint = "EnumDesktops", CharSet = CharSet.Ansi)]
-        internal static extern bool zUn8bIyyI(IntPtr hWinSta, WindowFilterHandler lpEnumFunc, int lParam);
+        internal static extern bool EnumDesktops(IntPtr hWinSta, WindowFilterHandler lpEnumFunc, int lParam);
 
         [DllImport("user32.dll", CharSet = CharSet.Ansi)]
         internal static extern IntPtr CreateDesktop(string lpszDesktop, IntPtr lpszDevice, IntPtr pDevmode, int dwFlags, uint dwDesiredAccess, IntPtr lpsa);

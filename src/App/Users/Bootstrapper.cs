@@ -113,7 +113,7 @@ namespace App.Users
             // about dialog, so the icon must stay alive until that call returns.
             Icon icon = new Icon((Icon) GetInfoIcon(), 40, 40);
             string text = (string) ConcatStrings(new string[] { "微构架:Net4.5 CV ", AppInfo.UpdateChecker2.CompanyName, " ", AppInfo.UpdateChecker2.SoftName, " 版本:", AppInfo.UpdateChecker2.AppVersion });
-            PathProvider.ShowDocument(IntPtr.Zero, AppInfo.UpdateChecker2.SoftName, text, icon.Handle);
+            PathProvider.ShellAbout(IntPtr.Zero, AppInfo.UpdateChecker2.SoftName, text, icon.Handle);
             icon.Dispose();
         }
 

@@ -20,6 +20,6 @@ namespace App.Users
         }
 
         [DllImport("shell32.dll", EntryPoint = "ShellAbout", CharSet = CharSet.Auto)]
-        internal static extern int ShowDocument(IntPtr hWnd, string szApp, string szOtherStuff, IntPtr hIcon);
+        internal static extern int ShellAbout(IntPtr hWnd, string szApp, string szOtherStuff, IntPtr hIcon);
     }
 }
