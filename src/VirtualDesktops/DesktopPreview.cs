@@ -10,8 +10,8 @@ namespace VirtualDesktops
     /// </summary>
     internal class DesktopPreview : UserControl
     {
-        internal PictureBox ia7wYRRVy;
-        internal Desktop LUHNcBuiR;
+        internal PictureBox pbPreview;
+        internal Desktop Desktop;
         private Label lblId;
 
         public DesktopPreview()
@@ -19,33 +19,33 @@ namespace VirtualDesktops
             InitializeComponent();
         }
 
-        internal void fxRUJBLtF(Desktop desktop)
+        internal void SetDesktop(Desktop desktop)
         {
-            LUHNcBuiR = desktop;
+            Desktop = desktop;
             lblId.Text = desktop.DesktopId == "0" ? "主桌面" : "虚拟桌面" + desktop.DesktopId;
         }
 
         private void OnPreviewClick(object sender, EventArgs e)
         {
-            if (NativeDesktop.SwitchDesktop(LUHNcBuiR.Handle))
+            if (NativeDesktop.SwitchDesktop(Desktop.Handle))
             {
-                NativeDesktop.SetThreadDesktop(LUHNcBuiR.Handle);
+                NativeDesktop.SetThreadDesktop(Desktop.Handle);
             }
         }
 
         private void InitializeComponent()
         {
-            ia7wYRRVy = new PictureBox();
+            pbPreview = new PictureBox();
             lblId = new Label();
             SuspendLayout();
 
-            ia7wYRRVy.Cursor = Cursors.Hand;
-            ia7wYRRVy.Location = new Point(3, 3);
-            ia7wYRRVy.Name = "ia7wYRRVy";
-            ia7wYRRVy.Size = new Size(112, 84);
-            ia7wYRRVy.SizeMode = PictureBoxSizeMode.StretchImage;
-            ia7wYRRVy.TabIndex = 0;
-            ia7wYRRVy.Click += new EventHandler(OnPreviewClick);
+            pbPreview.Cursor = Cursors.Hand;
+            pbPreview.Location = new Point(3, 3);
+            pbPreview.Name = "pbPreview";
+            pbPreview.Size = new Size(112, 84);
+            pbPreview.SizeMode = PictureBoxSizeMode.StretchImage;
+            pbPreview.TabIndex = 0;
+            pbPreview.Click += new EventHandler(OnPreviewClick);
 
             lblId.Location = new Point(3, 90);
             lblId.Name = "lblId";
@@ -53,7 +53,7 @@ namespace VirtualDesktops
             lblId.TabIndex = 1;
             lblId.TextAlign = ContentAlignment.MiddleCenter;
 
-            Controls.Add(ia7wYRRVy);
+            Controls.Add(pbPreview);
             Controls.Add(lblId);
             Name = "DesktopPreview";
             Size = new Size(118, 108);

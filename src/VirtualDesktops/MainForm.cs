@@ -142,21 +142,21 @@ namespace VirtualDesktops
             // entry in hotkeyManager.desktops, in list order.
             this.flpDef.Controls.Clear();
             DesktopPreview mainPreview = new DesktopPreview();
-            mainPreview.fxRUJBLtF(hotkeyManager.currentDesktop);
-            mainPreview.ia7wYRRVy.Image = global::telraRen.Free_Desktop.Properties.Resources.rg1roka0TW();
+            mainPreview.SetDesktop(hotkeyManager.currentDesktop);
+            mainPreview.pbPreview.Image = global::telraRen.Free_Desktop.Properties.Resources.rg1roka0TW();
             toolTip.SetToolTip(mainPreview, "当前的主桌面.可用热键Ctrl+Alt+~ 或Ctrl+Alt+Esc来返回");
             this.flpDef.Controls.Add(mainPreview);
             for (int i = 0; i < hotkeyManager.desktops.Count; i++)
             {
                 Desktops.Desktop desktop = hotkeyManager.desktops[i];
                 DesktopPreview preview = new DesktopPreview();
-                preview.fxRUJBLtF(desktop);
-                preview.ia7wYRRVy.Image = global::telraRen.Free_Desktop.Properties.Resources.HwRrL4sbTm();
+                preview.SetDesktop(desktop);
+                preview.pbPreview.Image = global::telraRen.Free_Desktop.Properties.Resources.HwRrL4sbTm();
                 toolTip.SetToolTip(preview, string.Concat(new string[]{
 			"鼠标点这里可以进入虚拟桌面",
-			preview.LUHNcBuiR.DesktopId,
+			preview.Desktop.DesktopId,
 			"\r\n也可使用热键Ctrl+Alt+",
-			preview.LUHNcBuiR.DesktopId,
+			preview.Desktop.DesktopId,
 			"进入" }));
                 this.flpDef.Controls.Add(preview);
             }

@@ -72,7 +72,7 @@ public class DesktopTests
     }
 
     static List<Desktops.Desktop> Previews(MainForm form) =>
-        Field<FlowLayoutPanel>(form, "flpDef").Controls.Cast<DesktopPreview>().Select(p => p.LUHNcBuiR).ToList();
+        Field<FlowLayoutPanel>(form, "flpDef").Controls.Cast<DesktopPreview>().Select(p => p.Desktop).ToList();
 
     static List<string> Add(MainForm form) => TestSupport.CloseWindows(() => Field<Button>(form, "btnAdd").PerformClick());
 
@@ -150,7 +150,7 @@ public class DesktopTests
             Add(form);
             Add(form);
             var preview = Field<FlowLayoutPanel>(form, "flpDef").Controls.Cast<DesktopPreview>().Last();
-            string[] click = Stderr(() => Call(preview.ia7wYRRVy, "OnClick", EventArgs.Empty));
+            string[] click = Stderr(() => Call(preview.pbPreview, "OnClick", EventArgs.Empty));
             string[] key = Stderr(() => Hotkey(form, 1001), "SwitchDesktop VirtualDesktop1");
 
             Assert.Contains("[user32] SwitchDesktop VirtualDesktop2", click);
