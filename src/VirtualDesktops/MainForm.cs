@@ -143,7 +143,7 @@ namespace VirtualDesktops
             this.flpDef.Controls.Clear();
             DesktopPreview mainPreview = new DesktopPreview();
             mainPreview.SetDesktop(hotkeyManager.currentDesktop);
-            mainPreview.pbPreview.Image = global::telraRen.Free_Desktop.Properties.Resources.rg1roka0TW();
+            mainPreview.pbPreview.Image = global::telraRen.Free_Desktop.Properties.Resources.MainImage();
             toolTip.SetToolTip(mainPreview, "当前的主桌面.可用热键Ctrl+Alt+~ 或Ctrl+Alt+Esc来返回");
             this.flpDef.Controls.Add(mainPreview);
             for (int i = 0; i < hotkeyManager.desktops.Count; i++)
@@ -151,7 +151,7 @@ namespace VirtualDesktops
                 Desktops.Desktop desktop = hotkeyManager.desktops[i];
                 DesktopPreview preview = new DesktopPreview();
                 preview.SetDesktop(desktop);
-                preview.pbPreview.Image = global::telraRen.Free_Desktop.Properties.Resources.HwRrL4sbTm();
+                preview.pbPreview.Image = global::telraRen.Free_Desktop.Properties.Resources.DeskImage();
                 toolTip.SetToolTip(preview, string.Concat(new string[]{
 			"鼠标点这里可以进入虚拟桌面",
 			preview.Desktop.DesktopId,

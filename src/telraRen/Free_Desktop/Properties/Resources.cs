@@ -56,13 +56,13 @@ namespace telraRen.Free_Desktop.Properties
         }
 
         /// <summary>The main desktop's preview picture.</summary>
-        internal static Bitmap rg1roka0TW()
+        internal static Bitmap MainImage()
         {
             return (Bitmap)ResourceManager.GetObject("main", resourceCulture);
         }
 
         /// <summary>A virtual desktop's preview picture.</summary>
-        internal static Bitmap HwRrL4sbTm()
+        internal static Bitmap DeskImage()
         {
             return (Bitmap)ResourceManager.GetObject("desk", resourceCulture);
         }
