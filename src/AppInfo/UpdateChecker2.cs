@@ -162,7 +162,7 @@ namespace AppInfo
 			{
 				SoftRunPath = "S:\\telraRen.SoftRun\\";
 			}
-			DirectoryPath = PathProvider.gKu6YZkVTo();
+			DirectoryPath = PathProvider.GetUserDataFolder();
 			if (SoftRunPath.Substring(SoftRunPath.Length - 1, 1) != "\\")
 			{
 				SoftRunPath = SoftRunPath + "\\";

@@ -10,7 +10,7 @@ public class StartTests
     public void StartShowsMainWindowWithSettingsStamped()
     {
         // The test host is not the program's folder: the settings file is found in the data folder (tests/run makes it a temporary one).
-        string dataFolder = App.Users.PathProvider.gKu6YZkVTo();
+        string dataFolder = App.Users.PathProvider.GetUserDataFolder();
         File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Soft_Sets.ini"), Path.Combine(dataFolder, "Soft_Sets.ini"), true);
         Form main = null;
         string title = "";
@@ -46,7 +46,7 @@ public class StartTests
     [Fact]
     public void StartWithoutSettingsTellsOpensSiteAndEnds()
     {
-        File.Delete(Path.Combine(App.Users.PathProvider.gKu6YZkVTo(), "Soft_Sets.ini"));
+        File.Delete(Path.Combine(App.Users.PathProvider.GetUserDataFolder(), "Soft_Sets.ini"));
         var seen = TestSupport.CloseWindows(() => typeof(VirtualDesktops.MainForm).Assembly.EntryPoint.Invoke(null, null));
         Assert.Contains("缺少设置文件或是从太老的版本升级", seen.Single());
     }

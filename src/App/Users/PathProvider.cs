@@ -12,7 +12,7 @@ namespace App.Users
         /// The user's data folder for this program, created when missing.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static string gKu6YZkVTo()
+        internal static string GetUserDataFolder()
         {
             string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), Application.ProductName);
             Directory.CreateDirectory(path);
