@@ -45,7 +45,7 @@ namespace UpdateNotifier {
         }
 
         private void btnUpdate_LinkClicked(object s, System.Windows.Forms.LinkLabelLinkClickedEventArgs ad) {
-            App.Data.MainProgram.AboutForm.CheckForUpdate(true);
+            App.Data.MainProgram.UpdateCheck.CheckForUpdate(true);
         }
 
         private void btnSn_LinkClicked(object s, System.Windows.Forms.LinkLabelLinkClickedEventArgs ad) {

@@ -46,9 +46,9 @@ OpenUrl("http://" + AppInfo.UpdateChecker2.SiteName);
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void btnUpdate_LinkClicked(object s, LinkLabelLinkClickedEventArgs ad)
 		{
-// This passes true to CheckForUpdate on the object held in AboutForm. That object must be an
+// This passes true to CheckForUpdate on the object held in UpdateCheck. That object must be an
 // UpdateChecker2, or the cast throws.
-SetPanelVisible(App.Data.MainProgram.AboutForm, true);
+CheckForUpdate(App.Data.MainProgram.UpdateCheck, true);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -157,7 +157,7 @@ SetPanelVisible(App.Data.MainProgram.AboutForm, true);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static void SetPanelVisible(object s, bool ad)
+		internal static void CheckForUpdate(object s, bool ad)
 		{
 			((UpdateChecker.UpdateChecker2)s).CheckForUpdate(ad);
 		}

@@ -75,7 +75,7 @@ public class DialogTests
         var fields = "SoftName CompanyName SiteName OemPartNumber OemVersion SystemSerial ServerHosts AppVersion serverUrl".Split(' ')
             .Select(n => typeof(Updater).GetField(n, Any))
             .Concat(new[] { typeof(FeatureFlags).GetField("Mode"), typeof(Bootstrapper).GetField("SharedState") })
-            .Concat(new[] { "SkinNotifier", "AboutForm", "UpdateService" }.Select(n => typeof(MainProgram).GetField(n, Any))).ToArray();
+            .Concat(new[] { "SkinNotifier", "UpdateCheck", "UpdateService" }.Select(n => typeof(MainProgram).GetField(n, Any))).ToArray();
         var saved = fields.Select(f => f.GetValue(null)).ToArray();
         string settings = TestSupport.NewSettings().FilePath();
         try

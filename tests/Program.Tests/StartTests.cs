@@ -31,7 +31,7 @@ public class StartTests
         Assert.Equal("", string.Join("\n", seen.Where(s => !s.StartsWith(title))));
         Assert.NotNull(main);
         // The start armed the automatic update check: disarm it, so it does not fire in a later test.
-        ((Timer)typeof(UpdateChecker.UpdateChecker2).GetField("checkTimer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(App.Data.MainProgram.AboutForm)).Stop();
+        ((Timer)typeof(UpdateChecker.UpdateChecker2).GetField("checkTimer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(App.Data.MainProgram.UpdateCheck)).Stop();
         ((DesktopHotkeys.HotkeyManager)typeof(VirtualDesktops.MainForm).GetField("hotkeyManager", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(main)).UnregisterHotkeys();
         Assert.Equal(AppInfo.UpdateChecker2.SoftName + " - " + AppInfo.UpdateChecker2.CompanyName + "软件出品", title);
         Assert.Equal(1, previews);

@@ -20,7 +20,7 @@ public class UpdateTests : IDisposable
 {
     static readonly FieldInfo[] InfoStatics = typeof(Info).GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
     readonly object[] saved = InfoStatics.Select(f => f.GetValue(null)).ToArray();
-    readonly object[] savedMain = { Bootstrapper.SharedState, MainProgram.AboutForm, MainProgram.UpdateService, FeatureFlags.Mode };
+    readonly object[] savedMain = { Bootstrapper.SharedState, MainProgram.UpdateCheck, MainProgram.UpdateService, FeatureFlags.Mode };
     readonly string savedDir = Environment.CurrentDirectory;
     readonly List<HttpListener> listeners = new List<HttpListener>();
     readonly string dir = Path.Combine(Path.GetTempPath(), "upd_" + Guid.NewGuid().ToString("N")) + "/";
@@ -36,7 +36,7 @@ public class UpdateTests : IDisposable
     {
         for (int i = 0; i < InfoStatics.Length; i++) InfoStatics[i].SetValue(null, saved[i]);
         Bootstrapper.SharedState = (XmlSettings.XmlSettingsStore)savedMain[0];
-        MainProgram.AboutForm = (UpdateChecker.UpdateChecker2)savedMain[1];
+        MainProgram.UpdateCheck = (UpdateChecker.UpdateChecker2)savedMain[1];
         MainProgram.UpdateService = (App.Interop.LicenseManager)savedMain[2];
         FeatureFlags.Mode = (int)savedMain[3];
         Environment.CurrentDirectory = savedDir;
@@ -142,7 +142,7 @@ public class UpdateTests : IDisposable
     public void ManualCheck_FromBannerOrPanelLink_ShowsStatus_AgainAndAgain(bool panel, string reply, string status)
     {
         Oem(reply == null ? "127.0.0.1:" + LocalServer.FreePort() : Serve(r => reply.Replace("P>", Product + ">")));
-        MainProgram.AboutForm = new UpdateChecker.UpdateChecker2();
+        MainProgram.UpdateCheck = new UpdateChecker.UpdateChecker2();
         Control link = panel ? (Control)new UpdateNotifier.UpdateCheckPanel() : new VersionNotice.UpdateBanner();
 
         for (int i = 0; i < 2; i++)   // each check writes to its own dialog only
@@ -167,14 +167,14 @@ public class UpdateTests : IDisposable
     {
         Info.SoftRunPath = Info.DirectoryPath = dir;
         Oem(Catalogue("99.1.0"), "0.1.0");
-        MainProgram.AboutForm = new UpdateChecker.UpdateChecker2();
+        MainProgram.UpdateCheck = new UpdateChecker.UpdateChecker2();
         List<string> box = null;
         Action<Form> start = f => box = TestSupport.CloseWindows(() => TestSupport.AllControls(f).OfType<Button>().Single(b => b.Text == "开始升级").PerformClick());
 
-        TestSupport.CloseWindows(() => { MainProgram.AboutForm.CheckForUpdate(false); Pump(() => box != null); }, start);
+        TestSupport.CloseWindows(() => { MainProgram.UpdateCheck.CheckForUpdate(false); Pump(() => box != null); }, start);
         Assert.StartsWith("|没有找到更新程序模块,更新终止...|", box.Single());
 
-        var doc = ((SoftwareUpdate2.UpdateChecker2)typeof(UpdateChecker.UpdateChecker2).GetField("updateChecker", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(MainProgram.AboutForm)).UpdateDocument;
+        var doc = ((SoftwareUpdate2.UpdateChecker2)typeof(UpdateChecker.UpdateChecker2).GetField("updateChecker", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(MainProgram.UpdateCheck)).UpdateDocument;
         Assert.Equal("99.2.0", doc.SelectSingleNode("xr/" + Product + "/ver").InnerText);
         Assert.Equal("虚拟桌面", doc.SelectSingleNode("xr/" + Product + "/name").InnerText);
         Assert.Equal(dir, doc.SelectSingleNode("xr/path").InnerText);

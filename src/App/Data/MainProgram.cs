@@ -34,7 +34,7 @@ namespace App.Data
             // settings file as a user choice.
             SkinNotifier.SkinChanged += new SkinChanger.SkinSelectedHandler(OnSkinSelected);
 
-            AboutForm = new UpdateChecker.UpdateChecker2();
+            UpdateCheck = new UpdateChecker.UpdateChecker2();
             // The serial must be a numeric string. Convert.ToInt32 throws FormatException on text,
             // and a null string gives 0.
             FeatureFlags.Mode = ParseInt(AppInfo.UpdateChecker2.SystemSerial);
@@ -163,7 +163,7 @@ namespace App.Data
 
         public static SkinHost.SkinChanger SkinNotifier;
         public static App.Interop.LicenseManager UpdateService;
-        internal static UpdateChecker.UpdateChecker2 AboutForm;
+        internal static UpdateChecker.UpdateChecker2 UpdateCheck;
         [MethodImpl(MethodImplOptions.NoInlining)]
         public MainProgram()
         {
