@@ -39,7 +39,7 @@ namespace TopBarUi
 
         private void llAutoRun_Click(object sender, EventArgs e)
         {
-            MainProgram.ShowMainForm();
+            MainProgram.ShowAutoStartForm();
         }
 
         private void llSettings_Click(object sender, EventArgs e)

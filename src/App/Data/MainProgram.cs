@@ -156,7 +156,7 @@ namespace App.Data
 
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static void ShowMainForm()
+        public static void ShowAutoStartForm()
         {
             ShowControl(new App.Forms.AutoStartForm());
         }

@@ -13,7 +13,7 @@ namespace App.Users
     public partial class Bootstrapper
     {
         public static XmlSettingsStore SharedState;
-        public static object LockObject = new CrashHandler();
+        public static object CrashHandler = new CrashHandler();
         public static Form MainForm;
         public static TextCipher Settings = new TextCipher();
 
