@@ -19,16 +19,16 @@ namespace DesktopHotkeys
 
         private readonly IntPtr windowHandle;
 
-        public Desktop currentDesktop;
+        public Desktop mainDesktop;
 
         public List<Desktop> desktops = new List<Desktop>();
 
         public HotkeyManager(IntPtr windowHandle)
         {
             this.windowHandle = windowHandle;
-            currentDesktop = new Desktop();
-            currentDesktop.Handle = NativeDesktop.GetThreadDesktop(NativeDesktop.GetCurrentThreadId());
-            currentDesktop.DesktopId = "0";
+            mainDesktop = new Desktop();
+            mainDesktop.Handle = NativeDesktop.GetThreadDesktop(NativeDesktop.GetCurrentThreadId());
+            mainDesktop.DesktopId = "0";
         }
 
         public void RegisterHotkeys()
@@ -53,7 +53,7 @@ namespace DesktopHotkeys
             }
         }
 
-        public void LoadDesktops()
+        public void AddDesktop()
         {
             Desktop desktop = new Desktop();
             desktop.DesktopId = (desktops.Count + 1).ToString();
@@ -66,8 +66,8 @@ namespace DesktopHotkeys
 
         public void CloseDesktops()
         {
-            NativeDesktop.SwitchDesktop(currentDesktop.Handle);
-            NativeDesktop.SetThreadDesktop(currentDesktop.Handle);
+            NativeDesktop.SwitchDesktop(mainDesktop.Handle);
+            NativeDesktop.SetThreadDesktop(mainDesktop.Handle);
             foreach (Desktop desktop in desktops)
             {
                 NativeDesktop.CloseDesktop(desktop.Handle);

@@ -94,8 +94,8 @@ namespace VirtualDesktops
             // named in the tooltip and label.
             if (hotkeyId == "801" || hotkeyId == "802")
             {
-                NativeDesktop.SwitchDesktop(hotkeyManager.currentDesktop.Handle);
-                NativeDesktop.SetThreadDesktop(hotkeyManager.currentDesktop.Handle);
+                NativeDesktop.SwitchDesktop(hotkeyManager.mainDesktop.Handle);
+                NativeDesktop.SetThreadDesktop(hotkeyManager.mainDesktop.Handle);
                 return;
             }
             // Id 810 closes the extra desktops and rebuilds the previews, so the list never shows
@@ -142,7 +142,7 @@ namespace VirtualDesktops
             // entry in hotkeyManager.desktops, in list order.
             this.flpDef.Controls.Clear();
             DesktopPreview mainPreview = new DesktopPreview();
-            mainPreview.SetDesktop(hotkeyManager.currentDesktop);
+            mainPreview.SetDesktop(hotkeyManager.mainDesktop);
             mainPreview.pbPreview.Image = global::telraRen.Free_Desktop.Properties.Resources.MainImage();
             toolTip.SetToolTip(mainPreview, "当前的主桌面.可用热键Ctrl+Alt+~ 或Ctrl+Alt+Esc来返回");
             this.flpDef.Controls.Add(mainPreview);
@@ -185,7 +185,7 @@ namespace VirtualDesktops
                 MessageBox.Show("最多开9个虚拟桌面,不能再开了.", "提示");
                 return;
             }
-            hotkeyManager.LoadDesktops();
+            hotkeyManager.AddDesktop();
             RefreshDesktopList();
         }
 
