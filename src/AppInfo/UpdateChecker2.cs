@@ -82,17 +82,17 @@ namespace AppInfo
 			var namedItem = new XmlDocument();
 			namedItem.XmlResolver = null;
 			namedItem.LoadXml(text);
-			var xmlNode = (XmlNode)namedItem.SelectSingleNode("xr/name");
+			var xmlNode = namedItem.SelectSingleNode("xr/name");
 			if ((xmlNode != null))
 			{
-				SoftName = ((string)xmlNode.InnerText);
+				SoftName = xmlNode.InnerText;
 			}
-			var xmlNode2 = (XmlNode)namedItem.SelectSingleNode("xr/comp");
+			var xmlNode2 = namedItem.SelectSingleNode("xr/comp");
 			if ((xmlNode2 != null))
 			{
-				CompanyName = ((string)xmlNode2.InnerText);
+				CompanyName = xmlNode2.InnerText;
 			}
-			var xmlNode3 = (XmlNode)namedItem.SelectSingleNode("xr/site");
+			var xmlNode3 = namedItem.SelectSingleNode("xr/site");
 			if ((xmlNode3 != null))
 			{
 				SiteName = xmlNode3.InnerText;
@@ -105,14 +105,14 @@ namespace AppInfo
 			var xmlNode5 = namedItem.SelectSingleNode("xr/oem_ver");
 			if ((xmlNode5 != null))
 			{
-				OemVersion = ((string)xmlNode5.InnerText);
+				OemVersion = xmlNode5.InnerText;
 			}
-			var xmlNode6 = (XmlNode)namedItem.SelectSingleNode("xr/syssn");
+			var xmlNode6 = namedItem.SelectSingleNode("xr/syssn");
 			if ((xmlNode6 != null))
 			{
-				SystemSerial = ((string)xmlNode6.InnerText);
+				SystemSerial = xmlNode6.InnerText;
 			}
-			var xmlNode7 = (XmlNode)namedItem.SelectSingleNode("xr/syssv");
+			var xmlNode7 = namedItem.SelectSingleNode("xr/syssv");
 			if ((xmlNode7 != null))
 			{
 				ServerHosts = xmlNode7.InnerText.Split(",".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
@@ -140,7 +140,7 @@ namespace AppInfo
 			{
 				var text = ServerHosts[i];
 				var url = "http://" + text + "/site_service/";
-				model = (ModelBase)request.Get(url + "soft_service.aspx?cz=check&rnd=" + timeTicks);
+				model = request.Get(url + "soft_service.aspx?cz=check&rnd=" + timeTicks);
 				if (model.Position != 1)
 				{
 					continue;

@@ -75,7 +75,7 @@ namespace HelpViewer
             {
                 XmlDocument doc = new XmlDocument();
                 doc.XmlResolver = null;
-                res = (ModelBase)new WebFetch.TextHttpClient(Encoding.UTF8).Get(helpUrl);
+                res = new WebFetch.TextHttpClient(Encoding.UTF8).Get(helpUrl);
                 doc.LoadXml(res.Label);
                 if (InvokeRequired)
                 {

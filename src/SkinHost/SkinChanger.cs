@@ -58,7 +58,7 @@ namespace SkinHost
         {
             // Each call builds a new engine over a fresh, never-shown Form and replaces Engine.
             // The previous engine is dropped, not disposed.
-            Engine = new SkinEngine((System.ComponentModel.Component)new Form());
+            Engine = new SkinEngine(new Form());
             // Controls whose Tag equals this value are left out of skinning by the engine; set it
             // on a control to keep its default look.
             Engine.DisableTag = 777777;

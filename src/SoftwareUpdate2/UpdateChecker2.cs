@@ -64,7 +64,7 @@ namespace SoftwareUpdate2
 
 		private void CheckServer()
 		{
-			ModelBase response = (ModelBase)new TextHttpClient(Encoding.UTF8).Get(this.updateUrl);
+			ModelBase response = new TextHttpClient(Encoding.UTF8).Get(this.updateUrl);
 			if (response.Position == 0)
 			{
 				this.RaiseStatus(-1, "网络问题,暂时无法连接到更新服务器...");

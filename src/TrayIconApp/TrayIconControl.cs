@@ -18,7 +18,7 @@ namespace TrayIconApp
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void ApplyIcon(System.Drawing.Icon s)
         {
-            Form f = (Form)this.FindForm();
+            Form f = this.FindForm();
 
             f.Icon = s;
 
@@ -41,7 +41,7 @@ namespace TrayIconApp
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void OnFormSizeChanged(object s, EventArgs e)
         {
-            Form f = (Form)this.FindForm();
+            Form f = this.FindForm();
 
             if (f.WindowState != FormWindowState.Minimized)
             {
@@ -65,7 +65,7 @@ namespace TrayIconApp
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void OnTrayClick(object s, EventArgs e)
         {
-            Form f = (Form)this.FindForm();
+            Form f = this.FindForm();
 
             // Clicks while the form is already showing do nothing.
             if (f.WindowState != FormWindowState.Minimized)

@@ -41,9 +41,9 @@ namespace VirtualDesktops
 
         private void MainForm_Load(object sender, EventArgs e)
         {
-            this.Icon = (Icon)AppInfo.UpdateChecker2.AppIcon;
+            this.Icon = AppInfo.UpdateChecker2.AppIcon;
             this.Text = this.Text.Replace("{on}", AppInfo.UpdateChecker2.SoftName).Replace("{sn}", AppInfo.UpdateChecker2.CompanyName);
-            notifyIcon.Icon = (Icon)global::telraRen.Free_Desktop.Properties.Resources.icon;
+            notifyIcon.Icon = global::telraRen.Free_Desktop.Properties.Resources.icon;
             notifyIcon.Text = this.Text;
             // The hand-over to the updater ends the process from the update thread (Environment.Exit):
             // the tray icon is taken away on this window's thread first.
