@@ -39,8 +39,7 @@ namespace Launcher
 
             // A "-vd" argument (the executable path itself is not looked at) opens the compact desktop
             // window instead of the main window.
-            bool flag_Text = Array.IndexOf(Environment.GetCommandLineArgs(), "-vd", 1) > -1;
-            if (flag_Text)
+            if (Array.IndexOf(Environment.GetCommandLineArgs(), "-vd", 1) > -1)
             {
                 Application.Run(new VirtualDesktopForm());
             }

@@ -42,18 +42,17 @@ namespace App.Forms
                 this.llSn.Visible = true;
                 this.lSale.Visible = true;
             }
-            string str = "  本软件版本:" + AppInfo.UpdateChecker2.AppVersion + "  微构架版本:Net4.5 CV";
-            this.lblVer.Text = str;
-            string str5 = AppInfo.UpdateChecker2.GetServerUrl();
+            this.lblVer.Text = "  本软件版本:" + AppInfo.UpdateChecker2.AppVersion + "  微构架版本:Net4.5 CV";
+            string serverUrl = AppInfo.UpdateChecker2.GetServerUrl();
             // An empty server URL skips navigation and leaves the browser on about:blank.
-            if (str5 != "")
+            if (serverUrl != "")
             {
-                string str3 = HttpUtility.UrlEncode(AppInfo.UpdateChecker2.CompanyName, Encoding.UTF8);
-                string str2 = HttpUtility.UrlEncode(AppInfo.UpdateChecker2.SoftName, Encoding.UTF8);
-                string str4 = HttpUtility.UrlEncode(AppInfo.UpdateChecker2.SiteName, Encoding.UTF8);
+                string company = HttpUtility.UrlEncode(AppInfo.UpdateChecker2.CompanyName, Encoding.UTF8);
+                string softName = HttpUtility.UrlEncode(AppInfo.UpdateChecker2.SoftName, Encoding.UTF8);
+                string site = HttpUtility.UrlEncode(AppInfo.UpdateChecker2.SiteName, Encoding.UTF8);
                 // Each value is UTF-8 URL-encoded so Chinese names, spaces or '&' cannot break the
                 // query string. The server URL is used as a prefix, so it must end with '/'.
-                this.web.Navigate(str5 + "soft_data.aspx?pv=swf&meta=about&name=" + str2 + "&comp=" + str3 + "&site=" + str4);
+                this.web.Navigate(serverUrl + "soft_data.aspx?pv=swf&meta=about&name=" + softName + "&comp=" + company + "&site=" + site);
             }
         }
 
