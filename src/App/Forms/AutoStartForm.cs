@@ -23,62 +23,61 @@ namespace App.Forms
         /// <summary>
         /// 取得开机启动项在注册表中使用的值名称
         /// </summary>
-        /// <param name="s"></param>
+        /// <param name="command"></param>
         /// <returns></returns>
-        private string GetRunValueName(string s)
+        private string GetRunValueName(string command)
         {
             // Picks a value name under the per-user Run key in three passes: first a name whose
-            // command already equals s (case-insensitive), then a product-prefixed name whose
-            // command is empty or whose executable path no longer exists, else the lowest unused
+            // value already equals command (case-insensitive), then a product-prefixed name whose
+            // value is empty or whose executable path no longer exists, else the lowest unused
             // "ProductName_N".
-            var d1 = "";
-            var RegRoot = Registry.CurrentUser;
-            Microsoft.Win32.RegistryKey r1 = (RegRoot.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Run"));
-            string[] sT1 = r1.GetValueNames();
-            int i1;
-            int i2 = 0;
+            var valueName = "";
+            Microsoft.Win32.RegistryKey runKey = (Registry.CurrentUser.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Run"));
+            string[] valueNames = runKey.GetValueNames();
+            int i;
+            int suffix = 0;
 
-            for (i1 = 0; i1 < sT1.Length; i1++)
+            for (i = 0; i < valueNames.Length; i++)
             {
                 // Only names containing the product name followed by "_" are considered, so
                 // entries of other programs are never matched or reused.
-                if (sT1[i1].IndexOf(Application.ProductName + "_") > -1)
+                if (valueNames[i].IndexOf(Application.ProductName + "_") > -1)
                 {
 
-                    string d2 = (string)r1.GetValue(sT1[i1]);
+                    string value = (string)runKey.GetValue(valueNames[i]);
 
-                    if (s.ToLower() == d2.ToLower())
+                    if (command.ToLower() == value.ToLower())
                     {
-                        d1 = sT1[i1];
-                        return d1;
+                        valueName = valueNames[i];
+                        return valueName;
                     }
                 }
             }
 
-            for (i1 = 0; i1 < sT1.Length; i1++)
+            for (i = 0; i < valueNames.Length; i++)
             {
-                if (sT1[i1].IndexOf(Application.ProductName + "_") > -1)
+                if (valueNames[i].IndexOf(Application.ProductName + "_") > -1)
                 {
 
-                    string d2 = (string)r1.GetValue(sT1[i1]);
+                    string value = (string)runKey.GetValue(valueNames[i]);
 
-                    if (d2 != "")
+                    if (value != "")
                     {
 
                         // The executable is taken as the text before the first space, which works
                         // because the command is built from a short path that contains no spaces.
-                        if (!System.IO.File.Exists(d2.Split(" ".ToCharArray())[0]))
+                        if (!System.IO.File.Exists(value.Split(" ".ToCharArray())[0]))
                         {
-                            d1 = sT1[i1];
-                            return d1;
+                            valueName = valueNames[i];
+                            return valueName;
                         }
                         else
                             continue;
                     }
                     else
                     {
-                        d1 = sT1[i1];
-                        return d1;
+                        valueName = valueNames[i];
+                        return valueName;
                     }
                 }
             }
@@ -87,25 +86,24 @@ namespace App.Forms
             // "ProductName_1" + 1 = "ProductName_2".
             while (true)
             {
-                d1 = Application.ProductName + "_" + i2.ToString();
-                if (r1.GetValue(d1, null) == null)
-                    return d1;
-                i2++;
+                valueName = Application.ProductName + "_" + suffix.ToString();
+                if (runKey.GetValue(valueName, null) == null)
+                    return valueName;
+                suffix++;
             }
         }
 
         //读取开机启动设置
-        private void Auto_Load(object s, System.EventArgs d)
+        private void Auto_Load(object sender, System.EventArgs e)
         {
             // The short path keeps the command free of spaces, matching how GetRunValueName splits
             // it.
             autoRunCommand = ShortPathHelper.GetShortPath(Application.ExecutablePath) + " -autorunmin";
 
-            var RegRoot = Registry.CurrentUser;
-            Microsoft.Win32.RegistryKey r = (RegRoot.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Run", false));
+            Microsoft.Win32.RegistryKey runKey = (Registry.CurrentUser.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Run", false));
 
-            string value = (string)r.GetValue(GetRunValueName(autoRunCommand), "");
-            r.Close();
+            string value = (string)runKey.GetValue(GetRunValueName(autoRunCommand), "");
+            runKey.Close();
             if (value.ToLower() == autoRunCommand.ToLower()) checkBox1.Checked = true;
             // A missing value reads as "" through the default, so the box stays unchecked.
             if (value == "")
@@ -114,20 +112,19 @@ namespace App.Forms
             }
         }
         //保存设置，修改注册表
-        private void btnSave_Click(object s, System.EventArgs d)
+        private void btnSave_Click(object sender, System.EventArgs e)
         {
 
-            Microsoft.Win32.RegistryKey r;
+            Microsoft.Win32.RegistryKey runKey;
 
-            var RegRoot = Registry.CurrentUser;
-            r = RegRoot.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Run", true);
+            runKey = Registry.CurrentUser.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Run", true);
             string name = GetRunValueName(autoRunCommand);
             var result = true;
             if (checkBox1.Checked)
             {
                 try
                 {
-                    r.SetValue(name, autoRunCommand);
+                    runKey.SetValue(name, autoRunCommand);
                 }
                 catch
                 {
@@ -141,7 +138,7 @@ namespace App.Forms
                 {
                     // Disabling writes an empty string instead of deleting the value, leaving a
                     // free name that GetRunValueName reuses later.
-                    r.SetValue(name, "");
+                    runKey.SetValue(name, "");
                 }
                 catch
                 {
@@ -149,7 +146,7 @@ namespace App.Forms
                     MessageBox.Show("写入注册表失败,请检查系统是否有某种安全软件拦截写注册表操作.", "提示", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 }
             }
-            r.Close();
+            runKey.Close();
             if (!result) return;
             MessageBox.Show("提示:这些设置已经成功保存..........", "", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
         }
