@@ -29,29 +29,29 @@ namespace App.History
             // snapshot.
             _historyForm.AddMessages(_entries);
         }
-        public void RecordEntryFromArray(String[] ss)
+        public void RecordEntryFromArray(String[] entry)
         {
             // Needs at least two elements: index 0 is the title and index 1 is the text. A shorter
             // array throws.
-            RecordEntry(ss[0], ss[1], true);
+            RecordEntry(entry[0], entry[1], true);
         }
 
-        public void RecordEntry(String jalbetiaPage, String save, Boolean leng)
+        public void RecordEntry(String title, String text, Boolean record)
         {
-            String[] s;
+            String[] entry;
             // When the flag is false the message is shown but not stored in history.
-            if (leng)
+            if (record)
             {
-                s = new String[2];
-                s[0] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-                s[1] = save;
-                _entries.Add(s);
+                entry = new String[2];
+                entry[0] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+                entry[1] = text;
+                _entries.Add(entry);
                 // Removing at index 0 keeps insertion order, oldest first. Each removal is O(n),
                 // which is fine at this size.
                 if (_entries.Count > _maxEntries) _entries.RemoveAt(0);
             }
             // The popup is shown whether or not the message was recorded.
-            new MessageForm().ShowMessage(jalbetiaPage, save);
+            new MessageForm().ShowMessage(title, text);
         }
 
         internal static bool IsRecordingEnabled()
