@@ -78,44 +78,44 @@ namespace AppInfo
 		}
 		public static void LoadConfig(string s)
 		{
-			var text = CipherFacade.CodecWithIv(s, "oemcode", "DES");
-			var namedItem = new XmlDocument();
-			namedItem.XmlResolver = null;
-			namedItem.LoadXml(text);
-			var xmlNode = namedItem.SelectSingleNode("xr/name");
-			if ((xmlNode != null))
+			var xml = CipherFacade.CodecWithIv(s, "oemcode", "DES");
+			var document = new XmlDocument();
+			document.XmlResolver = null;
+			document.LoadXml(xml);
+			var nameNode = document.SelectSingleNode("xr/name");
+			if ((nameNode != null))
 			{
-				SoftName = xmlNode.InnerText;
+				SoftName = nameNode.InnerText;
 			}
-			var xmlNode2 = namedItem.SelectSingleNode("xr/comp");
-			if ((xmlNode2 != null))
+			var compNode = document.SelectSingleNode("xr/comp");
+			if ((compNode != null))
 			{
-				CompanyName = xmlNode2.InnerText;
+				CompanyName = compNode.InnerText;
 			}
-			var xmlNode3 = namedItem.SelectSingleNode("xr/site");
-			if ((xmlNode3 != null))
+			var siteNode = document.SelectSingleNode("xr/site");
+			if ((siteNode != null))
 			{
-				SiteName = xmlNode3.InnerText;
+				SiteName = siteNode.InnerText;
 			}
-			var xmlNode4 = namedItem.SelectSingleNode("xr/oem_pn");
-			if ((xmlNode4 != null))
+			var oemPnNode = document.SelectSingleNode("xr/oem_pn");
+			if ((oemPnNode != null))
 			{
-				OemPartNumber = xmlNode4.InnerText;
+				OemPartNumber = oemPnNode.InnerText;
 			}
-			var xmlNode5 = namedItem.SelectSingleNode("xr/oem_ver");
-			if ((xmlNode5 != null))
+			var oemVerNode = document.SelectSingleNode("xr/oem_ver");
+			if ((oemVerNode != null))
 			{
-				OemVersion = xmlNode5.InnerText;
+				OemVersion = oemVerNode.InnerText;
 			}
-			var xmlNode6 = namedItem.SelectSingleNode("xr/syssn");
-			if ((xmlNode6 != null))
+			var syssnNode = document.SelectSingleNode("xr/syssn");
+			if ((syssnNode != null))
 			{
-				SystemSerial = xmlNode6.InnerText;
+				SystemSerial = syssnNode.InnerText;
 			}
-			var xmlNode7 = namedItem.SelectSingleNode("xr/syssv");
-			if ((xmlNode7 != null))
+			var syssvNode = document.SelectSingleNode("xr/syssv");
+			if ((syssvNode != null))
 			{
-				ServerHosts = xmlNode7.InnerText.Split(",".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+				ServerHosts = syssvNode.InnerText.Split(",".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
 			}
 		}
 		private static void EnsureServer()
@@ -134,12 +134,10 @@ namespace AppInfo
 			var request = new TextHttpClient();
 			new TextBase64Codec();
 			var model = new ModelBase();
-			var time = DateTime.Now;
-			var timeTicks = time.Ticks.ToString();
+			var timeTicks = DateTime.Now.Ticks.ToString();
 			for (var i = 0; i < ServerHosts.Length; i++)
 			{
-				var text = ServerHosts[i];
-				var url = "http://" + text + "/site_service/";
+				var url = "http://" + ServerHosts[i] + "/site_service/";
 				model = request.Get(url + "soft_service.aspx?cz=check&rnd=" + timeTicks);
 				if (model.Position != 1)
 				{
