@@ -17,12 +17,12 @@ namespace SkinHost
         /// Callers must raise this themselves; ApplySkin does not call it.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal void RaiseSkinChanged(int s)
+        internal void RaiseSkinChanged(int skin)
         {
             // Copy to a local first so an unsubscribe on another thread cannot null the field
             // between the check and the call.
             SkinSelectedHandler handler = skinChangedHandler;
-            if (handler != null) handler(s);
+            if (handler != null) handler(skin);
         }
         public event SkinSelectedHandler SkinChanged
         {
@@ -54,7 +54,7 @@ namespace SkinHost
         /// 皮肤选择方式
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public void ApplySkin(int s)
+        public void ApplySkin(int skin)
         {
             // Each call builds a new engine over a fresh, never-shown Form and replaces Engine.
             // The previous engine is dropped, not disposed.
@@ -62,7 +62,7 @@ namespace SkinHost
             // Controls whose Tag equals this value are left out of skinning by the engine; set it
             // on a control to keep its default look.
             Engine.DisableTag = 777777;
-            switch (s)
+            switch (skin)
             {
                 case 1:
                     {
@@ -125,7 +125,7 @@ namespace SkinHost
             }
         }
 
-        public delegate void SkinSelectedHandler(int sk);
+        public delegate void SkinSelectedHandler(int skin);
         /// <summary>
         /// 皮肤选择窗口
         /// </summary>

@@ -47,11 +47,11 @@ namespace App.Data
         /// 变肤色
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static void OnSkinSelected(int s)
+        private static void OnSkinSelected(int skin)
         {
             // Persists the chosen skin under the same section and key that InitializeApp reads, so
             // the choice survives a restart.
-            Bootstrapper.SharedState.SetInt("Soft_Public", "Skin", s);
+            Bootstrapper.SharedState.SetInt("Soft_Public", "Skin", skin);
             
         }
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -10,13 +10,13 @@ namespace App.SkinDemo
         private ToolStrip skinToolStrip;
         private Label defaultLabel;
 
-        protected override void Dispose(bool s)
+        protected override void Dispose(bool disposing)
         {
-            if (s && this.components != null)
+            if (disposing && this.components != null)
             {
                 this.components.Dispose();
             }
-            base.Dispose(s);
+            base.Dispose(disposing);
         }
 
         private void InitializeComponent()

@@ -19,12 +19,12 @@ namespace App.SkinDemo
         /// <summary>
         /// Must be called before any click, since both click handlers dereference skinChanger.
         /// </summary>
-        internal void SetSkinHost(SkinChanger s)
+        internal void SetSkinHost(SkinChanger skinChanger)
         {
-            this.skinChanger = s;
+            this.skinChanger = skinChanger;
         }
 
-        private void OnFormLoad(object s, EventArgs ad)
+        private void OnFormLoad(object sender, EventArgs e)
         {
             // The strip is hidden while the nine previews are added and shown again afterwards, so
             // it is not drawn part-filled.
@@ -42,19 +42,18 @@ namespace App.SkinDemo
             buttonArray[6].Tag = 7;
             buttonArray[7].Tag = 8;
             buttonArray[8].Tag = 9;
-            ToolStripButton[] buttonArray2 = buttonArray;
-            foreach (ToolStripButton button2 in buttonArray2)
+            foreach (ToolStripButton button in buttonArray)
             {
-                this.skinToolStrip.Items.Add(button2);
+                this.skinToolStrip.Items.Add(button);
             }
             this.skinToolStrip.Visible = true;
         }
 
-        private void OnSkinItemClicked(object s, ToolStripItemClickedEventArgs ad)
+        private void OnSkinItemClicked(object sender, ToolStripItemClickedEventArgs e)
         {
             // Tags are boxed ints 1 to 9 set in OnFormLoad; an item added to the strip with a null
             // or non-int Tag would make this unboxing cast throw.
-            int tag = (int) ad.ClickedItem.Tag;
+            int tag = (int) e.ClickedItem.Tag;
             // The host is told which theme was picked before the skin stream is swapped, so it
             // sees tag 1 to 9 here and 0 for the system default.
             this.skinChanger.RaiseSkinChanged(tag);
@@ -98,7 +97,7 @@ namespace App.SkinDemo
             }
         }
 
-        private void ResetToDefaultSkin(object s, EventArgs ad)
+        private void ResetToDefaultSkin(object sender, EventArgs e)
         {
             this.skinChanger.RaiseSkinChanged(0);
             // Setting SkinStream to null drops the loaded skin and returns to the operating
@@ -106,17 +105,17 @@ namespace App.SkinDemo
             this.skinChanger.Engine.SkinStream = null;
         }
 
-        private void OnDefaultLabelClick(object s, EventArgs ad)
+        private void OnDefaultLabelClick(object sender, EventArgs e)
         {
-            this.ResetToDefaultSkin(s, ad);
+            this.ResetToDefaultSkin(sender, e);
         }
 
-        private void OnDefaultLabelMouseEnter(object s, EventArgs ad)
+        private void OnDefaultLabelMouseEnter(object sender, EventArgs e)
         {
             this.defaultLabel.BorderStyle = BorderStyle.Fixed3D;
         }
 
-        private void OnDefaultLabelMouseLeave(object s, EventArgs ad)
+        private void OnDefaultLabelMouseLeave(object sender, EventArgs e)
         {
             this.defaultLabel.BorderStyle = BorderStyle.FixedSingle;
         }
