@@ -9,11 +9,11 @@ public class UpdateDialog : Form
 {
 	public SoftwareUpdate2.UpdateChecker2 Updater;
 	private IContainer components = null;
-	private Label label1;
-	private PictureBox pictureBox1;
-	private Button button2;
-	private Button button1;
-	private Button button3;
+	private Label lblInfo;
+	private PictureBox pbIcon;
+	private Button btnCancel;
+	private Button btnOk;
+	private Button btnUpdate;
 
 	public UpdateDialog()
 	{
@@ -24,9 +24,9 @@ public class UpdateDialog : Form
 	/// </summary>
 	public void ShowUpdateOptions()
 	{
-		button2.Visible = true;
-		button3.Visible = true;
-		button1.Visible = false;
+		btnCancel.Visible = true;
+		btnUpdate.Visible = true;
+		btnOk.Visible = false;
 	}
 	public void SetStatusText(int mode, string message)
 	{
@@ -34,11 +34,11 @@ public class UpdateDialog : Form
 		// Invoke.
 		if (this.InvokeRequired)
 		{
-			this.Invoke(new MethodInvoker(() => label1.Text = message));
+			this.Invoke(new MethodInvoker(() => lblInfo.Text = message));
 		}
 		else
 		{
-			label1.Text = message;
+			lblInfo.Text = message;
 		}
 		// Mode 1 closes the dialog after the message is set, on the UI thread too; any other value
 		// leaves it open.
@@ -52,27 +52,26 @@ public class UpdateDialog : Form
 		this.Icon = AppInfo.UpdateChecker2.AppIcon;
 		this.Text = AppInfo.UpdateChecker2.SoftName + " " + this.Text;
 	}
-	private void UpdateLabel(string str)
+	private void UpdateLabel(string text)
 	{
-		string str2 = str;
 		if (this.InvokeRequired)
 		{
-			this.Invoke(new MethodInvoker(() => label1.Text = str2));
+			this.Invoke(new MethodInvoker(() => lblInfo.Text = text));
 		}
 		else
 		{
-			label1.Text = str2;
+			lblInfo.Text = text;
 		}
 	}
-	private void runAs(string str1, string str2)
+	private void RunAs(string fileName, string arguments)
 	{
 		// Major version above 5 means Vista or later, where the "RunAs" verb brings up the
 		// elevation prompt; older systems start the program without it.
 		if (Environment.OSVersion.Version.Major > 5)
 		{
 			ProcessStartInfo startInfo = new ProcessStartInfo();
-			startInfo.FileName = str1;
-			startInfo.Arguments = str2;
+			startInfo.FileName = fileName;
+			startInfo.Arguments = arguments;
 			// The Verb is only honoured through the shell, so UseShellExecute must stay true.
 			startInfo.UseShellExecute = true;
 			startInfo.Verb = "RunAs";
@@ -81,17 +80,17 @@ public class UpdateDialog : Form
 			process.Start();
 			return;
 		}
-		Process.Start(str1, str2);
+		Process.Start(fileName, arguments);
 	}
-	private void button1_Click(object sender, EventArgs e)
+	private void btnOk_Click(object sender, EventArgs e)
 	{
 		this.Close();
 	}
-	private void button2_Click(object sender, EventArgs e)
+	private void btnCancel_Click(object sender, EventArgs e)
 	{
 		this.Close();
 	}
-	private void button3_Click(object sender, EventArgs e)
+	private void btnUpdate_Click(object sender, EventArgs e)
 	{
 		this.Updater.RunUpdater();
 	}
@@ -107,67 +106,67 @@ public class UpdateDialog : Form
 	private void InitializeComponent()
 	{
 		ComponentResourceManager resources = new ComponentResourceManager(typeof(UpdateDialog));
-		label1 = new Label();
-		pictureBox1 = new PictureBox();
-		button2 = new Button();
-		button1 = new Button();
-		button3 = new Button();
-		((ISupportInitialize)pictureBox1).BeginInit();
+		lblInfo = new Label();
+		pbIcon = new PictureBox();
+		btnCancel = new Button();
+		btnOk = new Button();
+		btnUpdate = new Button();
+		((ISupportInitialize)pbIcon).BeginInit();
 		SuspendLayout();
 
-		// label1
-		label1.Location = new Point(104, 29);
-		label1.Name = "lblInfo";
-		label1.Size = new Size(331, 26);
-		label1.TabIndex = 0;
-		label1.Text = "软件发现有新版本，是否现在开始升级？";
-		label1.TextAlign = ContentAlignment.MiddleCenter;
+		// lblInfo
+		lblInfo.Location = new Point(104, 29);
+		lblInfo.Name = "lblInfo";
+		lblInfo.Size = new Size(331, 26);
+		lblInfo.TabIndex = 0;
+		lblInfo.Text = "软件发现有新版本，是否现在开始升级？";
+		lblInfo.TextAlign = ContentAlignment.MiddleCenter;
 
-		// pictureBox1
-		pictureBox1.Image = (Image)resources.GetObject("pbIcon.Image");
-		pictureBox1.Location = new Point(38, 29);
-		pictureBox1.Name = "pbIcon";
-		pictureBox1.Size = new Size(60, 59);
-		pictureBox1.SizeMode = PictureBoxSizeMode.StretchImage;
-		pictureBox1.TabIndex = 1;
-		pictureBox1.TabStop = false;
+		// pbIcon
+		pbIcon.Image = (Image)resources.GetObject("pbIcon.Image");
+		pbIcon.Location = new Point(38, 29);
+		pbIcon.Name = "pbIcon";
+		pbIcon.Size = new Size(60, 59);
+		pbIcon.SizeMode = PictureBoxSizeMode.StretchImage;
+		pbIcon.TabIndex = 1;
+		pbIcon.TabStop = false;
 
-		// button1 (确定)
-		button1.Location = new Point(278, 82);
-		button1.Name = "btnOk";
-		button1.Size = new Size(95, 23);
-		button1.TabIndex = 1;
-		button1.Text = "确 定";
-		button1.UseVisualStyleBackColor = true;
-		button1.Click += new EventHandler(button1_Click);
+		// btnOk (确定)
+		btnOk.Location = new Point(278, 82);
+		btnOk.Name = "btnOk";
+		btnOk.Size = new Size(95, 23);
+		btnOk.TabIndex = 1;
+		btnOk.Text = "确 定";
+		btnOk.UseVisualStyleBackColor = true;
+		btnOk.Click += new EventHandler(btnOk_Click);
 
-		// button2 (取消/暂不升级)
-		button2.Location = new Point(159, 82);
-		button2.Name = "btnCancel";
-		button2.Size = new Size(94, 23);
-		button2.TabIndex = 3;
-		button2.Text = "暂不升级";
-		button2.UseVisualStyleBackColor = true;
-		button2.Visible = false;
-		button2.Click += new EventHandler(button2_Click);
+		// btnCancel (取消/暂不升级)
+		btnCancel.Location = new Point(159, 82);
+		btnCancel.Name = "btnCancel";
+		btnCancel.Size = new Size(94, 23);
+		btnCancel.TabIndex = 3;
+		btnCancel.Text = "暂不升级";
+		btnCancel.UseVisualStyleBackColor = true;
+		btnCancel.Visible = false;
+		btnCancel.Click += new EventHandler(btnCancel_Click);
 
-		// button3 (开始升级)
-		button3.Location = new Point(287, 82);
-		button3.Name = "btnUpdate";
-		button3.Size = new Size(109, 23);
-		button3.TabIndex = 2;
-		button3.Text = "开始升级";
-		button3.UseVisualStyleBackColor = true;
-		button3.Visible = false;
-		button3.Click += new EventHandler(button3_Click);
+		// btnUpdate (开始升级)
+		btnUpdate.Location = new Point(287, 82);
+		btnUpdate.Name = "btnUpdate";
+		btnUpdate.Size = new Size(109, 23);
+		btnUpdate.TabIndex = 2;
+		btnUpdate.Text = "开始升级";
+		btnUpdate.UseVisualStyleBackColor = true;
+		btnUpdate.Visible = false;
+		btnUpdate.Click += new EventHandler(btnUpdate_Click);
 
 		// main form
 		ClientSize = new Size(450, 131);
-		Controls.Add(this.button1);
-		Controls.Add(this.button2);
-		Controls.Add(this.pictureBox1);
-		Controls.Add(this.label1);
-		Controls.Add(this.button3);
+		Controls.Add(this.btnOk);
+		Controls.Add(this.btnCancel);
+		Controls.Add(this.pbIcon);
+		Controls.Add(this.lblInfo);
+		Controls.Add(this.btnUpdate);
 		FormBorderStyle = FormBorderStyle.FixedDialog;
 		MaximizeBox = false;
 		MinimizeBox = false;
@@ -175,7 +174,7 @@ public class UpdateDialog : Form
 		StartPosition = FormStartPosition.CenterParent;
 		Text = "检查更新";
 		Load += new EventHandler(this.UpdateDialog_Load);
-		((ISupportInitialize)pictureBox1).EndInit();
+		((ISupportInitialize)pbIcon).EndInit();
 		ResumeLayout(false);
 	}
 }
