@@ -5,13 +5,13 @@ namespace App.Logging
         private System.ComponentModel.IContainer components = null;
         private System.Windows.Forms.ListView ctlLogBox;
         private System.Windows.Forms.ImageList imgs;
-        private System.Windows.Forms.ColumnHeader logTime;
         private System.Windows.Forms.ColumnHeader logIcon;
+        private System.Windows.Forms.ColumnHeader logTime;
         private System.Windows.Forms.ColumnHeader logValue;
         private System.Windows.Forms.SaveFileDialog sfdLogExport;
-        private System.Windows.Forms.ToolStripMenuItem cmsLog_1;
-        private System.Windows.Forms.ToolStripMenuItem cmsLog_2;
-        private System.Windows.Forms.ToolStripMenuItem cmsLog_3;
+        private System.Windows.Forms.ToolStripMenuItem cmsLogCopy;
+        private System.Windows.Forms.ToolStripMenuItem cmsLogSave;
+        private System.Windows.Forms.ToolStripMenuItem cmsLogClear;
         public System.Windows.Forms.ContextMenuStrip LogContextMenu;
 
         private void InitializeComponent()
@@ -19,23 +19,23 @@ namespace App.Logging
             this.components = new System.ComponentModel.Container();
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(LogViewerControl));
             this.ctlLogBox = new System.Windows.Forms.ListView();
-            this.logTime = new System.Windows.Forms.ColumnHeader();
             this.logIcon = new System.Windows.Forms.ColumnHeader();
+            this.logTime = new System.Windows.Forms.ColumnHeader();
             this.logValue = new System.Windows.Forms.ColumnHeader();
             this.imgs = new System.Windows.Forms.ImageList(this.components);
             this.sfdLogExport = new System.Windows.Forms.SaveFileDialog();
             this.LogContextMenu = new System.Windows.Forms.ContextMenuStrip(this.components);
-            this.cmsLog_1 = new System.Windows.Forms.ToolStripMenuItem();
-            this.cmsLog_2 = new System.Windows.Forms.ToolStripMenuItem();
-            this.cmsLog_3 = new System.Windows.Forms.ToolStripMenuItem();
+            this.cmsLogCopy = new System.Windows.Forms.ToolStripMenuItem();
+            this.cmsLogSave = new System.Windows.Forms.ToolStripMenuItem();
+            this.cmsLogClear = new System.Windows.Forms.ToolStripMenuItem();
             this.LogContextMenu.SuspendLayout();
             this.SuspendLayout();
             // 
             // ctlLogBox
             // 
             this.ctlLogBox.Columns.AddRange(new System.Windows.Forms.ColumnHeader[] {
-            this.logTime,
             this.logIcon,
+            this.logTime,
             this.logValue});
             this.ctlLogBox.Dock = System.Windows.Forms.DockStyle.Fill;
             this.ctlLogBox.FullRowSelect = true;
@@ -49,18 +49,18 @@ namespace App.Logging
             this.ctlLogBox.TabIndex = 0;
             this.ctlLogBox.UseCompatibleStateImageBehavior = false;
             this.ctlLogBox.View = System.Windows.Forms.View.Details;
-            this.ctlLogBox.SelectedIndexChanged += new System.EventHandler(this.ctlLogBox_Click);
+            this.ctlLogBox.SelectedIndexChanged += new System.EventHandler(this.ctlLogBox_SelectedIndexChanged);
             this.ctlLogBox.SizeChanged += new System.EventHandler(this.ctlLogBox_Resize);
-            // 
-            // logTime
-            // 
-            this.logTime.Text = "";
-            this.logTime.Width = 24;
             // 
             // logIcon
             // 
-            this.logIcon.Text = "时间";
-            this.logIcon.Width = 100;
+            this.logIcon.Text = "";
+            this.logIcon.Width = 24;
+            // 
+            // logTime
+            // 
+            this.logTime.Text = "时间";
+            this.logTime.Width = 100;
             // 
             // logValue
             // 
@@ -90,32 +90,32 @@ namespace App.Logging
             // cmsLog
             // 
             this.LogContextMenu.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.cmsLog_1,
-            this.cmsLog_2,
-            this.cmsLog_3});
+            this.cmsLogCopy,
+            this.cmsLogSave,
+            this.cmsLogClear});
             this.LogContextMenu.Name = "cmsLog";
             this.LogContextMenu.Size = new System.Drawing.Size(173, 70);
             // 
             // cmsLog_1
             // 
-            this.cmsLog_1.Name = "cmsLog_1";
-            this.cmsLog_1.Size = new System.Drawing.Size(172, 22);
-            this.cmsLog_1.Text = "保存日志到剪切板";
-            this.cmsLog_1.Click += new System.EventHandler(this.cmsLog_1_Click);
+            this.cmsLogCopy.Name = "cmsLog_1";
+            this.cmsLogCopy.Size = new System.Drawing.Size(172, 22);
+            this.cmsLogCopy.Text = "保存日志到剪切板";
+            this.cmsLogCopy.Click += new System.EventHandler(this.cmsLogCopy_Click);
             // 
             // cmsLog_2
             // 
-            this.cmsLog_2.Name = "cmsLog_2";
-            this.cmsLog_2.Size = new System.Drawing.Size(172, 22);
-            this.cmsLog_2.Text = "保存日志到文件";
-            this.cmsLog_2.Click += new System.EventHandler(this.cmsLog_2_Click);
+            this.cmsLogSave.Name = "cmsLog_2";
+            this.cmsLogSave.Size = new System.Drawing.Size(172, 22);
+            this.cmsLogSave.Text = "保存日志到文件";
+            this.cmsLogSave.Click += new System.EventHandler(this.cmsLogSave_Click);
             // 
             // cmsLog_3
             // 
-            this.cmsLog_3.Name = "cmsLog_3";
-            this.cmsLog_3.Size = new System.Drawing.Size(172, 22);
-            this.cmsLog_3.Text = "清理现有日志";
-            this.cmsLog_3.Click += new System.EventHandler(this.cmsLog_3_Click);
+            this.cmsLogClear.Name = "cmsLog_3";
+            this.cmsLogClear.Size = new System.Drawing.Size(172, 22);
+            this.cmsLogClear.Text = "清理现有日志";
+            this.cmsLogClear.Click += new System.EventHandler(this.cmsLogClear_Click);
             // 
             // CtlLogBox
             // 

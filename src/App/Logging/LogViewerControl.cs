@@ -65,16 +65,16 @@ namespace App.Logging
                 }
             }
         }
-        private void ctlLogBox_Click(object sender, EventArgs e)
+        private void ctlLogBox_SelectedIndexChanged(object sender, EventArgs e)
         {
         }
         private void ctlLogBox_Resize(object sender, EventArgs e)
         {
             // Gives the message column the remaining width minus 25 pixels. For example, a width
             // of 245 gives 245 - (24 + 100) - 25 = 96.
-            logValue.Width = ctlLogBox.Width - (logTime.Width + logIcon.Width) - 25;
+            logValue.Width = ctlLogBox.Width - (logIcon.Width + logTime.Width) - 25;
         }
-        private void cmsLog_3_Click(object sender, EventArgs e)
+        private void cmsLogClear_Click(object sender, EventArgs e)
         {
             this.ClearLogList();
         }
@@ -94,7 +94,7 @@ namespace App.Logging
             return text;
         }
         // -> 保存到剪切板
-        private void cmsLog_1_Click(object sender, EventArgs e)
+        private void cmsLogCopy_Click(object sender, EventArgs e)
         {
             // -> 遍历日志
             string text = GetLogText();
@@ -108,7 +108,7 @@ namespace App.Logging
                 MessageBox.Show("当前日志内容已经被保存到剪切板中...");
             }
         }
-        private void cmsLog_2_Click(object sender, EventArgs e)
+        private void cmsLogSave_Click(object sender, EventArgs e)
         {
             if (GetLogText() == "")
             {
