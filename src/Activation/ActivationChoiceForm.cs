@@ -23,13 +23,13 @@ namespace Activation
 		
 		
 		
-		private void ActivationChoiceForm_Load(object s, EventArgs ad)
+		private void ActivationChoiceForm_Load(object sender, EventArgs e)
 		{
 			// Appends to the designer-set title, so each load adds the product name once after it.
 			Text = Text + " - " + AppInfo.UpdateChecker2.SoftName;
 		}
 		
-		private void btnSn_Click(object s, EventArgs ad)
+		private void btnSn_Click(object sender, EventArgs e)
 		{
 			// ShowDialog blocks until the activation window closes, so this chooser closes only
 			// afterwards, whatever the user did there.
@@ -37,25 +37,25 @@ namespace Activation
 			Close();
 		}
 		
-		private void btnTxz_Click(object s, EventArgs ad)
+		private void btnTxz_Click(object sender, EventArgs e)
 		{
 			new ActivationUi.ActivationForm().ShowDialog();
 			Close();
 		}
 		
-		protected override void Dispose(bool s)
+		protected override void Dispose(bool disposing)
 		{
-			if (s && components != null)
+			if (disposing && components != null)
 			{
 				components.Dispose();
 			}
-			base.Dispose(s);
+			base.Dispose(disposing);
 		}
 		
 		
 		private void InitializeComponent()
 		{
-			ComponentResourceManager s = new ComponentResourceManager(typeof(ActivationChoiceForm));
+			ComponentResourceManager resources = new ComponentResourceManager(typeof(ActivationChoiceForm));
 			btnSn = new Button();
 			btnTxz = new Button();
 			label1 = new Label();
@@ -63,7 +63,7 @@ namespace Activation
 			//
 			// btnSn
 			//
-			btnSn.Image = (Image)s.GetObject("btnSn.Image");
+			btnSn.Image = (Image)resources.GetObject("btnSn.Image");
 			btnSn.ImageAlign = ContentAlignment.MiddleLeft;
 			btnSn.Location = new Point(81, 40);
 			btnSn.Name = "btnSn";
@@ -76,7 +76,7 @@ namespace Activation
 			//
 			// btnTxz
 			//
-			btnTxz.Image = (Image)s.GetObject("btnTxz.Image");
+			btnTxz.Image = (Image)resources.GetObject("btnTxz.Image");
 			btnTxz.ImageAlign = ContentAlignment.MiddleLeft;
 			btnTxz.Location = new Point(265, 40);
 			btnTxz.Name = "btnTxz";
@@ -106,7 +106,7 @@ namespace Activation
 			Controls.Add(btnTxz);
 			Controls.Add(btnSn);
 			FormBorderStyle = FormBorderStyle.FixedSingle;
-			Icon = (Icon)s.GetObject("$this.Icon");
+			Icon = (Icon)resources.GetObject("$this.Icon");
 			MaximizeBox = false;
 			MinimizeBox = false;
 			Name = "ifrmActSel";

@@ -22,7 +22,7 @@ namespace CrashReporter
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void OnThreadException(object s, ThreadExceptionEventArgs e)
+		private void OnThreadException(object sender, ThreadExceptionEventArgs e)
 		{
 			Exception exception = e.Exception;
 			string text = string.Concat("线程级错误:", this.GetSystemInfo(), "\r\n\r\n");
@@ -34,7 +34,7 @@ namespace CrashReporter
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void OnUnhandledException(object s, UnhandledExceptionEventArgs e)
+		private void OnUnhandledException(object sender, UnhandledExceptionEventArgs e)
 		{
 			Exception ex = e.ExceptionObject as Exception;
 			// ExceptionObject can be a non-Exception object, and such reports are dropped silently
@@ -79,11 +79,11 @@ namespace CrashReporter
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private SoftwareFeedback.FeedbackForm ShowErrorForm(string s)
+		private SoftwareFeedback.FeedbackForm ShowErrorForm(string report)
 		{
 			SoftwareFeedback.FeedbackForm feedbackForm = new SoftwareFeedback.FeedbackForm();
 			feedbackForm.Show();
-			feedbackForm.BeginFeedback(-1, s);
+			feedbackForm.BeginFeedback(-1, report);
 			return feedbackForm;
 		}
 	}

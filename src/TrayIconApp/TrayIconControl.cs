@@ -16,13 +16,13 @@ namespace TrayIconApp
 
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public void ApplyIcon(System.Drawing.Icon s)
+        public void ApplyIcon(System.Drawing.Icon icon)
         {
             Form f = this.FindForm();
 
-            f.Icon = s;
+            f.Icon = icon;
 
-            notifyIcon.Icon = s;
+            notifyIcon.Icon = icon;
 
             // The tray tooltip copies the form caption as it is now; later caption changes are not
             // picked up.
@@ -30,7 +30,7 @@ namespace TrayIconApp
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void OnControlLoad(object s, EventArgs e)
+        private void OnControlLoad(object sender, EventArgs e)
         {
             // Subscribed on Load rather than in the constructor, because the control has no parent
             // form until it is sited.
@@ -39,7 +39,7 @@ namespace TrayIconApp
 
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void OnFormSizeChanged(object s, EventArgs e)
+        private void OnFormSizeChanged(object sender, EventArgs e)
         {
             Form f = this.FindForm();
 
@@ -63,7 +63,7 @@ namespace TrayIconApp
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void OnTrayClick(object s, EventArgs e)
+        private void OnTrayClick(object sender, EventArgs e)
         {
             Form f = this.FindForm();
 
@@ -80,9 +80,9 @@ namespace TrayIconApp
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        protected override void Dispose(bool b)
+        protected override void Dispose(bool disposing)
         {
-            if (b)
+            if (disposing)
             {
                 if (components != null)
                 {
@@ -90,7 +90,7 @@ namespace TrayIconApp
                 }
             }
 
-            base.Dispose(b);
+            base.Dispose(disposing);
         }
 
 

@@ -23,7 +23,7 @@ namespace UpdateNotifier {
             this.InitializeComponent();
         }
         
-        private void UpdateCheckPanel_Load(object s, System.EventArgs ad) {
+        private void UpdateCheckPanel_Load(object sender, System.EventArgs e) {
             // When the product name contains "Microsoft" (culture-sensitive, case-sensitive
             // match), the label keeps its designer text "Ver:0.0.0" and both links stay visible.
             if (System.Windows.Forms.Application.ProductName.IndexOf("Microsoft") > -1) {
@@ -33,22 +33,22 @@ namespace UpdateNotifier {
         }
 
         private void ShowVersionInfo() {
-            string s = "";
+            string text = "";
             // Any nonzero mode prepends the model label, giving e.g. "(Pro)  当前版本:1.2.3"; with
             // mode 0 the text starts with the two spaces.
             if (App.Config.FeatureFlags.Mode != 0) {
                 App.Models.ModelBase model = App.Data.MainProgram.UpdateService.GetLicenseInfo();
-                s = string.Concat(s, "(", model.Label, ")");
+                text = string.Concat(text, "(", model.Label, ")");
             }
-            s = string.Concat(s, "  当前版本:", AppInfo.UpdateChecker2.AppVersion);
-            lblCopy.Text = s;
+            text = string.Concat(text, "  当前版本:", AppInfo.UpdateChecker2.AppVersion);
+            lblCopy.Text = text;
         }
 
-        private void btnUpdate_LinkClicked(object s, System.Windows.Forms.LinkLabelLinkClickedEventArgs ad) {
+        private void btnUpdate_LinkClicked(object sender, System.Windows.Forms.LinkLabelLinkClickedEventArgs e) {
             App.Data.MainProgram.UpdateCheck.CheckForUpdate(true);
         }
 
-        private void btnSn_LinkClicked(object s, System.Windows.Forms.LinkLabelLinkClickedEventArgs ad) {
+        private void btnSn_LinkClicked(object sender, System.Windows.Forms.LinkLabelLinkClickedEventArgs e) {
             App.Data.MainProgram.ShowStartupForm();
         }
         

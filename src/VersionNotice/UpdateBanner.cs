@@ -24,7 +24,7 @@ namespace VersionNotice
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void UpdateBanner_Load(object s, EventArgs ad)
+		private void UpdateBanner_Load(object sender, EventArgs e)
 		{
 			// IndexOf returns -1 when "Microsoft" is absent, so the labels are filled in only
 			// then. Otherwise they keep their design-time text, "{ViewSite}" and "当前版本:0.0.0".
@@ -38,13 +38,13 @@ namespace VersionNotice
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void llUrl_LinkClicked(object s, LinkLabelLinkClickedEventArgs ad)
+		private void llUrl_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
 		{
 OpenUrl("http://" + AppInfo.UpdateChecker2.SiteName);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void btnUpdate_LinkClicked(object s, LinkLabelLinkClickedEventArgs ad)
+		private void btnUpdate_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
 		{
 // This passes true to CheckForUpdate on the object held in UpdateCheck. That object must be an
 // UpdateChecker2, or the cast throws.
