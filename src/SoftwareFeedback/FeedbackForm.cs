@@ -52,14 +52,14 @@ namespace SoftwareFeedback
         	
 		}
 
-        void Form1_Load(object sender, EventArgs e)
+        void FeedbackForm_Load(object sender, EventArgs e)
         {
             // Runs on Load, after BeginFeedback has set the title, so the software name is
             // appended to that title.
             this.Text = this.Text + " - " + AppInfo.UpdateChecker2.SoftName;
         }
 
-        void Btncancel_Click(object sender, EventArgs e)
+        void BtnNo_Click(object sender, EventArgs e)
         {
             this.Close();
         }
@@ -155,7 +155,7 @@ namespace SoftwareFeedback
 			this.btnNo.TabIndex = 2;
 			this.btnNo.Text = "不提交";
 			this.btnNo.UseVisualStyleBackColor = true;
-			this.btnNo.Click += new System.EventHandler(this.Btncancel_Click);
+			this.btnNo.Click += new System.EventHandler(this.BtnNo_Click);
 			// 
 			// lInfo
 			// 
@@ -204,7 +204,7 @@ namespace SoftwareFeedback
 			this.MinimizeBox = false;
 			this.Name = "RetuFm";
 			this.Text = "RetuFm";
-			this.Load += new System.EventHandler(this.Form1_Load);
+			this.Load += new System.EventHandler(this.FeedbackForm_Load);
 			((System.ComponentModel.ISupportInitialize)(this.pbIcon)).EndInit();
 			this.ResumeLayout(false);
 			this.PerformLayout();

@@ -33,7 +33,7 @@ namespace TrialPreview
         private void PreviewForm_Load(object s, EventArgs ad)
         {
             SetControlText(this, ConcatStrings(GetControlText(this), " - ", AppInfo.UpdateChecker2.SoftName));
-            string serverUrl = (string)GetSavedValue();
+            string serverUrl = (string)GetServerUrl();
             if (!IsNotEqual(serverUrl, ""))
             {
                 return;
@@ -117,7 +117,7 @@ namespace TrialPreview
             ((System.Windows.Forms.Control)s).Text = (string)ad;
         }
 
-        internal static object GetSavedValue()
+        internal static object GetServerUrl()
         {
             return AppInfo.UpdateChecker2.GetServerUrl();
         }
