@@ -119,10 +119,10 @@ namespace HelpViewer
                     }
                     else
                     {
-                        string t = n.Attributes["icon"].Value;
-                        node.ImageKey = t;
-                        node.SelectedImageKey = t;
-                        if (t == "history")
+                        string icon = n.Attributes["icon"].Value;
+                        node.ImageKey = icon;
+                        node.SelectedImageKey = icon;
+                        if (icon == "history")
                         {
                             if (AppInfo.UpdateChecker2.OemVersion != "")
                                 n.InnerText = new ChangelogRewriter().RebaseChangelog(n.InnerText, AppInfo.UpdateChecker2.OemVersion);

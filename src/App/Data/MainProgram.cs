@@ -64,11 +64,11 @@ namespace App.Data
         {
             // The run path is tried first and the directory path second. The first existing file
             // wins.
-            string wayHDR = AppInfo.UpdateChecker2.SoftRunPath + "Soft_Sets.ini";
-            string strWayIni = AppInfo.UpdateChecker2.DirectoryPath + "Soft_Sets.ini";
+            string runPathSettings = AppInfo.UpdateChecker2.SoftRunPath + "Soft_Sets.ini";
+            string dataPathSettings = AppInfo.UpdateChecker2.DirectoryPath + "Soft_Sets.ini";
             string settingsPath = "";
-            if (File.Exists(wayHDR)) { settingsPath = wayHDR; }
-            else if (File.Exists(strWayIni)) { settingsPath = strWayIni; }
+            if (File.Exists(runPathSettings)) { settingsPath = runPathSettings; }
+            else if (File.Exists(dataPathSettings)) { settingsPath = dataPathSettings; }
             else
             {
                 // Application.Exit only posts the shutdown: return false, so the start stops here.
@@ -119,10 +119,10 @@ namespace App.Data
         /// 显示帮助信息
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static void HandleMenuCommand(string s)
+        public static void HandleMenuCommand(string command)
         {
             // Unknown command strings are ignored and nothing is shown.
-            if (s == "help")
+            if (command == "help")
             {
                 //帮助
                 var help = new HelpForm();
@@ -132,11 +132,11 @@ namespace App.Data
                 help.ShowDialog();
                 help.Dispose();
             }
-            else if (s == "about")
+            else if (command == "about")
             {
                 using (var about = new App.Forms.AboutForm()) about.ShowDialog();
             }
-            else if (s == "skin")
+            else if (command == "skin")
             {
                 SkinNotifier.ShowSkinDialog();
             }

@@ -212,27 +212,27 @@ namespace App.Forms
 			{
 				// On a 64-bit OS a 32-bit process may be redirected to the WOW6432Node view of
 				// this key; a missing key yields an empty list rather than an error.
-				RegistryKey registryKey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion\\NetworkCards");
-				if (registryKey != null)
+				RegistryKey cardsKey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion\\NetworkCards");
+				if (cardsKey != null)
 				{
-					string[] subKeyNames = registryKey.GetSubKeyNames();
+					string[] subKeyNames = cardsKey.GetSubKeyNames();
 					for (int i = 0; i < subKeyNames.Length; i++)
 					{
 						string name = subKeyNames[i];
-						RegistryKey registryKey2 = registryKey.OpenSubKey(name);
-						if (registryKey2 != null)
+						RegistryKey cardKey = cardsKey.OpenSubKey(name);
+						if (cardKey != null)
 						{
-							object obj = registryKey2.GetValue("Description");
+							object description = cardKey.GetValue("Description");
 							// Adapters without a Description value are skipped silently, so the
 							// list can be shorter than the number of subkeys.
-							if (obj != null)
+							if (description != null)
 							{
-								text = text + obj.ToString() + "\r\n";
+								text = text + description.ToString() + "\r\n";
 							}
-							registryKey2.Close();
+							cardKey.Close();
 						}
 					}
-					registryKey.Close();
+					cardsKey.Close();
 				}
 			}
 			catch

@@ -56,10 +56,9 @@ namespace App.Native
             // The buffer holds 256 characters. A longer short path is not written, and a failure
             // also leaves it empty.
             StringBuilder shortPath = new StringBuilder(256);
-            int lenght = shortPath.Capacity;
             // The return value is ignored, so on any failure the caller receives an empty string
             // rather than an error.
-            GetShortPathName(path, shortPath, lenght);
+            GetShortPathName(path, shortPath, shortPath.Capacity);
             return shortPath.ToString();
         }
 
