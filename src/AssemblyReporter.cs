@@ -15,10 +15,9 @@ public class AssemblyReporter {
         string r = "";
         // Any format other than "full" or "ver" returns an empty string.
         if (format == "full") {
-            r += assembly.GetName().FullName.ToString();
+            r += assembly.GetName().FullName;
         } else if (format == "ver") {
-            Version v = assembly.GetName().Version;
-            r += v.ToString();
+            r += assembly.GetName().Version.ToString();
         }
         return r;
     }

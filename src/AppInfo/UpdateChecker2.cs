@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using System.Xml;
 using WebFetch;
 using App.Models;
-using Base64Codec;
 using CipherWrappers;
 using App.Users;
 
@@ -132,7 +131,6 @@ namespace AppInfo
 		private static void CheckServers()
 		{
 			var request = new TextHttpClient();
-			new TextBase64Codec();
 			var model = new ModelBase();
 			var timeTicks = DateTime.Now.Ticks.ToString();
 			for (var i = 0; i < ServerHosts.Length; i++)

@@ -148,9 +148,8 @@ namespace VirtualDesktops
             this.flpDef.Controls.Add(mainPreview);
             for (int i = 0; i < hotkeyManager.desktops.Count; i++)
             {
-                Desktops.Desktop desktop = hotkeyManager.desktops[i];
                 DesktopPreview preview = new DesktopPreview();
-                preview.SetDesktop(desktop);
+                preview.SetDesktop(hotkeyManager.desktops[i]);
                 preview.pbPreview.Image = global::telraRen.Free_Desktop.Properties.Resources.DeskImage();
                 toolTip.SetToolTip(preview, string.Concat(new string[]{
 			"鼠标点这里可以进入虚拟桌面",
@@ -167,8 +166,7 @@ namespace VirtualDesktops
             // The list is cleared first so a repeated click does not append duplicates.
             lbDesks.Items.Clear();
             WindowFilterHandler handler = new WindowFilterHandler(OnDesktopEnumerated);
-            IntPtr station = NativeDesktop.GetProcessWindowStation();
-            NativeDesktop.EnumDesktops(station, handler, 0);
+            NativeDesktop.EnumDesktops(NativeDesktop.GetProcessWindowStation(), handler, 0);
         }
 
         private void btnAdd_Click(object sender, EventArgs e)

@@ -164,7 +164,7 @@ namespace App.Forms
 			s = s + "启动方式:" + SystemInformation.BootMode.ToString() + "\r\n";
 			// Environment.TickCount wraps after about 24.9 days of uptime, so on a long-running
 			// machine this can show a negative or restarted count; 90000000 ms gives 1500 minutes.
-			s = s + "系统运行:" + Convert.ToInt32(Environment.TickCount / 1000 / 60).ToString() + "分钟\r\n";
+			s = s + "系统运行:" + (Environment.TickCount / 1000 / 60).ToString() + "分钟\r\n";
 			s = string.Concat(new object[]
 			{
 				s,
