@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace JsonModels
 {
     [Serializable]
-    public class JsonObject : Dictionary<string, ValueModel.IJsonValue>, KIuko76NuldxDEId3WK.IJsonObject, ValueModel.IJsonValue
+    public class JsonObject : Dictionary<string, ValueModel.IJsonValue>, ValueModel.IJsonObject, ValueModel.IJsonValue
     {
         /// <summary>
         /// Ordinal keys make lookups case-sensitive and culture-independent, so "Port" and "port"
@@ -23,7 +23,7 @@ namespace JsonModels
 
         public void AddBool(string s, bool ad)
         {
-            Add(s, YrjSWT6ojRN6eNWXrym.JsonBoolean.FromBool(ad));
+            Add(s, Json.Values.JsonBoolean.FromBool(ad));
         }
 
         public void AddSByte(string s, sbyte ad)

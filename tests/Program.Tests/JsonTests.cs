@@ -11,7 +11,6 @@ using Json.Types;
 using Json.Values;
 using JsonModels;
 using Xunit;
-using YrjSWT6ojRN6eNWXrym;
 
 public class JsonTests
 {

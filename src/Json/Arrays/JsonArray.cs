@@ -7,7 +7,6 @@ namespace Json.Arrays
     using Json.Values;
     using Json.Numbers;
     using Json.Conversion;
-    using YrjSWT6ojRN6eNWXrym;
     using ValueModel;
 
     /// <summary>

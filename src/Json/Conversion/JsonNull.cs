@@ -8,7 +8,7 @@ namespace Json.Conversion
 {
     [Serializable]
     [DebuggerDisplay("JsonNull")]
-    public sealed class JsonNull : Json.Values.JsonValueBase, juG50D6pTMoHeqytxwh.IJsonNull, ValueModel.IJsonValue, IEquatable<juG50D6pTMoHeqytxwh.IJsonNull>, IObjectReference
+    public sealed class JsonNull : Json.Values.JsonValueBase, ValueModel.IJsonNull, ValueModel.IJsonValue, IEquatable<ValueModel.IJsonNull>, IObjectReference
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
         private JsonNull() : base(Json.Types.JsonType.Null)
@@ -19,7 +19,7 @@ namespace Json.Conversion
         /// Every non-null IJsonNull counts as equal, since "no value" carries no state to compare.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public bool Equals(juG50D6pTMoHeqytxwh.IJsonNull other) => other != null;
+        public bool Equals(ValueModel.IJsonNull other) => other != null;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool EqualsJsonNull(JsonNull other) => other != null;

@@ -1,4 +1,4 @@
-namespace gt8eeK6S6DhvjXmhcdx
+namespace ValueModel
 {
     public interface IJsonBoolean
     {

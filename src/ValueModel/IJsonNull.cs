@@ -1,4 +1,4 @@
-namespace juG50D6pTMoHeqytxwh
+namespace ValueModel
 {
     public interface IJsonNull
     {

@@ -2,11 +2,11 @@ using System;
 using System.Diagnostics;
 using System.Runtime.CompilerServices;
 
-namespace YrjSWT6ojRN6eNWXrym
+namespace Json.Values
 {
     [Serializable]
     [DebuggerDisplay("{_value}")]
-    public sealed class JsonBoolean : Json.Values.JsonValueBase, gt8eeK6S6DhvjXmhcdx.IJsonBoolean, ValueModel.IJsonValue, IEquatable<gt8eeK6S6DhvjXmhcdx.IJsonBoolean>, IEquatable<bool>
+    public sealed class JsonBoolean : Json.Values.JsonValueBase, ValueModel.IJsonBoolean, ValueModel.IJsonValue, IEquatable<ValueModel.IJsonBoolean>, IEquatable<bool>
     {
         private readonly bool _value;
         /// <summary>
@@ -25,7 +25,7 @@ namespace YrjSWT6ojRN6eNWXrym
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public bool Equals(gt8eeK6S6DhvjXmhcdx.IJsonBoolean other)
+        public bool Equals(ValueModel.IJsonBoolean other)
         {
             if (other != null)
                 return Value == GetInterfaceValue(other);
@@ -126,7 +126,7 @@ namespace YrjSWT6ojRN6eNWXrym
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static bool GetInterfaceValue(object value) => ((gt8eeK6S6DhvjXmhcdx.IJsonBoolean)value).Value;
+        internal static bool GetInterfaceValue(object value) => ((ValueModel.IJsonBoolean)value).Value;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static bool IsNotSameReference(object left, object right)

@@ -1,4 +1,4 @@
-namespace KIuko76NuldxDEId3WK
+namespace ValueModel
 {
     public interface IJsonObject
     {
