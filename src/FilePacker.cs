@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Text;
 using System.Xml;
-using PgUs0hBBr9JY5DNxJCa;
+using Encryption;
 
 public partial class FilePacker
 {
@@ -96,7 +96,7 @@ public partial class FilePacker
             }
             else if (Version == 2)
             {
-                data = decryptor.zAbcrcDh05(File.ReadAllBytes(file.FullName), 0);
+                data = decryptor.EncryptData(File.ReadAllBytes(file.FullName), 0);
             }
             // For version 2, the encoded length can differ from the original size in "s", so
             // readers need both.

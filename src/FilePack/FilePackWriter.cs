@@ -4,7 +4,7 @@ using System.IO;
 using System.Text;
 using System.Xml;
 using System.Runtime.CompilerServices;
-using PgUs0hBBr9JY5DNxJCa;
+using Encryption;
 
 namespace FilePack
 {
@@ -60,7 +60,7 @@ namespace FilePack
                 if (FormatVersion == 1)
                 enc = f.Value;
                 if (FormatVersion == 2)
-                enc = decryptor.zAbcrcDh05(f.Value, 0);
+                enc = decryptor.EncryptData(f.Value, 0);
                 file.SetAttribute("e", enc.Length.ToString());
                 size += f.Value.Length;
                 sizeEnc += enc.Length;

@@ -73,7 +73,7 @@ namespace FilePacking
         internal static Int32 ParseInt(Object s) { return Convert.ToInt32((String)s); }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static Object DecryptBytes(Object s, Object ad) { return ((PgUs0hBBr9JY5DNxJCa.Decryptor)s).DecryptData((Byte[])ad); }
+        internal static Object DecryptBytes(Object s, Object ad) { return ((Encryption.Decryptor)s).DecryptData((Byte[])ad); }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static void CloseReader(Object s) { ((BinaryReader)s).Close(); }
@@ -91,7 +91,7 @@ namespace FilePacking
 
         private int ptype;
         private XmlDocument filesXml;
-        private PgUs0hBBr9JY5DNxJCa.Decryptor decryptor;
+        private Encryption.Decryptor decryptor;
         public byte[] pack;
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public PackedFileArchive(byte[] pack)
@@ -100,7 +100,7 @@ namespace FilePacking
             // 1.
             this.ptype = 1;
             this.filesXml = new System.Xml.XmlDocument();
-            this.decryptor = new PgUs0hBBr9JY5DNxJCa.Decryptor();
+            this.decryptor = new Encryption.Decryptor();
             this.pack = pack;
             MemoryStream pinput = new MemoryStream(pack);
             BinaryReader f = new BinaryReader(pinput);

@@ -1,6 +1,4 @@
-using Encryption;
-
-namespace PgUs0hBBr9JY5DNxJCa
+namespace Encryption
 {
     /// <summary>
     /// Encodes and decodes the file data of version-2 packs with the project's DES byte cipher
@@ -16,12 +14,12 @@ namespace PgUs0hBBr9JY5DNxJCa
         /// (the callers pass 0) selects nothing.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public byte[] zAbcrcDh05(byte[] data, int key)
+        public byte[] EncryptData(byte[] data, int key)
         {
             return cipher.EncryptDesBytes(data, PackKey);
         }
 
-        /// <summary>Decodes what zAbcrcDh05 wrote; null when the bytes do not decode.</summary>
+        /// <summary>Decodes what EncryptData wrote; null when the bytes do not decode.</summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public byte[] DecryptData(byte[] data)
         {
