@@ -54,10 +54,10 @@ namespace Crypto
         private string EncryptRc2(string text, string password)
         {
             RC2CryptoServiceProvider provider = new RC2CryptoServiceProvider();
-            SetKey(provider, GetBytes3(GetDefaultEncoding(), SubstringText(DeriveKey(password), 10, 16)));
+            SetKey(provider, GetBytes(GetDefaultEncoding(), SubstringText(DeriveKey(password), 10, 16)));
             SetIV(provider, ((Encoding)GetDefaultEncoding()).GetBytes(DeriveKey(password).Substring(2, 8)));
             ICryptoTransform transform = provider.CreateEncryptor((byte[])GetKey(provider), (byte[])GetIV(provider));
-            byte[] input = (byte[])GetBytes3(GetDefaultEncoding(), text);
+            byte[] input = (byte[])GetBytes(GetDefaultEncoding(), text);
             MemoryStream output = new MemoryStream();
             CryptoStream crypto = new CryptoStream(output, transform, CryptoStreamMode.Write);
             WriteBytes(crypto, input, 0, input.Length);
@@ -70,8 +70,8 @@ namespace Crypto
         private string DecryptRc2(string text, string password)
         {
             RC2CryptoServiceProvider provider = new RC2CryptoServiceProvider();
-            SetKey(provider, GetBytes3(Encoding.Default, SubstringText(DeriveKey(password), 10, 16)));
-            SetIV(provider, GetBytes3(GetDefaultEncoding(), SubstringText(DeriveKey(password), 2, 8)));
+            SetKey(provider, GetBytes(Encoding.Default, SubstringText(DeriveKey(password), 10, 16)));
+            SetIV(provider, GetBytes(GetDefaultEncoding(), SubstringText(DeriveKey(password), 2, 8)));
             ICryptoTransform transform = (ICryptoTransform)CreateDecryptorWrapper(provider, provider.Key, GetIV(provider));
             byte[] input = (byte[])FromBase64Text(text);
             MemoryStream output;
@@ -94,10 +94,10 @@ namespace Crypto
         private string EncryptDes(string text, string password)
         {
             DESCryptoServiceProvider provider = new DESCryptoServiceProvider();
-            SetKey(provider, GetBytes3(GetDefaultEncoding(), DeriveKey(password).Substring(10, 8)));
-            provider.IV = (byte[])GetBytes3(GetDefaultEncoding(), SubstringText(DeriveKey(password), 2, 8));
+            SetKey(provider, GetBytes(GetDefaultEncoding(), DeriveKey(password).Substring(10, 8)));
+            provider.IV = (byte[])GetBytes(GetDefaultEncoding(), SubstringText(DeriveKey(password), 2, 8));
             ICryptoTransform transform = provider.CreateEncryptor((byte[])GetKey(provider), provider.IV);
-            byte[] input = (byte[])GetBytes3(GetDefaultEncoding(), text);
+            byte[] input = (byte[])GetBytes(GetDefaultEncoding(), text);
             MemoryStream output = new MemoryStream();
             CryptoStream crypto = new CryptoStream(output, transform, CryptoStreamMode.Write);
             WriteBytes(crypto, input, 0, input.Length);
@@ -110,7 +110,7 @@ namespace Crypto
         private string DecryptDes(string text, string password)
         {
             DESCryptoServiceProvider provider = new DESCryptoServiceProvider();
-            SetKey(provider, GetBytes3(GetDefaultEncoding(), DeriveKey(password).Substring(10, 8)));
+            SetKey(provider, GetBytes(GetDefaultEncoding(), DeriveKey(password).Substring(10, 8)));
             provider.IV = ((Encoding)GetDefaultEncoding()).GetBytes(DeriveKey(password).Substring(2, 8));
             ICryptoTransform transform = (ICryptoTransform)CreateDecryptorWrapper(provider, GetKey(provider), GetIV(provider));
             byte[] input = (byte[])FromBase64Text(text);
@@ -134,7 +134,7 @@ namespace Crypto
         private string DeriveKey(string password)
         {
             password = (string)ConcatThree("SALT_PREFIX_PLACEHOLDER", password, "SALT_SUFFIX_PLACEHOLDER");
-            return (string)ToHexString(HashBytes(new MD5CryptoServiceProvider(), GetBytes3(GetDefaultEncoding(), password)));
+            return (string)ToHexString(HashBytes(new MD5CryptoServiceProvider(), GetBytes(GetDefaultEncoding(), password)));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -168,7 +168,7 @@ namespace Crypto
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetBytes3(object encoding, object value)
+        internal static object GetBytes(object encoding, object value)
         {
             return ((Encoding)encoding).GetBytes((string)value);
         }

@@ -11,7 +11,7 @@ namespace Encryption
         private Encoding encoding;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string HashKey(string s) => (string)ReplaceText(ToHexString(new MD5CryptoServiceProvider().ComputeHash((byte[])GetBytes4(encoding, s))), "-", "");
+        private string HashKey(string s) => (string)ReplaceText(ToHexString(new MD5CryptoServiceProvider().ComputeHash((byte[])GetBytes(encoding, s))), "-", "");
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public string EncryptDes(string s, string ad) {
@@ -27,10 +27,10 @@ namespace Encryption
             //系统密钥
             ae = HashKey(ad);
             af = new DESCryptoServiceProvider();
-            SetKey(af, GetBytes4(encoding, Substring2(ae, 10, 8)));
-            SetIV(af, GetBytes4(encoding, Substring2(ae, 2, 8)));
+            SetKey(af, GetBytes(encoding, Substring(ae, 10, 8)));
+            SetIV(af, GetBytes(encoding, Substring(ae, 2, 8)));
             //DESCryptoServiceProvider
-            ag = (ICryptoTransform)CreateEncryptor2(af, GetKey(af), GetIV(af));
+            ag = (ICryptoTransform)CreateEncryptor(af, GetKey(af), GetIV(af));
             //Stream
             MemoryStream ak = new MemoryStream();
             CryptoStream al = new CryptoStream(ak, ag, CryptoStreamMode.Write);
@@ -55,9 +55,9 @@ namespace Encryption
             af = HashKey(ad);
             //DESCryptoServiceProvider
             ag = new DESCryptoServiceProvider();
-            SetKey(ag, GetBytes4(encoding, Substring2(af, 10, 8)));
-            ag.IV = (byte[])GetBytes4(encoding, Substring2(af, 2, 8));
-            ah = (ICryptoTransform)CreateDecryptor2(ag, GetKey(ag), GetIV(ag));
+            SetKey(ag, GetBytes(encoding, Substring(af, 10, 8)));
+            ag.IV = (byte[])GetBytes(encoding, Substring(af, 2, 8));
+            ah = (ICryptoTransform)CreateDecryptor(ag, GetKey(ag), GetIV(ag));
             ai = new MemoryStream();
             aj = new CryptoStream(ai, ah, CryptoStreamMode.Write);
             try {
@@ -94,7 +94,7 @@ namespace Encryption
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public string EncryptRc2(string s, string ad) {
-            byte[] ae = (byte[])GetBytes4(encoding, s);
+            byte[] ae = (byte[])GetBytes(encoding, s);
             return (string)ToBase64(EncryptRc2Bytes(ae, ad));
         }
 
@@ -106,8 +106,8 @@ namespace Encryption
             //系统密钥
             ae = HashKey(ad);
             af = new RC2CryptoServiceProvider();
-            SetKey(af, GetBytes4(encoding, Substring2(ae, 10, 16)));
-            SetIV(af, GetBytes4(encoding, Substring2(ae, 2, 8)));
+            SetKey(af, GetBytes(encoding, Substring(ae, 10, 16)));
+            SetIV(af, GetBytes(encoding, Substring(ae, 2, 8)));
             //RC2CryptoServiceProvider
             ag = af.CreateEncryptor((byte[])GetKey(af), (byte[])GetIV(af));
             //Stream
@@ -133,9 +133,9 @@ namespace Encryption
             af = HashKey(ad);
             //RC2CryptoServiceProvider
             ag = new RC2CryptoServiceProvider();
-            ag.Key = (byte[])GetBytes4(encoding, Substring2(af, 10, 16));
-            SetIV(ag, GetBytes4(encoding, Substring2(af, 2, 8)));
-            ah = (ICryptoTransform)CreateDecryptor2(ag, ag.Key, GetIV(ag));
+            ag.Key = (byte[])GetBytes(encoding, Substring(af, 10, 16));
+            SetIV(ag, GetBytes(encoding, Substring(af, 2, 8)));
+            ah = (ICryptoTransform)CreateDecryptor(ag, ag.Key, GetIV(ag));
             ai = new MemoryStream();
             aj = new CryptoStream(ai, ah, CryptoStreamMode.Write);
             try {
@@ -183,7 +183,7 @@ namespace Encryption
         public string Decrypt(string s) => s;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetBytes4(object s, object ad) => ((Encoding)s).GetBytes((string)ad);
+        internal static object GetBytes(object s, object ad) => ((Encoding)s).GetBytes((string)ad);
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object ToHexString(object s) {
@@ -199,7 +199,7 @@ namespace Encryption
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object Substring2(object s, int ad, int ae) => ((string)s).Substring(ad, ae);
+        internal static object Substring(object s, int ad, int ae) => ((string)s).Substring(ad, ae);
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void SetKey(object s, object ad) => ((SymmetricAlgorithm)s).Key = (byte[])ad;
@@ -214,7 +214,7 @@ namespace Encryption
         internal static object GetIV(object s) => ((SymmetricAlgorithm)s).IV;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object CreateEncryptor2(object s, object ad, object ae) => ((SymmetricAlgorithm)s).CreateEncryptor((byte[])ad, (byte[])ae);
+        internal static object CreateEncryptor(object s, object ad, object ae) => ((SymmetricAlgorithm)s).CreateEncryptor((byte[])ad, (byte[])ae);
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void WriteBytes(object s, object ad, int ae, int af) => ((Stream)s).Write((byte[])ad, ae, af);
@@ -226,7 +226,7 @@ namespace Encryption
         internal static object ToByteArray(object s) => ((MemoryStream)s).ToArray();
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object CreateDecryptor2(object s, object ad, object ae) => ((SymmetricAlgorithm)s).CreateDecryptor((byte[])ad, (byte[])ae);
+        internal static object CreateDecryptor(object s, object ad, object ae) => ((SymmetricAlgorithm)s).CreateDecryptor((byte[])ad, (byte[])ae);
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object FromBase64(object s) {

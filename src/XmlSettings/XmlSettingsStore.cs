@@ -47,10 +47,10 @@ namespace XmlSettings
 			}
 			else
 			{
-				XmlDeclaration declaration = (XmlDeclaration)XmlSettingsStore.CreateXmlDeclaration2(document, "1.0", "utf-8", null);
-				XmlSettingsStore.AppendChild2(document, declaration);
-				XmlElement xmlNode = (XmlElement)XmlSettingsStore.CreateElement2(document, "", this.rootName, null);
-				XmlSettingsStore.AppendChild2(document, xmlNode);
+				XmlDeclaration declaration = (XmlDeclaration)XmlSettingsStore.CreateXmlDeclaration(document, "1.0", "utf-8", null);
+				XmlSettingsStore.AppendChild(document, declaration);
+				XmlElement xmlNode = (XmlElement)XmlSettingsStore.CreateElement(document, "", this.rootName, null);
+				XmlSettingsStore.AppendChild(document, xmlNode);
 			}
 			this.Document = document;
 		}
@@ -170,7 +170,7 @@ namespace XmlSettings
 			XmlNode xmlNode2 = this.Document.SelectSingleNode((string)XmlSettingsStore.ConcatPath(this.rootName, "/", s));
 			if (xmlNode2 != null)
 			{
-				XmlSettingsStore.RemoveChild2(xmlNode2, xmlNode);
+				XmlSettingsStore.RemoveChild(xmlNode2, xmlNode);
 			}
 		}
 
@@ -193,10 +193,10 @@ namespace XmlSettings
 				XmlNode xmlNode = (XmlNode)XmlSettingsStore.SelectNode(this.Document, this.rootName + "/" + s);
 				if (xmlNode == null)
 				{
-					xmlNode = (XmlNode)XmlSettingsStore.CreateElement2(this.Document, null, s, null);
+					xmlNode = (XmlNode)XmlSettingsStore.CreateElement(this.Document, null, s, null);
 					((XmlNode)XmlSettingsStore.GetDocumentElement(this.Document)).AppendChild(xmlNode);
 				}
-				xmlNode2 = (XmlNode)XmlSettingsStore.CreateElement2(this.Document, null, ad, null);
+				xmlNode2 = (XmlNode)XmlSettingsStore.CreateElement(this.Document, null, ad, null);
 				XmlSettingsStore.SetInnerText(xmlNode2, ae);
 				xmlNode.AppendChild(xmlNode2);
 			}
@@ -243,17 +243,17 @@ namespace XmlSettings
 			((XmlDeclaration)s).Encoding = (string)ad;
 		}
 
-		internal static object CreateXmlDeclaration2(object s, object ad, object ae, object af)
+		internal static object CreateXmlDeclaration(object s, object ad, object ae, object af)
 		{
 			return ((XmlDocument)s).CreateXmlDeclaration((string)ad, (string)ae, (string)af);
 		}
 
-		internal static object AppendChild2(object s, object ad)
+		internal static object AppendChild(object s, object ad)
 		{
 			return ((XmlNode)s).AppendChild((XmlNode)ad);
 		}
 
-		internal static object CreateElement2(object s, object ad, object ae, object af)
+		internal static object CreateElement(object s, object ad, object ae, object af)
 		{
 			return ((XmlDocument)s).CreateElement((string)ad, (string)ae, (string)af);
 		}
@@ -293,7 +293,7 @@ namespace XmlSettings
 			return string.Concat((string)s, (string)ad, (string)ae);
 		}
 
-		internal static object RemoveChild2(object s, object ad)
+		internal static object RemoveChild(object s, object ad)
 		{
 			return ((XmlNode)s).RemoveChild((XmlNode)ad);
 		}
