@@ -18,7 +18,7 @@ namespace ScriptScheduling
         List<string[]> scripts = new List<string[]>();
         List<long> firedMinutes = new List<long>();
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void Start2()
+        public void Start()
         {
             scripts.Clear();
             foreach (string str in ScriptLines)

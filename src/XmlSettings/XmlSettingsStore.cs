@@ -10,7 +10,7 @@ namespace XmlSettings
 		{
 			this.rootName = "options";
 			// Starts true, so every set call writes the whole file at once; clear it to batch
-			// changes and call Save2 yourself.
+			// changes and call Save yourself.
 			this.IsDirty = true;
 			this.filePath = s;
 			this.LoadOrCreateDocument();
@@ -21,7 +21,7 @@ namespace XmlSettings
 			return this.filePath;
 		}
 
-		public void Save2()
+		public void Save()
 		{
 			XmlSettingsStore.SaveDocument(this.Document, this.filePath);
 		}
@@ -210,7 +210,7 @@ namespace XmlSettings
 			{
 				return;
 			}
-			this.Save2();
+			this.Save();
 		}
 
 		internal static void SaveDocument(object s, object ad)

@@ -49,7 +49,7 @@ public class SchedulingTests
         scheduler.ScriptTriggered += name => { lock (fired) fired.Add(name); first.Set(); };
         try
         {
-            scheduler.Start2();
+            scheduler.Start();
             Assert.Equal(10000, timer.Interval);
             Assert.True(timer.Enabled);
             timer.Interval = 50;
@@ -67,7 +67,7 @@ public class SchedulingTests
         var timer = new System.Timers.Timer();
         var scheduler = new ScriptScheduler { PollTimer = timer, Logger = new TextLog() };
         scheduler.ScriptLines.Add("lonely");
-        try { scheduler.Start2(); Assert.True(timer.Enabled); }
+        try { scheduler.Start(); Assert.True(timer.Enabled); }
         finally { timer.Stop(); }
         Assert.Equal(new[] { "Started, ScriptCount:1" }, scheduler.Logger.Lines.Select(l => l[1]));
     }

@@ -79,7 +79,7 @@ public class SettingsTests
             Assert.Equal("", store.GetString("A", "x"));
             Assert.Equal("2", store.GetString("A", "y"));
             Assert.Equal("1", new XmlSettingsStore(path).GetString("A", "x"));
-            store.Save2();
+            store.Save();
             Assert.Equal("", new XmlSettingsStore(path).GetString("A", "x"));
         }
     }
@@ -96,7 +96,7 @@ public class SettingsTests
             store.SetInt("A", "n", 1);
             store.SetInt("A", "n", 2);
             Assert.Equal("", new XmlSettingsStore(path).GetString("A", "n"));
-            store.Save2();
+            store.Save();
             Assert.Equal(2, new XmlSettingsStore(path).GetInt("A", "n"));
             Assert.Contains("encoding=\"utf-8\"", File.ReadAllText(path));
         }

@@ -84,7 +84,7 @@ namespace App.Data
             {
                 XmlSettingsStore settings = Bootstrapper.SharedState;
                 string productName = Application.ProductName;
-                // Dirty is cleared before the edits and set just before Save2, so the edits below
+                // Dirty is cleared before the edits and set just before Save, so the edits below
                 // count as one change that is written once.
                 settings.IsDirty = false;
                 // Stamp format example: 2024-03-05 14:07:09 (24-hour clock, local time).
@@ -104,7 +104,7 @@ namespace App.Data
                     settings.RemoveValue(productName, "sn");
                 }
                 settings.IsDirty = true;
-                settings.Save2();//保存
+                settings.Save();//保存
             }
             catch 
             {
@@ -249,7 +249,7 @@ namespace App.Data
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void SaveIni(object s)
         {
-            ((XmlSettings.XmlSettingsStore)s).Save2();
+            ((XmlSettings.XmlSettingsStore)s).Save();
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static DialogResult ShowWarning(object s, object ad, MessageBoxButtons ae, MessageBoxIcon af)
