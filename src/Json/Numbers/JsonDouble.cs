@@ -78,7 +78,7 @@ namespace Json.Numbers
             return Value.CompareTo(s.Value);
         }
 
-        public int CompareTo2(JsonDouble s)
+        public int CompareToJson(JsonDouble s)
         {
             // The cast to JsonDouble sends this comparison through the overloaded operator, which
             // treats null by reference.
@@ -96,7 +96,7 @@ namespace Json.Numbers
             return false;
         }
 
-        public bool Equals2(JsonDouble s)
+        public bool EqualsJson(JsonDouble s)
         {
             if (s != (JsonDouble)null) return Value == s.Value;
             return false;
@@ -110,7 +110,7 @@ namespace Json.Numbers
             // Only another JsonDouble can be equal here, even when some other IDoubleValue holds
             // the same number.
             if (s.GetType() != GetType()) return false;
-            return Equals2((JsonDouble)s);
+            return EqualsJson((JsonDouble)s);
         }
 
         public static bool AreEqual(JsonDouble s, JsonDouble ad)
