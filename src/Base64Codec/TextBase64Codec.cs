@@ -12,54 +12,54 @@ namespace Base64Codec
             TextEncoding = Encoding.UTF8;
         }
 
-        public TextBase64Codec(Encoding s)
+        public TextBase64Codec(Encoding encoding)
         {
-            TextEncoding = s;
+            TextEncoding = encoding;
         }
 
-        public string DecodeText(string s)
+        public string TextToBase64(string text)
         {
-            string ad;
+            string result;
             // Produces the Base64 form of the text's bytes under TextEncoding; if the conversion
             // throws, the input comes back unchanged.
-            var ae = TextEncoding.GetBytes(s);
+            var bytes = TextEncoding.GetBytes(text);
             try
             {
-                ad = ConvertToBase64(ae);
+                result = ConvertToBase64(bytes);
             }
             catch
             {
-                ad = s;
+                result = text;
             }
-            return ad;
+            return result;
         }
 
 
-        public string EncodeText(string s)
+        public string Base64ToText(string base64)
         {
             // FromBase64String runs outside the try, so malformed Base64 throws to the caller
             // rather than returning the input.
-            byte[] ae = Convert.FromBase64String(s);
+            byte[] bytes = Convert.FromBase64String(base64);
             try
             {
                 // Reads the decoded bytes back as text using the same TextEncoding, so both
                 // directions must share one encoding.
-                return TextEncoding.GetString(ae);
+                return TextEncoding.GetString(bytes);
             }
             catch
             {
-                return s;
+                return base64;
             }
         }
 
-        public string BytesToBase64(byte[] s)
+        public string BytesToBase64(byte[] bytes)
         {
-            return Convert.ToBase64String(s);
+            return Convert.ToBase64String(bytes);
         }
 
-        public byte[] Base64ToBytes(string s)
+        public byte[] Base64ToBytes(string base64)
         {
-            return Convert.FromBase64String(s);
+            return Convert.FromBase64String(base64);
         }
 
         static string ConvertToBase64(byte[] byteArrayIn)

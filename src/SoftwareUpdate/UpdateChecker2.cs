@@ -52,7 +52,7 @@ namespace SoftwareUpdate
             TextHttpClient httpClient = new TextHttpClient(Encoding.UTF8);
             string serverUrl = (string)Bootstrapper.Settings.Decrypt("RAQ2PqU2SZQzlqHCgtHry/CU/VoP+sGUpShQhAzaUfUMolwTyBhkrvqop0Sc/ivvWzOGLtRtQ38HQq2UfJBbdlCw==");
             ModelBase licenseInfo = (ModelBase)MainProgram.UpdateService.GetLicenseInfo();
-            string encoded = (string)new TextBase64Codec(Encoding.UTF8).DecodeText(clientId + "|" + licenseInfo.Label + "|" + licenseInfo.Position.ToString());
+            string encoded = (string)new TextBase64Codec(Encoding.UTF8).TextToBase64(clientId + "|" + licenseInfo.Label + "|" + licenseInfo.Position.ToString());
             string request = "str=" + Uri.EscapeDataString(string.Concat(new string[] { "P4|", Application.ProductName.ToUpper(), "|", Application.ProductVersion.ToString(), "|", encoded }));
             ModelBase response = (ModelBase)httpClient.Post(serverUrl, request);
             if (response.Position != 1) { return; }

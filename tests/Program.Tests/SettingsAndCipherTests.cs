@@ -205,12 +205,12 @@ public class CodecTests
     public void TextBase64Codec_converts_both_ways()
     {
         var codec = new TextBase64Codec();
-        Assert.Equal("5L2g5aW9IGE=", codec.DecodeText("你好 a"));
-        Assert.Equal("你好 a", codec.EncodeText("5L2g5aW9IGE="));
+        Assert.Equal("5L2g5aW9IGE=", codec.TextToBase64("你好 a"));
+        Assert.Equal("你好 a", codec.Base64ToText("5L2g5aW9IGE="));
         var utf16 = new TextBase64Codec(Encoding.Unicode);
-        Assert.Equal("YE99WQ==", utf16.DecodeText("你好"));
-        Assert.Equal("你好", utf16.EncodeText("YE99WQ=="));
-        Assert.Throws<FormatException>(() => codec.EncodeText("%%%"));
+        Assert.Equal("YE99WQ==", utf16.TextToBase64("你好"));
+        Assert.Equal("你好", utf16.Base64ToText("YE99WQ=="));
+        Assert.Throws<FormatException>(() => codec.Base64ToText("%%%"));
     }
 
     [Theory]
