@@ -9,7 +9,7 @@ namespace CipherWrappers
 
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public static string CipherWithKey(string text, string key) => new Hashing.HashService().Hash(text, key);
+		public static string CipherWithKey(string text, string mode) => new Hashing.HashService().Hash(text, mode);
 
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -21,11 +21,11 @@ namespace CipherWrappers
 
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public static string CodecWithSalt(string text, string key, string salt) => new Crypto.SymmetricCipher().Encrypt(text, key, salt);
+		public static string CodecWithSalt(string text, string key, string mode) => new Crypto.SymmetricCipher().Encrypt(text, key, mode);
 
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public static string CodecWithIv(string text, string key, string iv) => new Crypto.SymmetricCipher().Decrypt(text, key, iv);
+		public static string CodecWithIv(string text, string key, string mode) => new Crypto.SymmetricCipher().Decrypt(text, key, mode);
 
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -11,163 +11,161 @@ namespace Encryption
         private Encoding encoding;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string HashKey(string s) => (string)ReplaceText(ToHexString(new MD5CryptoServiceProvider().ComputeHash((byte[])GetBytes(encoding, s))), "-", "");
+        private string HashKey(string key) => (string)ReplaceText(ToHexString(new MD5CryptoServiceProvider().ComputeHash((byte[])GetBytes(encoding, key))), "-", "");
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public string EncryptDes(string s, string ad) {
-            byte[] ae = encoding.GetBytes(s);
-            return (string)ToBase64(EncryptDesBytes(ae, ad));
+        public string EncryptDes(string text, string key) {
+            return (string)ToBase64(EncryptDesBytes(encoding.GetBytes(text), key));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public byte[] EncryptDesBytes(byte[] s, string ad) {
-            string ae;
-            DESCryptoServiceProvider af;
-            ICryptoTransform ag;
+        public byte[] EncryptDesBytes(byte[] data, string key) {
+            string keyHash;
+            DESCryptoServiceProvider provider;
+            ICryptoTransform transform;
             //系统密钥
-            ae = HashKey(ad);
-            af = new DESCryptoServiceProvider();
-            SetKey(af, GetBytes(encoding, Substring(ae, 10, 8)));
-            SetIV(af, GetBytes(encoding, Substring(ae, 2, 8)));
+            keyHash = HashKey(key);
+            provider = new DESCryptoServiceProvider();
+            SetKey(provider, GetBytes(encoding, Substring(keyHash, 10, 8)));
+            SetIV(provider, GetBytes(encoding, Substring(keyHash, 2, 8)));
             //DESCryptoServiceProvider
-            ag = (ICryptoTransform)CreateEncryptor(af, GetKey(af), GetIV(af));
+            transform = (ICryptoTransform)CreateEncryptor(provider, GetKey(provider), GetIV(provider));
             //Stream
-            MemoryStream ak = new MemoryStream();
-            CryptoStream al = new CryptoStream(ak, ag, CryptoStreamMode.Write);
-            WriteBytes(al, s, 0, s.Length);
+            MemoryStream output = new MemoryStream();
+            CryptoStream crypto = new CryptoStream(output, transform, CryptoStreamMode.Write);
+            WriteBytes(crypto, data, 0, data.Length);
             //关闭保存
-            FlushStream(al);
-            al.Close();
+            FlushStream(crypto);
+            crypto.Close();
             //保存
-            return (byte[])ToByteArray(ak);
+            return (byte[])ToByteArray(output);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public Json.Nodes.ObjectNode DecryptDesBytes(byte[] s, string ad) {
-            Json.Nodes.ObjectNode ae;
-            string af;
-            DESCryptoServiceProvider ag;
-            ICryptoTransform ah;
-            MemoryStream ai;
-            CryptoStream aj;
-            ae = new Json.Nodes.ObjectNode();
+        public Json.Nodes.ObjectNode DecryptDesBytes(byte[] data, string key) {
+            Json.Nodes.ObjectNode result;
+            string keyHash;
+            DESCryptoServiceProvider provider;
+            ICryptoTransform transform;
+            MemoryStream output;
+            CryptoStream crypto;
+            result = new Json.Nodes.ObjectNode();
             //系统密钥
-            af = HashKey(ad);
+            keyHash = HashKey(key);
             //DESCryptoServiceProvider
-            ag = new DESCryptoServiceProvider();
-            SetKey(ag, GetBytes(encoding, Substring(af, 10, 8)));
-            ag.IV = (byte[])GetBytes(encoding, Substring(af, 2, 8));
-            ah = (ICryptoTransform)CreateDecryptor(ag, GetKey(ag), GetIV(ag));
-            ai = new MemoryStream();
-            aj = new CryptoStream(ai, ah, CryptoStreamMode.Write);
+            provider = new DESCryptoServiceProvider();
+            SetKey(provider, GetBytes(encoding, Substring(keyHash, 10, 8)));
+            provider.IV = (byte[])GetBytes(encoding, Substring(keyHash, 2, 8));
+            transform = (ICryptoTransform)CreateDecryptor(provider, GetKey(provider), GetIV(provider));
+            output = new MemoryStream();
+            crypto = new CryptoStream(output, transform, CryptoStreamMode.Write);
             try {
-                WriteBytes(aj, s, 0, s.Length);
-                FlushStream(aj);
-                aj.Close();
-                ae.Value = ToByteArray(ai);
-                ae.Description = "解密成功";
-                ae.IsLocked = true;
+                WriteBytes(crypto, data, 0, data.Length);
+                FlushStream(crypto);
+                crypto.Close();
+                result.Value = ToByteArray(output);
+                result.Description = "解密成功";
+                result.IsLocked = true;
             } catch {
-                ae.Description = "解密失败";
-                return ae;
+                result.Description = "解密失败";
+                return result;
             }
-            return ae;
+            return result;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public Json.Strings.StringNode DecryptDes(string s, string ad) {
-            Json.Strings.StringNode ae = new Json.Strings.StringNode();
-            Json.Nodes.ObjectNode af;
+        public Json.Strings.StringNode DecryptDes(string text, string key) {
+            Json.Strings.StringNode result = new Json.Strings.StringNode();
+            Json.Nodes.ObjectNode decrypted;
             try {
-                af = DecryptDesBytes((byte[])FromBase64(s), ad);
+                decrypted = DecryptDesBytes((byte[])FromBase64(text), key);
             } catch {
-                ae.Description = "解密失败";
-                return ae;
+                result.Description = "解密失败";
+                return result;
             }
-            ae.IsLocked = af.IsLocked;
-            ae.Description = af.Description;
-            if (ae.IsLocked) {
-                ae.Text = (string)GetText(encoding, (byte[])af.Value);
+            result.IsLocked = decrypted.IsLocked;
+            result.Description = decrypted.Description;
+            if (result.IsLocked) {
+                result.Text = (string)GetText(encoding, (byte[])decrypted.Value);
             }
-            return ae;
+            return result;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public string EncryptRc2(string s, string ad) {
-            byte[] ae = (byte[])GetBytes(encoding, s);
-            return (string)ToBase64(EncryptRc2Bytes(ae, ad));
+        public string EncryptRc2(string text, string key) {
+            return (string)ToBase64(EncryptRc2Bytes((byte[])GetBytes(encoding, text), key));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public byte[] EncryptRc2Bytes(byte[] s, string ad) {
-            string ae;
-            RC2CryptoServiceProvider af;
-            ICryptoTransform ag;
+        public byte[] EncryptRc2Bytes(byte[] data, string key) {
+            string keyHash;
+            RC2CryptoServiceProvider provider;
+            ICryptoTransform transform;
             //系统密钥
-            ae = HashKey(ad);
-            af = new RC2CryptoServiceProvider();
-            SetKey(af, GetBytes(encoding, Substring(ae, 10, 16)));
-            SetIV(af, GetBytes(encoding, Substring(ae, 2, 8)));
+            keyHash = HashKey(key);
+            provider = new RC2CryptoServiceProvider();
+            SetKey(provider, GetBytes(encoding, Substring(keyHash, 10, 16)));
+            SetIV(provider, GetBytes(encoding, Substring(keyHash, 2, 8)));
             //RC2CryptoServiceProvider
-            ag = af.CreateEncryptor((byte[])GetKey(af), (byte[])GetIV(af));
+            transform = provider.CreateEncryptor((byte[])GetKey(provider), (byte[])GetIV(provider));
             //Stream
-            MemoryStream ak = new MemoryStream();
-            CryptoStream al = new CryptoStream(ak, ag, CryptoStreamMode.Write);
-            WriteBytes(al, s, 0, s.Length);
-            al.FlushFinalBlock();
-            al.Close();
+            MemoryStream output = new MemoryStream();
+            CryptoStream crypto = new CryptoStream(output, transform, CryptoStreamMode.Write);
+            WriteBytes(crypto, data, 0, data.Length);
+            crypto.FlushFinalBlock();
+            crypto.Close();
             //保存
-            return (byte[])ToByteArray(ak);
+            return (byte[])ToByteArray(output);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public Json.Nodes.ObjectNode DecryptRc2Bytes(byte[] s, string ad) {
-            Json.Nodes.ObjectNode ae;
-            string af;
-            RC2CryptoServiceProvider ag;
-            ICryptoTransform ah;
-            MemoryStream ai;
-            CryptoStream aj;
-            ae = new Json.Nodes.ObjectNode();
+        public Json.Nodes.ObjectNode DecryptRc2Bytes(byte[] data, string key) {
+            Json.Nodes.ObjectNode result;
+            string keyHash;
+            RC2CryptoServiceProvider provider;
+            ICryptoTransform transform;
+            MemoryStream output;
+            CryptoStream crypto;
+            result = new Json.Nodes.ObjectNode();
             //系统密钥
-            af = HashKey(ad);
+            keyHash = HashKey(key);
             //RC2CryptoServiceProvider
-            ag = new RC2CryptoServiceProvider();
-            ag.Key = (byte[])GetBytes(encoding, Substring(af, 10, 16));
-            SetIV(ag, GetBytes(encoding, Substring(af, 2, 8)));
-            ah = (ICryptoTransform)CreateDecryptor(ag, ag.Key, GetIV(ag));
-            ai = new MemoryStream();
-            aj = new CryptoStream(ai, ah, CryptoStreamMode.Write);
+            provider = new RC2CryptoServiceProvider();
+            provider.Key = (byte[])GetBytes(encoding, Substring(keyHash, 10, 16));
+            SetIV(provider, GetBytes(encoding, Substring(keyHash, 2, 8)));
+            transform = (ICryptoTransform)CreateDecryptor(provider, provider.Key, GetIV(provider));
+            output = new MemoryStream();
+            crypto = new CryptoStream(output, transform, CryptoStreamMode.Write);
             try {
-                WriteBytes(aj, s, 0, s.Length);
-                aj.FlushFinalBlock();
-                CloseStream(aj);
-                ae.Value = ai.ToArray();
-                ae.Description = "解密成功";
-                ae.IsLocked = true;
+                WriteBytes(crypto, data, 0, data.Length);
+                crypto.FlushFinalBlock();
+                CloseStream(crypto);
+                result.Value = output.ToArray();
+                result.Description = "解密成功";
+                result.IsLocked = true;
             } catch {
-                ae.Description = "解密失败";
-                return ae;
+                result.Description = "解密失败";
+                return result;
             }
-            return ae;
+            return result;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public Json.Strings.StringNode DecryptRc2(string s, string ad) {
-            Json.Strings.StringNode ae = new Json.Strings.StringNode();
-            Json.Nodes.ObjectNode af;
+        public Json.Strings.StringNode DecryptRc2(string text, string key) {
+            Json.Strings.StringNode result = new Json.Strings.StringNode();
+            Json.Nodes.ObjectNode decrypted;
             try {
-                af = DecryptRc2Bytes((byte[])FromBase64(s), ad);
+                decrypted = DecryptRc2Bytes((byte[])FromBase64(text), key);
             } catch {
-                ae.Description = "解密失败";
-                return ae;
+                result.Description = "解密失败";
+                return result;
             }
-            ae.IsLocked = af.IsLocked;
-            ae.Description = af.Description;
-            if (ae.IsLocked) {
-                ae.Text = (string)GetText(encoding, (byte[])af.Value);
+            result.IsLocked = decrypted.IsLocked;
+            result.Description = decrypted.Description;
+            if (result.IsLocked) {
+                result.Text = (string)GetText(encoding, (byte[])decrypted.Value);
             }
-            return ae;
+            return result;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
