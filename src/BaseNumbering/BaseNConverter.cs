@@ -19,10 +19,10 @@ namespace BaseNumbering
             radix = digits.Length + 1;
         }
 
-        public BaseNConverter(bool s)
+        public BaseNConverter(bool mixedCase)
         {
             digits = "";
-            if (s)
+            if (mixedCase)
             {
                 digits = "123456789abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ";
             }
@@ -35,15 +35,15 @@ namespace BaseNumbering
             radix = digits.Length + 1;
         }
 
-        public BaseNConverter(string s)
+        public BaseNConverter(string alphabet)
         {
             digits = "";
-            if (s.Length < 1)
+            if (alphabet.Length < 1)
             {
                 // An empty alphabet is replaced by "1", giving radix 2.
-                s = "1";
+                alphabet = "1";
             }
-            digits = s;
+            digits = alphabet;
             radix = digits.Length + 1;
         }
 
@@ -52,110 +52,109 @@ namespace BaseNumbering
             get { return radix; }
         }
 
-        private String DigitAt(int s)
+        private String DigitAt(int value)
         {
-            String ad = digits;
-            if (s == 0)
+            if (value == 0)
                 return "0";
             // A value at or beyond the radix has no digit and is shown as "!".
-            if (s >= radix)
+            if (value >= radix)
                 return "!";
-            return ad.Substring(s - 1, 1);
+            return digits.Substring(value - 1, 1);
         }
 
-        private string DigitValue(String s)
+        private string DigitValue(String digit)
         {
-            string ad = null;
+            string result = null;
             // Characters not in the alphabet, including "0", map to value 0.
-            int ae = (digits.IndexOf(s) + 1);
-            if (ae != 0)
+            int value = (digits.IndexOf(digit) + 1);
+            if (value != 0)
             {
-                ad = ae.ToString();
+                result = value.ToString();
             }
             else
             {
-                ad = "0";
+                result = "0";
             }
-            return ad;
+            return result;
         }
 
-        public long ParseValue(string s)
+        public long ParseValue(string text)
         {
-            string ad = null;
-            int ae = 0;
-            string af = null;
-            double ag = 0;
-            s = s.Trim();
-            ad = "";
-            ae = 0;
-            if (s == "")
+            string digit = null;
+            int value = 0;
+            string result = null;
+            double sum = 0;
+            text = text.Trim();
+            digit = "";
+            value = 0;
+            if (text == "")
             {
-                af = "0";
+                result = "0";
             }
             else
             {
                 // Walks from the rightmost character, weighting each by radix to the power of its
                 // position. With radix 36, "A1" gives 10*36 + 1 = 361.
-                for (int ah = 0, loopTo1 = s.Length - 1; ah <= loopTo1; ah++)
+                for (int position = 0, loopTo1 = text.Length - 1; position <= loopTo1; position++)
                 {
-                    ad = (s).Substring(s.Length - (ah + 1), 1);
-                    ae = Convert.ToInt32(DigitValue(ad));
+                    digit = text.Substring(text.Length - (position + 1), 1);
+                    value = Convert.ToInt32(DigitValue(digit));
                     // Sums in double, so very large values can lose precision before the final
                     // conversion to long.
-                    ag = (ag + ae * Power(radix, ah));
+                    sum = (sum + value * Power(radix, position));
                 }
-                af = ag.ToString("0");
+                result = sum.ToString("0");
             }
-            return Convert.ToInt64(af);
+            return Convert.ToInt64(result);
         }
 
-        public String FormatValue(long s)
+        public String FormatValue(long value)
         {
-            long ad = s, ae = 0;
-            string af = "";
-            int ag = 0;
+            long rest = value, quotient = 0;
+            string result = "";
+            int topPosition = 0;
             // Finds the highest position whose quotient is below the radix; that is the number of
             // digits minus one.
-            for (int ah = 0; ah <= 100; ah++)
+            for (int position = 0; position <= 100; position++)
             {
-                ae = (long)(ad / Power(radix, ah));
-                if (ae < radix)
+                quotient = (long)(rest / Power(radix, position));
+                if (quotient < radix)
                 {
-                    ag = ah;
+                    topPosition = position;
                     break;
                 }
             }
-            for (int ai = ag; ai > 0; ai--)
+            for (int position = topPosition; position > 0; position--)
             {
-                ae = (int)(ad / Power(radix, ai));
-                if (ae != 0)
+                quotient = (int)(rest / Power(radix, position));
+                if (quotient != 0)
                 {
-                    af = af + DigitAt(ToInt32Value(ae));
-                    ad = (ad - (ae * ToInt64FromDouble(Power(radix, ai))));
+                    result = result + DigitAt(ToInt32Value(quotient));
+                    rest = (rest - (quotient * ToInt64FromDouble(Power(radix, position))));
                 }
                 else
                 {
-                    af = af + "0";
+                    result = result + "0";
                 }
             }
             // Whatever remains after the higher positions is the lowest digit.
-            af = af + DigitAt(ToInt32Value(ad));
-            return af;
+            result = result + DigitAt(ToInt32Value(rest));
+            return result;
         }
 
-        static double Power(double s, double ad)
+        static double Power(double x, double y)
         {
-            return Math.Pow(s, ad);
+            return Math.Pow(x, y);
         }
 
-        static int ToInt32Value(long s)
+        static int ToInt32Value(long value)
         {
-            return Convert.ToInt32(s);
+            return Convert.ToInt32(value);
         }
 
-        static long ToInt64FromDouble(double s)
+        static long ToInt64FromDouble(double value)
         {
-            return Convert.ToInt64(s);
+            return Convert.ToInt64(value);
         }
 
     }

@@ -7,49 +7,48 @@ namespace IpAddressing
         /// <summary>
         ///     IP address to Int64
         /// </summary>
-        public Int64 ParseAddress(String s)
+        public Int64 ParseAddress(String address)
         {
-            Int64 ad = -1;
-            String[] ae = s.Split(".".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
-            Int64 af = default(Int64), ag = default(Int64), ah = default(Int64), ai = default(Int64);
-            if (ae.Length == 4)
+            Int64 result = -1;
+            String[] parts = address.Split(".".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+            Int64 firstValue = default(Int64), secondValue = default(Int64), thirdValue = default(Int64), fourthValue = default(Int64);
+            if (parts.Length == 4)
             {
-                af = (Convert.ToInt64(ae[0]) * 256 * 256 * 256);
-                ag = (Convert.ToInt64(ae[1]) * 256 * 256);
-                ah = (Convert.ToInt64(ae[2]) * 256);
-                ai = Convert.ToInt64(ae[3]);
-                ad = af + ag + ah + ai;
+                firstValue = (Convert.ToInt64(parts[0]) * 256 * 256 * 256);
+                secondValue = (Convert.ToInt64(parts[1]) * 256 * 256);
+                thirdValue = (Convert.ToInt64(parts[2]) * 256);
+                fourthValue = Convert.ToInt64(parts[3]);
+                result = firstValue + secondValue + thirdValue + fourthValue;
             }
-            return ad;
+            return result;
         }
 
         /// <summary>
         ///     Int64 to IP address
         /// </summary>
-        public String FormatAddress(Int64 s)
+        public String FormatAddress(Int64 value)
         {
-            Int64 ad = 0, ae = 0, af = 0, ag = 0;
-            Int64 ah = 0;
-            Int64 ai = s;
-            ad = ai / 16777216;
+            Int64 first = 0, rest = 0, second = 0, secondValue = 0;
+            Int64 third = 0;
+            first = value / 16777216;
             // A quotient of 256 is pulled down to 255, and the excess moves into the lower parts.
-            if (ad == 256)
-                ad--;
-            ae = (ai - (ad * 256 * 256 * 256));
-            af = ae / 65536;
-            if (af == 256)
+            if (first == 256)
+                first--;
+            rest = (value - (first * 256 * 256 * 256));
+            second = rest / 65536;
+            if (second == 256)
             {
-                af--;
+                second--;
             }
-            ag = (af * 256 * 256);
-            ah = ((ae - ag)/256);
-            if (ah == 256)
+            secondValue = (second * 256 * 256);
+            third = ((rest - secondValue)/256);
+            if (third == 256)
             {
-                ah--;
+                third--;
             }
             // The last part takes whatever is left after the three higher parts are removed.
-            Int64 aj = (ai - (ad * 256 * 256 * 256) - (af * 256 * 256) - (ah * 256));
-            return ad + "." + af + "." + ah + "." + aj;
+            Int64 fourth = (value - (first * 256 * 256 * 256) - (second * 256 * 256) - (third * 256));
+            return first + "." + second + "." + third + "." + fourth;
         }
     }
 }

@@ -13,42 +13,41 @@ namespace RandomCodes
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public string CreateStampedCode(int s) {
+        public string CreateStampedCode(int length) {
             //14位时间戳 - 20240112114342
             //使用14位时间戳作为流水号的前14位,其余位为随机数字字母
-            if (s < 14) {
-                s = 14;
+            if (length < 14) {
+                length = 14;
             }
-            var rq = GetNow();
-            var sz = rq.ToString("yyyyMMddHHmmss");//年月日时分秒
-            return sz + RandomAlphanumeric(s - 14);
+            var stamp = GetNow().ToString("yyyyMMddHHmmss");//年月日时分秒
+            return stamp + RandomAlphanumeric(length - 14);
         }
 
         /// <summary>
         /// 数字
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public string RandomDigits(int s) => RandomFromAlphabet(s, "0123456789");
+        public string RandomDigits(int length) => RandomFromAlphabet(length, "0123456789");
 
         /// <summary>
         /// 纯字母
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public string RandomLetters(int s) => RandomFromAlphabet(s, "abcdefghijklmnopqrstuvwxyz");
+        public string RandomLetters(int length) => RandomFromAlphabet(length, "abcdefghijklmnopqrstuvwxyz");
 
         /// <summary>
         /// 数字+字母
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public string RandomAlphanumeric(int s) => RandomFromAlphabet(s, "0123456789abcdefghijklmnopqrstuvwxyz");
+        public string RandomAlphanumeric(int length) => RandomFromAlphabet(length, "0123456789abcdefghijklmnopqrstuvwxyz");
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public string RandomFromAlphabet(int s, string ad) {
-            string ae = "";
-            for (int af = 0; af < s; af++) {
-                ae += GetCharAt(ad, NextRandom(RandomSource, 0, GetStringLength(ad))).ToString();
+        public string RandomFromAlphabet(int length, string alphabet) {
+            string result = "";
+            for (int i = 0; i < length; i++) {
+                result += GetCharAt(alphabet, NextRandom(RandomSource, 0, GetStringLength(alphabet))).ToString();
             }
-            return ae;
+            return result;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

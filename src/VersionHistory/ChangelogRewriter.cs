@@ -7,107 +7,105 @@ namespace VersionHistory
     public class ChangelogRewriter
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public string RebaseChangelog(string s, string ad)
+        public string RebaseChangelog(string changelog, string shift)
         {
-            List<string[]> list = this.ShiftVersions(this.ParseHistory(s), ad);
-            return this.FormatHistory(list);
+            return this.FormatHistory(this.ShiftVersions(this.ParseHistory(changelog), shift));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public string BumpVersion(string s, string ad)
+        public string BumpVersion(string version, string shift)
         {
-            Version version = new Version(s);
-            Version version2 = new Version(ad);
-            Version version3;
+            Version current = new Version(version);
+            Version offset = new Version(shift);
+            Version result;
             // Build is -1 when the heading has only major and minor, so the result keeps two
             // parts: "1.2" plus "1.1" gives "2.3".
-            if (GetBuild(version) < 0)
+            if (GetBuild(current) < 0)
             {
-                version3 = new Version(GetMajor(version) + GetMajor(version2), version.Minor + version2.Minor);
+                result = new Version(GetMajor(current) + GetMajor(offset), current.Minor + offset.Minor);
             }
             else
             {
                 // Three parts are added piecewise, for example "1.2.3" plus "0.1.5" gives "1.3.8";
                 // a shift with no build part adds 0 to it. Any revision part is dropped.
-                version3 = new Version(GetMajor(version) + version2.Major, GetMinor(version) + GetMinor(version2), version.Build + Math.Max(GetBuild(version2), 0));
+                result = new Version(GetMajor(current) + offset.Major, GetMinor(current) + GetMinor(offset), current.Build + Math.Max(GetBuild(offset), 0));
             }
-            return version3.ToString();
+            return result.ToString();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private List<string[]> ShiftVersions(List<string[]> hist, string s)
+        private List<string[]> ShiftVersions(List<string[]> hist, string shift)
         {
-            List<string[]> list = hist;
-            for (int i = 0; i < list.Count; i++)
+            for (int i = 0; i < hist.Count; i++)
             {
                 // Headings are rewritten in place, so the parsed list is changed as well as
                 // returned.
-                list[i][0] = this.BumpVersion(list[i][0], s);
+                hist[i][0] = this.BumpVersion(hist[i][0], shift);
             }
-            return list;
+            return hist;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private string FormatHistory(List<string[]> hist)
         {
-            string str = "";
+            string result = "";
             for (int i = 0; i < hist.Count; i++)
             {
                 // Each block is the heading then its notes, each indented four spaces with CRLF
                 // endings and a blank line after.
-                string[] strArray = hist[i][1].Split("\n".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
-                string str2 = "    " + hist[i][0] + "\r\n";
-                for (int j = 0; j < strArray.Length; j++)
+                string[] notes = hist[i][1].Split("\n".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+                string block = "    " + hist[i][0] + "\r\n";
+                for (int j = 0; j < notes.Length; j++)
                 {
-                    str2 = str2 + "    " + strArray[j] + "\r\n";
+                    block = block + "    " + notes[j] + "\r\n";
                 }
-                str = str + str2 + "\r\n";
+                result = result + block + "\r\n";
             }
-            return str;
+            return result;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private List<string[]> ParseHistory(string s)
+        private List<string[]> ParseHistory(string changelog)
         {
             List<string[]> list = new List<string[]>();
             // Carriage returns are dropped and empty lines skipped, so CRLF and LF input parse
             // alike.
-            string[] strArray = s.Replace("\r", "").Split("\n".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
-            string str = "";
-            string str2 = "";
-            for (int i = 0; i < strArray.Length; i++)
+            string[] lines = changelog.Replace("\r", "").Split("\n".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+            string heading = "";
+            string notes = "";
+            for (int i = 0; i < lines.Length; i++)
             {
-                string str3 = strArray[i].Trim();
-                if (this.IsVersion(str3.Trim()))
+                string line = lines[i].Trim();
+                if (this.IsVersion(line.Trim()))
                 {
-                    if (str != "") list.Add(new string[] { str, str2 });
-                    str = str3.Trim();
-                    str2 = "";
+                    if (heading != "") list.Add(new string[] { heading, notes });
+                    heading = line.Trim();
+                    notes = "";
                 }
                 else
                 {
-                    str2 = str2 + str3 + "\n";
+                    notes = notes + line + "\n";
                 }
                 // An entry holds every note line up to the next heading, which closes it; the last
                 // entry, notes or none, is closed at the last line. Notes before any heading are
                 // dropped.
-                if ((str != "") && (i == strArray.Length - 1))
+                if ((heading != "") && (i == lines.Length - 1))
                 {
-                    list.Add(new string[] { str, str2 });
+                    list.Add(new string[] { heading, notes });
                 }
             }
             return list;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private bool IsVersion(string s)
+        private bool IsVersion(string text)
         {
             bool result = false;
             try
             {
                 // The Version constructor accepts two to four numeric parts and throws otherwise,
                 // so a single number like "3" counts as a note.
-                new Version(s);
+                new Version(text);
                 result = true;
             }
             catch
