@@ -6,13 +6,13 @@ namespace XmlSettings
 {
 	public class XmlSettingsStore
 	{
-		public XmlSettingsStore(string s)
+		public XmlSettingsStore(string filePath)
 		{
 			this.rootName = "options";
 			// Starts true, so every set call writes the whole file at once; clear it to batch
 			// changes and call Save yourself.
 			this.IsDirty = true;
-			this.filePath = s;
+			this.filePath = filePath;
 			this.LoadOrCreateDocument();
 		}
 
@@ -37,10 +37,10 @@ namespace XmlSettings
 				// A file may start with its declaration or with none; without one there is no
 				// encoding to change.
 				XmlDeclaration node = XmlSettingsStore.GetFirstChild(document) as XmlDeclaration;
-				object str = node == null ? "utf-8" : XmlSettingsStore.ToLowerText(node.Encoding);
+				object encoding = node == null ? "utf-8" : XmlSettingsStore.ToLowerText(node.Encoding);
 				// Only the in-memory declaration is changed here; the file itself is rewritten as
 				// utf-8 on the next save.
-				if (XmlSettingsStore.StringNotEquals(str, "utf-8"))
+				if (XmlSettingsStore.StringNotEquals(encoding, "utf-8"))
 				{
 					XmlSettingsStore.SetEncoding(node, "utf-8");
 				}
@@ -49,25 +49,25 @@ namespace XmlSettings
 			{
 				XmlDeclaration declaration = (XmlDeclaration)XmlSettingsStore.CreateXmlDeclaration(document, "1.0", "utf-8", null);
 				XmlSettingsStore.AppendChild(document, declaration);
-				XmlElement xmlNode = (XmlElement)XmlSettingsStore.CreateElement(document, "", this.rootName, null);
-				XmlSettingsStore.AppendChild(document, xmlNode);
+				XmlElement root = (XmlElement)XmlSettingsStore.CreateElement(document, "", this.rootName, null);
+				XmlSettingsStore.AppendChild(document, root);
 			}
 			this.Document = document;
 		}
 
-		public string GetString(string s, string ad)
+		public string GetString(string section, string key)
 		{
-			return this.ReadValue(s, ad);
+			return this.ReadValue(section, key);
 		}
 
-		public int GetInt(string s, string ad)
+		public int GetInt(string section, string key)
 		{
 			// Missing or unparsable values give 0 rather than an error.
 			int result = 0;
-			string str = this.ReadValue(s, ad);
+			string text = this.ReadValue(section, key);
 			try
 			{
-				result = XmlSettingsStore.ToInt32(str);
+				result = XmlSettingsStore.ToInt32(text);
 			}
 			catch
 			{
@@ -75,14 +75,14 @@ namespace XmlSettings
 			return result;
 		}
 
-		public bool GetBool(string s, string ad)
+		public bool GetBool(string section, string key)
 		{
 			// Missing text or anything other than True or False gives false.
 			bool result = false;
-			string str = this.ReadValue(s, ad);
+			string text = this.ReadValue(section, key);
 			try
 			{
-				result = XmlSettingsStore.ToBoolean(str);
+				result = XmlSettingsStore.ToBoolean(text);
 			}
 			catch
 			{
@@ -90,14 +90,14 @@ namespace XmlSettings
 			return result;
 		}
 
-		public DateTime GetDateTime(string s, string ad)
+		public DateTime GetDateTime(string section, string key)
 		{
 			// 2000-01-01 is what a missing or unparsable date returns.
 			DateTime result = new DateTime(2000, 1, 1);
-			string str = this.ReadValue(s, ad);
+			string text = this.ReadValue(section, key);
 			try
 			{
-				result = XmlSettingsStore.ToDateTime(str);
+				result = XmlSettingsStore.ToDateTime(text);
 			}
 			catch
 			{
@@ -105,72 +105,72 @@ namespace XmlSettings
 			return result;
 		}
 
-		public void SetString(string s, string ad, string ae)
+		public void SetString(string section, string key, string value)
 		{
-			this.WriteValue(s, ad, ae);
+			this.WriteValue(section, key, value);
 		}
 
-		public void SetInt(string s, string ad, int ae)
+		public void SetInt(string section, string key, int value)
 		{
 			// ToString uses the current culture, so a value written under one culture is read back
 			// under the same rules.
-			this.WriteValue(s, ad, ae.ToString());
+			this.WriteValue(section, key, value.ToString());
 		}
 
-		public void SetBool(string s, string ad, bool ae)
+		public void SetBool(string section, string key, bool value)
 		{
 			// Stored as True or False, the form the reader accepts.
-			this.WriteValue(s, ad, ae.ToString());
+			this.WriteValue(section, key, value.ToString());
 		}
 
-		public void SetDateTime(string s, string ad, DateTime ae)
+		public void SetDateTime(string section, string key, DateTime value)
 		{
 			// Written in a fixed sortable form, such as 2024-03-05 14:07:09, which the reader
 			// parses back.
-			this.WriteValue(s, ad, ae.ToString("yyyy-MM-dd HH:mm:ss"));
+			this.WriteValue(section, key, value.ToString("yyyy-MM-dd HH:mm:ss"));
 		}
 
 		/// <summary>
 		/// Section and key are put straight into an XPath, so they must be valid XML names with no
 		/// slash; a missing node gives an empty string.
 		/// </summary>
-		private string ReadValue(string s, string ad)
+		private string ReadValue(string section, string key)
 		{
-			string text2 = "";
-			XmlNode xmlNode = (XmlNode)XmlSettingsStore.SelectNode(this.Document, XmlSettingsStore.ConcatStrings(new string[]
+			string value = "";
+			XmlNode keyNode = (XmlNode)XmlSettingsStore.SelectNode(this.Document, XmlSettingsStore.ConcatStrings(new string[]
 			{
 				this.rootName,
 				"/",
-				s,
+				section,
 				"/",
-				ad
+				key
 			}));
-			if (xmlNode != null)
+			if (keyNode != null)
 			{
-				text2 = (string)XmlSettingsStore.GetInnerText(xmlNode);
+				value = (string)XmlSettingsStore.GetInnerText(keyNode);
 			}
-			return text2;
+			return value;
 		}
 
-		public void RemoveValue(string s, string ad)
+		public void RemoveValue(string section, string key)
 		{
-			XmlNode xmlNode = (XmlNode)XmlSettingsStore.SelectNode(this.Document, XmlSettingsStore.ConcatStrings(new string[]
+			XmlNode keyNode = (XmlNode)XmlSettingsStore.SelectNode(this.Document, XmlSettingsStore.ConcatStrings(new string[]
 			{
 				this.rootName,
 				"/",
-				s,
+				section,
 				"/",
-				ad
+				key
 			}));
 			// Removing a key that does not exist does nothing, and the file is not saved here.
-			if (xmlNode == null)
+			if (keyNode == null)
 			{
 				return;
 			}
-			XmlNode xmlNode2 = this.Document.SelectSingleNode((string)XmlSettingsStore.ConcatPath(this.rootName, "/", s));
-			if (xmlNode2 != null)
+			XmlNode sectionNode = this.Document.SelectSingleNode((string)XmlSettingsStore.ConcatPath(this.rootName, "/", section));
+			if (sectionNode != null)
 			{
-				XmlSettingsStore.RemoveChild(xmlNode2, xmlNode);
+				XmlSettingsStore.RemoveChild(sectionNode, keyNode);
 			}
 		}
 
@@ -178,31 +178,31 @@ namespace XmlSettings
 		/// Creates the section and key elements on first write, so the file only ever holds keys
 		/// that were set.
 		/// </summary>
-		private void WriteValue(string s, string ad, string ae)
+		private void WriteValue(string section, string key, string value)
 		{
-			XmlNode xmlNode2 = (XmlNode)XmlSettingsStore.SelectNode(this.Document, XmlSettingsStore.ConcatStrings(new string[]
+			XmlNode keyNode = (XmlNode)XmlSettingsStore.SelectNode(this.Document, XmlSettingsStore.ConcatStrings(new string[]
 			{
 				this.rootName,
 				"/",
-				s,
+				section,
 				"/",
-				ad
+				key
 			}));
-			if (xmlNode2 == null)
+			if (keyNode == null)
 			{
-				XmlNode xmlNode = (XmlNode)XmlSettingsStore.SelectNode(this.Document, this.rootName + "/" + s);
-				if (xmlNode == null)
+				XmlNode sectionNode = (XmlNode)XmlSettingsStore.SelectNode(this.Document, this.rootName + "/" + section);
+				if (sectionNode == null)
 				{
-					xmlNode = (XmlNode)XmlSettingsStore.CreateElement(this.Document, null, s, null);
-					((XmlNode)XmlSettingsStore.GetDocumentElement(this.Document)).AppendChild(xmlNode);
+					sectionNode = (XmlNode)XmlSettingsStore.CreateElement(this.Document, null, section, null);
+					((XmlNode)XmlSettingsStore.GetDocumentElement(this.Document)).AppendChild(sectionNode);
 				}
-				xmlNode2 = (XmlNode)XmlSettingsStore.CreateElement(this.Document, null, ad, null);
-				XmlSettingsStore.SetInnerText(xmlNode2, ae);
-				xmlNode.AppendChild(xmlNode2);
+				keyNode = (XmlNode)XmlSettingsStore.CreateElement(this.Document, null, key, null);
+				XmlSettingsStore.SetInnerText(keyNode, value);
+				sectionNode.AppendChild(keyNode);
 			}
 			else
 			{
-				XmlSettingsStore.SetInnerText(xmlNode2, ae);
+				XmlSettingsStore.SetInnerText(keyNode, value);
 			}
 			// Saving happens only after the value is in the tree, so a failed save still leaves
 			// the new value in memory.
