@@ -14,86 +14,86 @@ namespace JsonModels
         {
         }
 
-        public void AddDouble(string s, double ad)
+        public void AddDouble(string name, double value)
         {
             // Add throws on a null key or a duplicate key, and the same holds for every typed
             // helper here.
-            Add(s, new Json.Numbers.JsonDouble(ad));
+            Add(name, new Json.Numbers.JsonDouble(value));
         }
 
-        public void AddBool(string s, bool ad)
+        public void AddBool(string name, bool value)
         {
-            Add(s, Json.Values.JsonBoolean.FromBool(ad));
+            Add(name, Json.Values.JsonBoolean.FromBool(value));
         }
 
-        public void AddSByte(string s, sbyte ad)
+        public void AddSByte(string name, sbyte value)
         {
-            Add(s, new Json.Numbers.JsonDouble(ad));
+            Add(name, new Json.Numbers.JsonDouble(value));
         }
 
-        public void AddByte(string s, byte ad)
+        public void AddByte(string name, byte value)
         {
-            Add(s, new Json.Numbers.JsonDouble(ad));
+            Add(name, new Json.Numbers.JsonDouble(value));
         }
 
-        public void AddString(string s, string ad)
+        public void AddString(string name, string value)
         {
             // Null and "" both map to the shared empty string value, so a string member is never a
             // null reference.
-            if (string.IsNullOrEmpty(ad))
+            if (string.IsNullOrEmpty(value))
             {
-                Add(s, Json.Values.JsonString.Empty);
+                Add(name, Json.Values.JsonString.Empty);
                 return;
             }
-            Add(s, new Json.Values.JsonString(ad));
+            Add(name, new Json.Values.JsonString(value));
         }
 
-        public void AddShort(string s, short ad)
+        public void AddShort(string name, short value)
         {
-            Add(s, new Json.Numbers.JsonDouble(ad));
+            Add(name, new Json.Numbers.JsonDouble(value));
         }
 
-        public void AddUShort(string s, ushort ad)
+        public void AddUShort(string name, ushort value)
         {
-            Add(s, new Json.Numbers.JsonDouble(ad));
+            Add(name, new Json.Numbers.JsonDouble(value));
         }
 
-        public void AddInt(string s, int ad)
+        public void AddInt(string name, int value)
         {
-            Add(s, new Json.Numbers.JsonDouble(ad));
+            Add(name, new Json.Numbers.JsonDouble(value));
         }
 
-        public void AddUInt(string s, uint ad)
+        public void AddUInt(string name, uint value)
         {
-            Add(s, new Json.Numbers.JsonDouble(ad));
+            Add(name, new Json.Numbers.JsonDouble(value));
         }
 
-        public void AddLong(string s, long ad)
+        public void AddLong(string name, long value)
         {
-            Add(s, new Json.Numbers.JsonDouble(ad));
+            Add(name, new Json.Numbers.JsonDouble(value));
         }
 
-        public void AddULong(string s, ulong ad)
+        public void AddULong(string name, ulong value)
         {
-            Add(s, new Json.Numbers.JsonDouble(ad));
+            Add(name, new Json.Numbers.JsonDouble(value));
         }
 
-        public static implicit operator JsonObject(Json.Conversion.JsonNull s) => null;
+        public static implicit operator JsonObject(Json.Conversion.JsonNull value) => null;
 
-        public void Write(Json.Writing.IJsonWriter s)
+        public void Write(Json.Writing.IJsonWriter writer)
         {
-            if (s == null) throw new ArgumentNullException("writer");
-            s.WriteBeginObject();
+            if (writer == null) throw new ArgumentNullException("writer");
+            writer.WriteBeginObject();
             // Member order follows the dictionary's enumeration. It tracks insertion only while no
             // entry has been removed.
-            foreach (KeyValuePair<string, ValueModel.IJsonValue> ae in this)
+            foreach (KeyValuePair<string, ValueModel.IJsonValue> member in this)
             {
-                s.WriteName(ae.Key);
+                writer.WriteName(member.Key);
                 // A member stored with a null value throws here, after the opening brace and
                 // earlier members have already been written.
-                ae.Value.Write(s);
+                member.Value.Write(writer);
             }
-            s.WriteEndObject();
+            writer.WriteEndObject();
         }
 
         public Json.Types.JsonType JsonTypeCode

@@ -20,9 +20,9 @@ namespace Json.Core
 
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public LockableModel(bool ifReturn, string content)
+		public LockableModel(bool isLocked, string content)
 		{
-			IsLocked = ifReturn;
+			IsLocked = isLocked;
 			Description = content;
 		}
 

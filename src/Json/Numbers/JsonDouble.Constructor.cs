@@ -4,10 +4,10 @@ namespace Json.Numbers
 {
     public sealed partial class JsonDouble
     {
-        public JsonDouble(double s)
+        public JsonDouble(double value)
             : base(JsonType.Number)
         {
-            _value = s;
+            _value = value;
         }
     }
 }

@@ -26,18 +26,18 @@ namespace Json.Numbers
 
         public static readonly JsonDouble Zero;
 
-        public JsonDouble(byte s)
-            : this((double)s)
+        public JsonDouble(byte value)
+            : this((double)value)
         {
         }
 
-        public JsonDouble(short s)
-            : this((double)s)
+        public JsonDouble(short value)
+            : this((double)value)
         {
         }
 
-        public JsonDouble(int s)
-            : this((double)s)
+        public JsonDouble(int value)
+            : this((double)value)
         {
         }
 
@@ -45,170 +45,170 @@ namespace Json.Numbers
         /// A long beyond 2^53 loses precision in the cast, so 9007199254740993 is stored as
         /// 9007199254740992.
         /// </summary>
-        public JsonDouble(long s)
-            : this((double)s)
+        public JsonDouble(long value)
+            : this((double)value)
         {
         }
 
-        public JsonDouble(sbyte s)
-            : this((double)s)
+        public JsonDouble(sbyte value)
+            : this((double)value)
         {
         }
 
-        public JsonDouble(ushort s)
-            : this((double)s)
+        public JsonDouble(ushort value)
+            : this((double)value)
         {
         }
 
-        public JsonDouble(uint s)
-            : this((double)s)
+        public JsonDouble(uint value)
+            : this((double)value)
         {
         }
 
-        public JsonDouble(ulong s)
-            : this((double)s)
+        public JsonDouble(ulong value)
+            : this((double)value)
         {
         }
 
-        public int CompareTo(DoubleValues.IDoubleValue s)
+        public int CompareTo(DoubleValues.IDoubleValue other)
         {
             // A null argument sorts before this instance, so a non-null value compares as larger
             // than null.
-            if (s == null) return 1;
-            return Value.CompareTo(s.Value);
+            if (other == null) return 1;
+            return Value.CompareTo(other.Value);
         }
 
-        public int CompareToJson(JsonDouble s)
+        public int CompareToJson(JsonDouble other)
         {
             // The cast to JsonDouble sends this comparison through the overloaded operator, which
             // treats null by reference.
-            if (s == (JsonDouble)null) return 1;
-            return Value.CompareTo(s.Value);
+            if (other == (JsonDouble)null) return 1;
+            return Value.CompareTo(other.Value);
         }
 
-        public int CompareTo(double s) => Value.CompareTo(s);
+        public int CompareTo(double other) => Value.CompareTo(other);
 
-        public bool Equals(DoubleValues.IDoubleValue s)
+        public bool Equals(DoubleValues.IDoubleValue other)
         {
             // Equality is exact double equality, so NaN never equals anything, itself included,
             // while 0.0 equals -0.0.
-            if (s != null) return Value == s.Value;
+            if (other != null) return Value == other.Value;
             return false;
         }
 
-        public bool EqualsJson(JsonDouble s)
+        public bool EqualsJson(JsonDouble other)
         {
-            if (s != (JsonDouble)null) return Value == s.Value;
+            if (other != (JsonDouble)null) return Value == other.Value;
             return false;
         }
 
-        public bool Equals(double s) => Value == s;
+        public bool Equals(double other) => Value == other;
 
-        public override bool Equals(object s)
+        public override bool Equals(object obj)
         {
-            if (s == null) return false;
+            if (obj == null) return false;
             // Only another JsonDouble can be equal here, even when some other IDoubleValue holds
             // the same number.
-            if (s.GetType() != GetType()) return false;
-            return EqualsJson((JsonDouble)s);
+            if (obj.GetType() != GetType()) return false;
+            return EqualsJson((JsonDouble)obj);
         }
 
-        public static bool AreEqual(JsonDouble s, JsonDouble ad)
+        public static bool AreEqual(JsonDouble left, JsonDouble right)
         {
             // The casts to object keep this check off the overloaded operators, which call back
             // into this method.
-            if ((object)s == (object)ad) return true;
-            if ((object)s == null || (object)ad == null) return false;
-            return s.Value == ad.Value;
+            if ((object)left == (object)right) return true;
+            if ((object)left == null || (object)right == null) return false;
+            return left.Value == right.Value;
         }
 
-        public static bool operator ==(JsonDouble s, JsonDouble ad)
+        public static bool operator ==(JsonDouble left, JsonDouble right)
         {
-            return AreEqual(s, ad);
+            return AreEqual(left, right);
         }
 
-        public static explicit operator byte(JsonDouble s)
+        public static explicit operator byte(JsonDouble value)
         {
-            if (s == (JsonDouble)null) throw new ArgumentNullException();
+            if (value == (JsonDouble)null) throw new ArgumentNullException();
             // The cast truncates toward zero, so 3.9 becomes 3. Outside the target range the
             // result is unspecified unless the code runs in a checked context.
-            return (Byte)s.Value;
+            return (Byte)value.Value;
         }
 
-        public static explicit operator double(JsonDouble s)
+        public static explicit operator double(JsonDouble value)
         {
-            if (s == (JsonDouble)null) throw new ArgumentNullException();
-            return (Double)s.Value;
+            if (value == (JsonDouble)null) throw new ArgumentNullException();
+            return value.Value;
         }
 
-        public static explicit operator short(JsonDouble s)
+        public static explicit operator short(JsonDouble value)
         {
-            if (s == (JsonDouble)null) throw new ArgumentNullException();
-            return (Int16)s.Value;
+            if (value == (JsonDouble)null) throw new ArgumentNullException();
+            return (Int16)value.Value;
         }
 
-        public static explicit operator int(JsonDouble s)
+        public static explicit operator int(JsonDouble value)
         {
-            if (s == (JsonDouble)null) throw new ArgumentNullException();
-            return (Int32)s.Value;
+            if (value == (JsonDouble)null) throw new ArgumentNullException();
+            return (Int32)value.Value;
         }
 
-        public static explicit operator long(JsonDouble s)
+        public static explicit operator long(JsonDouble value)
         {
-            if (s == (JsonDouble)null) throw new ArgumentNullException();
-            return (Int64)s.Value;
+            if (value == (JsonDouble)null) throw new ArgumentNullException();
+            return (Int64)value.Value;
         }
 
-        public static explicit operator sbyte(JsonDouble s)
+        public static explicit operator sbyte(JsonDouble value)
         {
-            if (s == (JsonDouble)null) throw new ArgumentNullException();
-            return (SByte)s.Value;
+            if (value == (JsonDouble)null) throw new ArgumentNullException();
+            return (SByte)value.Value;
         }
 
-        public static explicit operator ushort(JsonDouble s)
+        public static explicit operator ushort(JsonDouble value)
         {
-            if (s == (JsonDouble)null) throw new ArgumentNullException();
-            return (UInt16)s.Value;
+            if (value == (JsonDouble)null) throw new ArgumentNullException();
+            return (UInt16)value.Value;
         }
 
-        public static explicit operator uint(JsonDouble s)
+        public static explicit operator uint(JsonDouble value)
         {
-            if (s == (JsonDouble)null) throw new ArgumentNullException();
-            return (UInt32)s.Value;
+            if (value == (JsonDouble)null) throw new ArgumentNullException();
+            return (UInt32)value.Value;
         }
 
-        public static explicit operator ulong(JsonDouble s)
+        public static explicit operator ulong(JsonDouble value)
         {
-            if (s == (JsonDouble)null) throw new ArgumentNullException();
+            if (value == (JsonDouble)null) throw new ArgumentNullException();
             // A negative value has no defined ulong result in an unchecked context, so -1.0 does
             // not reliably give 0.
-            return (UInt64)s.Value;
+            return (UInt64)value.Value;
         }
 
         /// <summary>
         /// The JSON null marker becomes a plain null reference, not a JsonDouble instance.
         /// </summary>
-        public static implicit operator JsonDouble(Json.Conversion.JsonNull s) => null;
+        public static implicit operator JsonDouble(Json.Conversion.JsonNull value) => null;
 
-        public static implicit operator JsonDouble(byte s) => new JsonDouble(s);
+        public static implicit operator JsonDouble(byte value) => new JsonDouble(value);
 
-        public static implicit operator JsonDouble(double s) => new JsonDouble(s);
+        public static implicit operator JsonDouble(double value) => new JsonDouble(value);
 
-        public static implicit operator JsonDouble(short s) => new JsonDouble(s);
+        public static implicit operator JsonDouble(short value) => new JsonDouble(value);
 
-        public static implicit operator JsonDouble(int s) => new JsonDouble(s);
+        public static implicit operator JsonDouble(int value) => new JsonDouble(value);
 
-        public static implicit operator JsonDouble(long s) => new JsonDouble(s);
+        public static implicit operator JsonDouble(long value) => new JsonDouble(value);
 
-        public static implicit operator JsonDouble(sbyte s) => new JsonDouble(s);
+        public static implicit operator JsonDouble(sbyte value) => new JsonDouble(value);
 
-        public static implicit operator JsonDouble(ushort s) => new JsonDouble(s);
+        public static implicit operator JsonDouble(ushort value) => new JsonDouble(value);
 
-        public static implicit operator JsonDouble(uint s) => new JsonDouble(s);
+        public static implicit operator JsonDouble(uint value) => new JsonDouble(value);
 
-        public static implicit operator JsonDouble(ulong s) => new JsonDouble(s);
+        public static implicit operator JsonDouble(ulong value) => new JsonDouble(value);
 
-        public static bool operator !=(JsonDouble s, JsonDouble ad) => !AreEqual(s, ad);
+        public static bool operator !=(JsonDouble left, JsonDouble right) => !AreEqual(left, right);
 
         /// <summary>
         /// The hash comes from the double alone, which keeps it consistent with value equality. 0.0
@@ -226,13 +226,13 @@ namespace Json.Numbers
         /// This overload uses the caller's format and provider, so its output can differ from what
         /// Write emits.
         /// </summary>
-        public string ToString(string s, IFormatProvider ad) => Value.ToString(s, ad);
+        public string ToString(string format, IFormatProvider provider) => Value.ToString(format, provider);
 
-        public override void Write(Json.Writing.IJsonWriter s)
+        public override void Write(Json.Writing.IJsonWriter writer)
         {
-            if (s == null) throw new ArgumentNullException("writer");
+            if (writer == null) throw new ArgumentNullException("writer");
             // The writer receives the invariant text, so the output matches ToString() exactly.
-            s.WriteValue(ToString());
+            writer.WriteValue(ToString());
         }
 
         public double Value

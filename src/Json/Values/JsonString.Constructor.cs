@@ -7,10 +7,10 @@ namespace Json.Values
         /// <summary>
         /// Every other way to make a JsonString (Empty, the string conversion) comes here.
         /// </summary>
-        public JsonString(string s)
+        public JsonString(string value)
             : base(JsonType.String)
         {
-            this._value = s;
+            this._value = value;
         }
     }
 }

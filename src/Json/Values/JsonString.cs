@@ -37,25 +37,25 @@ namespace Json.Values
         /// <summary>
         /// This instance sorts after a null argument, because 1 is returned.
         /// </summary>
-        public int CompareTo(IStringValue s)
+        public int CompareTo(IStringValue other)
         {
-            if (s == null)
+            if (other == null)
                 return 1;
 
-            return this.Value.CompareTo(s.Value);
+            return this.Value.CompareTo(other.Value);
         }
 
-        public int CompareToJson(JsonString s)
+        public int CompareToJson(JsonString other)
         {
-            if ((object)s == (object)null)
+            if ((object)other == (object)null)
                 return 1;
 
-            return this.Value.CompareTo(s.Value);
+            return this.Value.CompareTo(other.Value);
         }
 
-        public int CompareTo(string s)
+        public int CompareTo(string other)
         {
-            return this.Value.CompareTo(s);
+            return this.Value.CompareTo(other);
         }
 
         public static string QuoteAndEscape(string s)
@@ -78,9 +78,9 @@ namespace Json.Values
 
             for (count = 0; count < s.Length; count++)
             {
-                var placeHolder = s[count];
+                var ch = s[count];
 
-                switch (placeHolder)
+                switch (ch)
                 {
                     case '"':
                         sb.Append("\\\"");
@@ -115,34 +115,32 @@ namespace Json.Values
                         break;
 
                     default:
-                        if (placeHolder > 127 || placeHolder < ' ')
-                            sb.AppendFormat(@"\u{0}", ((int)placeHolder).ToString(@"X4"));
+                        if (ch > 127 || ch < ' ')
+                            sb.AppendFormat(@"\u{0}", ((int)ch).ToString(@"X4"));
                         else
-                            sb.Append(placeHolder);
+                            sb.Append(ch);
 
                         break;
                 }
             }
 
-            var result = sb;
-            c = "\"";
-            result.Append(c);
+            sb.Append(c);
 
-            return result.ToString();
+            return sb.ToString();
         }
 
-        public bool Equals(IStringValue s)
+        public bool Equals(IStringValue other)
         {
-            if (s != null)
-                return Equals((string)s.Value);
+            if (other != null)
+                return Equals(other.Value);
 
             return false;
         }
 
-        public bool EqualsJson(JsonString s)
+        public bool EqualsJson(JsonString other)
         {
-            if (s != (JsonString)null)
-                return this.Equals(s.Value);
+            if (other != (JsonString)null)
+                return this.Equals(other.Value);
 
             return false;
         }
@@ -151,30 +149,30 @@ namespace Json.Values
         /// Only an exact JsonString matches; a plain string passed as object gives false even when
         /// the text is the same.
         /// </summary>
-        public override bool Equals(object s)
+        public override bool Equals(object obj)
         {
-            if (s == null)
+            if (obj == null)
                 return false;
 
-            if (s.GetType() != this.GetType())
+            if (obj.GetType() != this.GetType())
                 return false;
 
-            return this.EqualsJson((JsonString)s);
+            return this.EqualsJson((JsonString)obj);
         }
 
-        public bool Equals(string s)
+        public bool Equals(string other)
         {
-            return this.Value.Equals(s);
+            return this.Value.Equals(other);
         }
 
         /// <summary>
         /// Reference equality handles two nulls or the same instance; otherwise both must be
         /// non-null with ordinal-equal text.
         /// </summary>
-        public static bool ValueEquals(JsonString s, JsonString ad)
+        public static bool ValueEquals(JsonString left, JsonString right)
         {
-            var thisVal = s as object;
-            var otherVal = ad as object;
+            var thisVal = left as object;
+            var otherVal = right as object;
 
             if (thisVal == otherVal)
                 return true;
@@ -185,7 +183,7 @@ namespace Json.Values
             if (otherVal == null)
                 return false;
 
-            return (string)s == (string)ad;
+            return (string)left == (string)right;
         }
 
         /// <summary>
@@ -196,23 +194,23 @@ namespace Json.Values
             return this.Value.GetHashCode();
         }
 
-        public static bool operator ==(JsonString s, JsonString ad)
+        public static bool operator ==(JsonString left, JsonString right)
         {
-            return JsonString.ValueEquals(s, ad);
+            return JsonString.ValueEquals(left, right);
         }
 
-        public static explicit operator string(JsonString s)
+        public static explicit operator string(JsonString value)
         {
-            if (s == (JsonString)null)
+            if (value == (JsonString)null)
                 return null;
 
-            return s.Value;
+            return value.Value;
         }
 
         /// <summary>
         /// Every JsonNull converts to a null reference, not to an empty string.
         /// </summary>
-        public static implicit operator JsonString(JsonNull s)
+        public static implicit operator JsonString(JsonNull value)
         {
             return null;
         }
@@ -220,20 +218,20 @@ namespace Json.Values
         /// <summary>
         /// Null stays null, so a missing string is never turned into an empty value.
         /// </summary>
-        public static implicit operator JsonString(string s)
+        public static implicit operator JsonString(string value)
         {
-            if ((object)s == null)
+            if ((object)value == null)
                 return null;
 
-            if (string.Empty.Equals(s))
+            if (string.Empty.Equals(value))
                 return JsonString.Empty;
 
-            return new JsonString(s);
+            return new JsonString(value);
         }
 
-        public static bool operator !=(JsonString s, JsonString ad)
+        public static bool operator !=(JsonString left, JsonString right)
         {
-            return !(JsonString.ValueEquals(s, ad));
+            return !(JsonString.ValueEquals(left, right));
         }
 
         /// <summary>
@@ -258,12 +256,12 @@ namespace Json.Values
             return this.Value;
         }
 
-        public override void Write(IJsonWriter s)
+        public override void Write(IJsonWriter writer)
         {
-            if (s == null)
+            if (writer == null)
                 throw new ArgumentNullException("writer");
 
-            s.WriteValue(EscapedValue());
+            writer.WriteValue(EscapedValue());
         }
 
         /// <summary>

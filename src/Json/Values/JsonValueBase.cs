@@ -17,12 +17,12 @@ namespace Json.Values
     {
         private readonly JsonType _jsonTypeCode;
 
-        protected JsonValueBase(JsonType s)
+        protected JsonValueBase(JsonType jsonTypeCode)
         {
-            this._jsonTypeCode = s;
+            this._jsonTypeCode = jsonTypeCode;
         }
 
-        public abstract void Write(IJsonWriter p0);
+        public abstract void Write(IJsonWriter writer);
 
         /// <summary>
         /// Read-only; set once by the derived constructor.
