@@ -3,6 +3,6 @@ namespace ByteWriting {
 	/// Writes a whole byte array as one call.
 	/// </summary>
 	public interface IByteWriter {
-		void WriteBytes(byte[] strm);
+		void WriteBytes(byte[] data);
 	}
 }

@@ -14,7 +14,7 @@ namespace RankedModels
 
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public RankedModel(int no, string content, int max) : base(no, content) => Level = max;
+		public RankedModel(int no, string content, int level) : base(no, content) => Level = level;
 
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
