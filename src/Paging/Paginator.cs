@@ -10,7 +10,7 @@ namespace Paging
         //显示的页码个数
         private int WindowSize = 10;
         //总数据量条数
-        private int DateCount;
+        private int ItemCount;
         //页面总数
         private int PageCount;
         //最后一页是否已满
@@ -19,12 +19,12 @@ namespace Paging
         /// <summary>
         /// 初始化
         /// </summary>
-        /// <param name="dateCount">总数据数量</param>
+        /// <param name="itemCount">总数据数量</param>
         /// <param name="pageSize">每页条数</param>
         /// <param name="windowSize">显示的页码个数</param>
-        public Paginator(int dateCount, int pageSize, int windowSize)
+        public Paginator(int itemCount, int pageSize, int windowSize)
         {
-            DateCount = dateCount;
+            ItemCount = itemCount;
             PageSize = pageSize;
             WindowSize = windowSize;
             //页面数量
@@ -33,11 +33,11 @@ namespace Paging
         /// <summary>
         /// 初始化
         /// </summary>
-        /// <param name="dateCount">总数据数量</param>
+        /// <param name="itemCount">总数据数量</param>
         /// <param name="pageSize">每页条数</param>
-        public Paginator(int dateCount, int pageSize)
+        public Paginator(int itemCount, int pageSize)
         {
-            DateCount = dateCount;
+            ItemCount = itemCount;
             PageSize = pageSize;
             //页面数量
             CalculatePageCount();
@@ -63,7 +63,7 @@ namespace Paging
                 WindowSize = value;
         }
 
-        public int GetItemCount() => DateCount;
+        public int GetItemCount() => ItemCount;
 
         /// <summary>
         /// 总页码
@@ -85,8 +85,8 @@ namespace Paging
             // count divides evenly. Example: 45 items at 20 per page gives 2.25 against 2, so 3
             // pages and the last is not full; 40 items gives 2 pages, full. A page size of zero
             // throws on the integer division.
-            double sumNum = (double)DateCount / (double)PageSize;
-            int pageNum = DateCount / PageSize;
+            double sumNum = (double)ItemCount / (double)PageSize;
+            int pageNum = ItemCount / PageSize;
             if (sumNum <= pageNum)
             {
                 PageCount = pageNum;

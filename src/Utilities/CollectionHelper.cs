@@ -55,8 +55,8 @@ namespace Utilities
             List<List<T>> ProductLst = new List<List<T>>();
             // The paginator only supplies the chunk count, so the last chunk may hold fewer than
             // itemCount items; an empty list gives no chunks.
-            Paginator C = new Paginator(lst.Count, itemCount);
-            for (int x = 0; x < C.GetPageCount(); x++)
+            Paginator paginator = new Paginator(lst.Count, itemCount);
+            for (int x = 0; x < paginator.GetPageCount(); x++)
             {
                 List<T> lstItem = new List<T>();
                 for (int y=0; y < itemCount; y++)
@@ -70,23 +70,23 @@ namespace Utilities
             return ProductLst;
         }
 
-        public List<string> SplitByChars(string source, string parameter)
+        public List<string> SplitByChars(string source, string separators)
         {
             List<string> lst = new List<string>();
-            // Every character of the parameter counts as its own separator, and empty pieces are
+            // Every character of separators counts as its own separator, and empty pieces are
             // dropped.
-            lst.AddRange(source.Split(parameter.ToCharArray(), StringSplitOptions.RemoveEmptyEntries));
+            lst.AddRange(source.Split(separators.ToCharArray(), StringSplitOptions.RemoveEmptyEntries));
             return lst;
         }
 
-        public string JoinWithSeparator<T>(List<T> lstParameter, string parameter)
+        public string JoinWithSeparator<T>(List<T> items, string separator)
         {
             string res = "";
-            for (int i = 0; i < lstParameter.Count; i++)
+            for (int i = 0; i < items.Count; i++)
                 if (i == 0)
-                    res += lstParameter[i].ToString();
+                    res += items[i].ToString();
                 else
-                    res += parameter + lstParameter[i].ToString();
+                    res += separator + items[i].ToString();
             return res;
         }
     }
