@@ -87,48 +87,48 @@ namespace StringUtilities
 		/// <summary>
 		/// 把要在一段文本中分离指定字符串时使用。通常用于分离有固定分隔符的数据
 		/// </summary>
-		/// <param name="strA">分离字符串</param>
+		/// <param name="separator">分离字符串</param>
 		/// <param name="split_options">分离类型,分离后中间有空字符串是否保留。通常不折叠字符串</param>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public static string[] SplitByString(string s, string strA, StringSplitOptions split_options)
+		public static string[] SplitByString(string s, string separator, StringSplitOptions split_options)
 		{
-			int oldIndex = 0;
-			int nowIndex = 0;
+			int matchIndex = 0;
+			int pieceStart = 0;
 			List<string> arrayList;
-			string getValue = "";
+			string piece = "";
 			string[] resultArray;
 			// Appending the separator makes the last piece end in a match, so the tail is emitted;
 			// "a,b" with "," becomes "a,b," and yields "a" and "b".
-			s = s.Trim() + strA;
+			s = s.Trim() + separator;
 			arrayList = new List<string>();
 			while (true)
 			{
-				oldIndex = s.IndexOf(strA, oldIndex, StringComparison.InvariantCultureIgnoreCase);
-				if (oldIndex < 0)
+				matchIndex = s.IndexOf(separator, matchIndex, StringComparison.InvariantCultureIgnoreCase);
+				if (matchIndex < 0)
 				{
 					break;
 				}
 				// Each piece starts after the previous separator, whatever its letter case, so it
 				// holds no separator text.
-				getValue = s.Substring(nowIndex, oldIndex - nowIndex);
+				piece = s.Substring(pieceStart, matchIndex - pieceStart);
 				if (split_options == StringSplitOptions.None)
 				{
-					arrayList.Add(getValue);
+					arrayList.Add(piece);
 				}
-				if ((split_options == StringSplitOptions.RemoveEmptyEntries) && (getValue != ""))
+				if ((split_options == StringSplitOptions.RemoveEmptyEntries) && (piece != ""))
 				{
-					arrayList.Add(getValue);
+					arrayList.Add(piece);
 				}
-				nowIndex = oldIndex + strA.Length;
+				pieceStart = matchIndex + separator.Length;
 				// Stepping past the whole match lets the next search find the following separator,
 				// not one overlapping it; an empty separator, which matches at every index, steps one.
-				if (oldIndex + 1 <= s.Length)
+				if (matchIndex + 1 <= s.Length)
 				{
-					oldIndex += Math.Max(strA.Length, 1);
+					matchIndex += Math.Max(separator.Length, 1);
 				}
 				else
 				{
-					oldIndex = -1;
+					matchIndex = -1;
 				}
 			}
 			resultArray = new string[arrayList.Count];
@@ -151,7 +151,7 @@ namespace StringUtilities
 		{
 			string resultStr = s;
 			int bIndex;
-			string getValue;
+			string match;
 			if (strBeReplace == strReplace)
 			{
 				return resultStr;
@@ -172,8 +172,8 @@ namespace StringUtilities
 				}
 				// Only this match is replaced and the search goes on after the replacement, so a
 				// replacement that holds the target is never matched again.
-				getValue = resultStr.Substring(bIndex, strBeReplace.Length);
-				resultStr = resultStr.Remove(bIndex, getValue.Length).Insert(bIndex, strReplace);
+				match = resultStr.Substring(bIndex, strBeReplace.Length);
+				resultStr = resultStr.Remove(bIndex, match.Length).Insert(bIndex, strReplace);
 				bIndex += strReplace.Length;
 			}
 			return resultStr;
