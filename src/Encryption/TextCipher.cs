@@ -65,7 +65,7 @@ namespace Encryption
                 crypto.Close();
                 result.Value = ToByteArray(output);
                 result.Description = "解密成功";
-                result.IsLocked = true;
+                result.Succeeded = true;
             } catch {
                 result.Description = "解密失败";
                 return result;
@@ -83,9 +83,9 @@ namespace Encryption
                 result.Description = "解密失败";
                 return result;
             }
-            result.IsLocked = decrypted.IsLocked;
+            result.Succeeded = decrypted.Succeeded;
             result.Description = decrypted.Description;
-            if (result.IsLocked) {
+            if (result.Succeeded) {
                 result.Text = (string)GetText(encoding, (byte[])decrypted.Value);
             }
             return result;
@@ -142,7 +142,7 @@ namespace Encryption
                 CloseStream(crypto);
                 result.Value = output.ToArray();
                 result.Description = "解密成功";
-                result.IsLocked = true;
+                result.Succeeded = true;
             } catch {
                 result.Description = "解密失败";
                 return result;
@@ -160,9 +160,9 @@ namespace Encryption
                 result.Description = "解密失败";
                 return result;
             }
-            result.IsLocked = decrypted.IsLocked;
+            result.Succeeded = decrypted.Succeeded;
             result.Description = decrypted.Description;
-            if (result.IsLocked) {
+            if (result.Succeeded) {
                 result.Text = (string)GetText(encoding, (byte[])decrypted.Value);
             }
             return result;

@@ -166,20 +166,20 @@ public class CipherTests
         string enc = rc2 ? c.EncryptRc2(Plain, "pw") : c.EncryptDes(Plain, "pw");
 
         var ok = dec(enc, "pw");
-        Assert.True(ok.IsLocked);
+        Assert.True(ok.Succeeded);
         Assert.Equal("解密成功", ok.Description);
         Assert.Equal(Plain, ok.Text);
 
         var wrongKey = dec(enc, "px");
-        Assert.False(wrongKey.IsLocked);
+        Assert.False(wrongKey.Succeeded);
         Assert.Equal("解密失败", wrongKey.Description);
         Assert.Equal("", wrongKey.Text);
 
         var truncated = dec(Convert.ToBase64String(new byte[5]), "pw");
-        Assert.False(truncated.IsLocked);
+        Assert.False(truncated.Succeeded);
         Assert.Equal("解密失败", truncated.Description);
 
-        Assert.False(dec("not base64!", "pw").IsLocked);
+        Assert.False(dec("not base64!", "pw").Succeeded);
     }
 
     [Fact]
@@ -188,12 +188,12 @@ public class CipherTests
         var c = new TextCipher();
         byte[] data = { 0, 1, 2, 250, 251, 252, 253, 254, 255 };
         var des = c.DecryptDesBytes(c.EncryptDesBytes(data, "pw"), "pw");
-        Assert.True(des.IsLocked);
+        Assert.True(des.Succeeded);
         Assert.Equal(data, (byte[])des.Value);
         var rc2 = c.DecryptRc2Bytes(c.EncryptRc2Bytes(data, "pw"), "pw");
         Assert.Equal(data, (byte[])rc2.Value);
         var bad = c.DecryptRc2Bytes(c.EncryptRc2Bytes(data, "pw"), "px");
-        Assert.False(bad.IsLocked);
+        Assert.False(bad.Succeeded);
         Assert.Equal("解密失败", bad.Description);
         Assert.Null(bad.Value);
     }

@@ -4,7 +4,7 @@ namespace Json.Core
 {
 	public class LockableModel
 	{
-		public bool IsLocked ;
+		public bool Succeeded ;
 
 
 		public string Description ;
@@ -20,10 +20,10 @@ namespace Json.Core
 
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public LockableModel(bool isLocked, string content)
+		public LockableModel(bool succeeded, string description)
 		{
-			IsLocked = isLocked;
-			Description = content;
+			Succeeded = succeeded;
+			Description = description;
 		}
 
 

@@ -13,8 +13,8 @@ namespace Json.Integers
         {
         }
 
-        public IntNode(bool isLocked, string name, int number)
-            : base(isLocked, name)
+        public IntNode(bool succeeded, string description, int number)
+            : base(succeeded, description)
         {
             Number = number;
         }

@@ -13,8 +13,8 @@ namespace Json.Longs
         {
         }
 
-        public LongNode(bool isLocked, string name, long number)
-            : base(isLocked, name)
+        public LongNode(bool succeeded, string description, long number)
+            : base(succeeded, description)
         {
             Number = number;
         }

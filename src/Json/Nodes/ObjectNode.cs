@@ -13,8 +13,8 @@ namespace Json.Nodes
         {
         }
 
-        public ObjectNode(bool isLocked, string name, object value)
-            : base(isLocked, name)
+        public ObjectNode(bool succeeded, string description, object value)
+            : base(succeeded, description)
         {
             Value = value;
         }
