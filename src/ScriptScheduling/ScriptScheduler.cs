@@ -83,8 +83,7 @@ namespace ScriptScheduling
                     // Seconds are dropped on both sides: last run 10:00:40 with interval 5 is due
                     // from 10:05 on.
                     due = new DateTime(due.Year, due.Month, due.Day, due.Hour, due.Minute, 0);
-                    DateTime current = now;
-                    current = new DateTime(current.Year, current.Month, current.Day, current.Hour, current.Minute, 0);
+                    DateTime current = new DateTime(now.Year, now.Month, now.Day, now.Hour, now.Minute, 0);
                     if (current >= due)
                     {
                         // The last run is stored as the current minute, so the next run counts

@@ -12,16 +12,14 @@ namespace XmlSerialization
         /// </summary>
         public object RoundTrip(Type type, object obj)
         {
-            string result = SerializeToString(type, obj);
-            return DeserializeFromString(type, result);
+            return DeserializeFromString(type, SerializeToString(type, obj));
 
         }
 
         public string SerializeToString(Type type, object obj)
         {
             MemoryStream stream = new MemoryStream();
-            XmlSerializer xml = new XmlSerializer(type);
-            xml.Serialize(stream, obj);
+            new XmlSerializer(type).Serialize(stream, obj);
             // Reads the bytes as UTF-8 to match the encoding used when deserializing.
             string result = System.Text.Encoding.UTF8.GetString(stream.ToArray());
             stream.Close();
@@ -33,8 +31,7 @@ namespace XmlSerialization
         public object DeserializeFromString(Type type, string xml)
         {
             MemoryStream stream = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(xml.ToCharArray()));
-            XmlSerializer xmldes = new XmlSerializer(type);
-            object result = xmldes.Deserialize(stream);
+            object result = new XmlSerializer(type).Deserialize(stream);
             stream.Close();
             return result;
 

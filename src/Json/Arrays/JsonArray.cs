@@ -23,40 +23,40 @@ namespace Json.Arrays
         /// </summary>
         public void AddBoolean(bool value)
         {
-            Add((IJsonValue)JsonBoolean.FromBool(value));
+            Add(JsonBoolean.FromBool(value));
         }
 
         public void AddByte(byte value)
         {
             // All numeric kinds are stored as JsonDouble, so they are written as doubles.
-            Add((IJsonValue)new JsonDouble(value));
+            Add(new JsonDouble(value));
         }
 
         public void AddDouble(double value)
         {
-            Add((IJsonValue)new JsonDouble(value));
+            Add(new JsonDouble(value));
         }
 
         public void AddShort(short value)
         {
-            Add((IJsonValue)new JsonDouble(value));
+            Add(new JsonDouble(value));
         }
 
         public void AddInt(int value)
         {
-            Add((IJsonValue)new JsonDouble(value));
+            Add(new JsonDouble(value));
         }
 
         public void AddLong(long value)
         {
             // Longs beyond 2^53 in size lose precision when widened to double, e.g.
             // 9007199254740993 becomes 9007199254740992.
-            Add((IJsonValue)new JsonDouble(value));
+            Add(new JsonDouble(value));
         }
 
         public void AddSByte(sbyte value)
         {
-            Add((IJsonValue)new JsonDouble(value));
+            Add(new JsonDouble(value));
         }
 
         public void AddString(string value)
@@ -65,26 +65,26 @@ namespace Json.Arrays
             // an empty string, not as JSON null.
             if (string.IsNullOrEmpty(value))
             {
-                Add((IJsonValue)JsonString.Empty);
+                Add(JsonString.Empty);
                 return;
             }
 
-            Add((IJsonValue)new JsonString(value));
+            Add(new JsonString(value));
         }
 
         public void AddUShort(ushort value)
         {
-            Add((IJsonValue)new JsonDouble(value));
+            Add(new JsonDouble(value));
         }
 
         public void AddUInt(uint value)
         {
-            Add((IJsonValue)new JsonDouble(value));
+            Add(new JsonDouble(value));
         }
 
         public void AddULong(ulong value)
         {
-            Add((IJsonValue)new JsonDouble(value));
+            Add(new JsonDouble(value));
         }
 
         /// <summary>

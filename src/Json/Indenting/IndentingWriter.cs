@@ -49,7 +49,6 @@ namespace Json.Indenting
         protected override void PreWrite(WriteState state)
         {
             JsonTextWriter.ContainerType scope;
-            int level;
 
             // The base call runs first, so separators it writes come before the line break and
             // indent added here.
@@ -79,9 +78,7 @@ namespace Json.Indenting
                     WriteIndent();
                     // The opening bracket is indented at the current level, then the level rises
                     // for its contents.
-                    level = GetIndentLevel();
-
-                    SetIndentLevel(level + 1);
+                    SetIndentLevel(GetIndentLevel() + 1);
                     return;
                 case WriteState.Value:
                     // An object member value follows its name after one space, e.g. "name": 5.
@@ -97,9 +94,7 @@ namespace Json.Indenting
                 case WriteState.EndArray:
                     // The level drops before indenting so the closing bracket lines up with its
                     // opening bracket; unbalanced ends throw from SetIndentLevel.
-                    level = GetIndentLevel();
-
-                    SetIndentLevel(level - 1);
+                    SetIndentLevel(GetIndentLevel() - 1);
                     WriteIndent();
                     return;
             }
