@@ -62,7 +62,7 @@ public class SchedulingTests
     }
 
     [Fact]
-    public void Entry_without_a_kind_is_skipped_by_Start2()
+    public void Entry_without_a_kind_is_skipped_by_Start()
     {
         var timer = new System.Timers.Timer();
         var scheduler = new ScriptScheduler { PollTimer = timer, Logger = new TextLog() };

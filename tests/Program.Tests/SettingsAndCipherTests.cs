@@ -85,7 +85,7 @@ public class SettingsTests
     }
 
     [Fact]
-    public void IsDirty_off_batches_writes_until_Save2()
+    public void IsDirty_off_batches_writes_until_Save()
     {
         using (var dir = new TempDir())
         {
