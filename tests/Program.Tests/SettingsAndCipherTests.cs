@@ -78,13 +78,13 @@ public class SettingsTests
             Assert.Equal("", store.GetString("A", "x"));
             Assert.Equal("2", store.GetString("A", "y"));
             Assert.Equal("1", new XmlSettingsStore(path).GetString("A", "x"));
-            store.Save2();
+            store.Save();
             Assert.Equal("", new XmlSettingsStore(path).GetString("A", "x"));
         }
     }
 
     [Fact]
-    public void IsDirty_off_batches_writes_until_Save2()
+    public void IsDirty_off_batches_writes_until_Save()
     {
         using (var dir = new TempDir())
         {
@@ -95,7 +95,7 @@ public class SettingsTests
             store.SetInt("A", "n", 1);
             store.SetInt("A", "n", 2);
             Assert.Equal("", new XmlSettingsStore(path).GetString("A", "n"));
-            store.Save2();
+            store.Save();
             Assert.Equal(2, new XmlSettingsStore(path).GetInt("A", "n"));
             Assert.Contains("encoding=\"utf-8\"", File.ReadAllText(path));
         }
@@ -165,20 +165,20 @@ public class CipherTests
         string enc = rc2 ? c.EncryptRc2(Plain, "pw") : c.EncryptDes(Plain, "pw");
 
         var ok = dec(enc, "pw");
-        Assert.True(ok.IsLocked);
+        Assert.True(ok.Succeeded);
         Assert.Equal("解密成功", ok.Description);
         Assert.Equal(Plain, ok.Text);
 
         var wrongKey = dec(enc, "px");
-        Assert.False(wrongKey.IsLocked);
+        Assert.False(wrongKey.Succeeded);
         Assert.Equal("解密失败", wrongKey.Description);
         Assert.Equal("", wrongKey.Text);
 
         var truncated = dec(Convert.ToBase64String(new byte[5]), "pw");
-        Assert.False(truncated.IsLocked);
+        Assert.False(truncated.Succeeded);
         Assert.Equal("解密失败", truncated.Description);
 
-        Assert.False(dec("not base64!", "pw").IsLocked);
+        Assert.False(dec("not base64!", "pw").Succeeded);
     }
 
     [Fact]
@@ -187,12 +187,12 @@ public class CipherTests
         var c = new TextCipher();
         byte[] data = { 0, 1, 2, 250, 251, 252, 253, 254, 255 };
         var des = c.DecryptDesBytes(c.EncryptDesBytes(data, "pw"), "pw");
-        Assert.True(des.IsLocked);
+        Assert.True(des.Succeeded);
         Assert.Equal(data, (byte[])des.Value);
         var rc2 = c.DecryptRc2Bytes(c.EncryptRc2Bytes(data, "pw"), "pw");
         Assert.Equal(data, (byte[])rc2.Value);
         var bad = c.DecryptRc2Bytes(c.EncryptRc2Bytes(data, "pw"), "px");
-        Assert.False(bad.IsLocked);
+        Assert.False(bad.Succeeded);
         Assert.Equal("解密失败", bad.Description);
         Assert.Null(bad.Value);
     }
@@ -204,12 +204,12 @@ public class CodecTests
     public void TextBase64Codec_converts_both_ways()
     {
         var codec = new TextBase64Codec();
-        Assert.Equal("5L2g5aW9IGE=", codec.DecodeText("你好 a"));
-        Assert.Equal("你好 a", codec.EncodeText("5L2g5aW9IGE="));
+        Assert.Equal("5L2g5aW9IGE=", codec.TextToBase64("你好 a"));
+        Assert.Equal("你好 a", codec.Base64ToText("5L2g5aW9IGE="));
         var utf16 = new TextBase64Codec(Encoding.Unicode);
-        Assert.Equal("YE99WQ==", utf16.DecodeText("你好"));
-        Assert.Equal("你好", utf16.EncodeText("YE99WQ=="));
-        Assert.Throws<FormatException>(() => codec.EncodeText("%%%"));
+        Assert.Equal("YE99WQ==", utf16.TextToBase64("你好"));
+        Assert.Equal("你好", utf16.Base64ToText("YE99WQ=="));
+        Assert.Throws<FormatException>(() => codec.Base64ToText("%%%"));
     }
 
     [Theory]
