@@ -117,7 +117,7 @@ namespace Captcha
 				// division first.
 				lineColor = ColorFromArgb((int)(2.55 * (100 * y / Height) / 2.0), lineColor.R, lineColor.G, lineColor.B);
 				SetPenColor(pen, lineColor);
-				DrawLine2(graphics, pen, 1, y, Width, y);
+				DrawLine(graphics, pen, 1, y, Width, y);
 			}
 
 			// Draws Width / 3 + 1 vertical lines, e.g. 27 for width 80.
@@ -128,7 +128,7 @@ namespace Captcha
 				int x = random.Next(Margin, Width - (Margin + LineWidth));
 				SetPenColor(pen, ColorFromArgb(20, RandomInt(random, 10, 150), RandomInt(random, 10, 150), RandomInt(random, 10, 150)));
 				SetPenWidth(pen, LineWidth);
-				DrawLine2(graphics, pen, x, Margin, x, Height - Margin);
+				DrawLine(graphics, pen, x, Margin, x, Height - Margin);
 			}
 
 			// Border is drawn after the lines so they do not cover it, and before the text so the
@@ -155,7 +155,7 @@ namespace Captcha
 				int y = random.Next(Margin, Height - Margin);
 				// Random.Next is non-negative, so the top bit of the ARGB value is clear and dot
 				// alpha stays below 128.
-				SetPixel2(bitmap, x, y, ColorFromValue(RandomValue(random)));
+				SetPixel(bitmap, x, y, ColorFromValue(RandomValue(random)));
 			}
 
 			DisposeFont(font);
@@ -181,7 +181,7 @@ namespace Captcha
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		internal static void SetPenColor(object pen, Color color) => ((Pen)pen).Color = color;
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		internal static void DrawLine2(object graphics, object pen, int x1, int y1, int x2, int y2) => ((Graphics)graphics).DrawLine((Pen)pen, x1, y1, x2, y2);
+		internal static void DrawLine(object graphics, object pen, int x1, int y1, int x2, int y2) => ((Graphics)graphics).DrawLine((Pen)pen, x1, y1, x2, y2);
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		internal static void SetPenWidth(object pen, float width) => ((System.Drawing.Pen)pen).Width = width;
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -195,7 +195,7 @@ namespace Captcha
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		internal static Color ColorFromValue(int argb) { return Color.FromArgb(argb); }
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		internal static void SetPixel2(object bitmap, int x, int y, Color color) => ((Bitmap)bitmap).SetPixel(x, y, color);
+		internal static void SetPixel(object bitmap, int x, int y, Color color) => ((Bitmap)bitmap).SetPixel(x, y, color);
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		internal static void DisposeFont(object font) => ((System.Drawing.Font)font).Dispose();
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

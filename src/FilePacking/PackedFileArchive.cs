@@ -28,7 +28,7 @@ namespace FilePacking
         internal static Int32 ToIntSize(Int64 s) { return Convert.ToInt32(s); }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static Object ReadBytes3(Object s, Int32 ad) { return ((BinaryReader)s).ReadBytes(ad); }
+        internal static Object ReadBytes(Object s, Int32 ad) { return ((BinaryReader)s).ReadBytes(ad); }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static Object DecodeString(Object s, Object ad) { return ((Encoding)s).GetString((Byte[])ad); }
@@ -122,7 +122,7 @@ namespace FilePacking
             pinput.Position = VerOffset;
             // The remaining length is converted to Int32, and a length over Int32.MaxValue throws
             // OverflowException.
-            byte[] VesListBytes = (byte[])ReadBytes3(f, ToIntSize(pack.Length - VerOffset));
+            byte[] VesListBytes = (byte[])ReadBytes(f, ToIntSize(pack.Length - VerOffset));
             // The index is stored as Base64 text that decodes to UTF-8 XML. Any non-Base64
             // character makes FromBase64String throw FormatException.
             byte[] VesListBytes2 = Convert.FromBase64String((String)DecodeString(GetUtf8Encoding(), VesListBytes));
@@ -175,9 +175,9 @@ namespace FilePacking
             // "a" is the absolute byte offset of the file's data within the whole pack.
             SeekStream(pinput, System.Convert.ToInt64(PackOffsetStr));
             if (ptype == 1)
-                RetDat = (byte[])ReadBytes3(f, ClampToRemaining(pinput, System.Convert.ToInt32(PackLen)));
+                RetDat = (byte[])ReadBytes(f, ClampToRemaining(pinput, System.Convert.ToInt32(PackLen)));
             if (ptype == 2)
-                RetDat = (byte[])DecryptBytes(this.decryptor, ReadBytes3(f, ClampToRemaining(pinput, ParseInt(PackLen))));
+                RetDat = (byte[])DecryptBytes(this.decryptor, ReadBytes(f, ClampToRemaining(pinput, ParseInt(PackLen))));
             CloseReader(f);
             CloseStream(pinput);
 

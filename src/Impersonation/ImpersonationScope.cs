@@ -64,7 +64,7 @@ namespace Impersonation
 		/// Throws if no impersonation has begun, because the context is still null. The identity,
 		/// which the thread refers to while it runs as the account, is released after the undo.
 		/// </summary>
-		public void Undo2()
+		public void Undo()
 		{
 			ImpersonationScope.UndoImpersonation(this.impersonationContext);
 			this.identity.Dispose();

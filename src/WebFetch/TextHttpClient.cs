@@ -46,8 +46,8 @@ SetUserAgent(request,UserAgent);
 SetMethod(request,"GET");
 if(IsNotEqual(ProxyHost,"")){SetProxy(request,new WebProxy(ProxyHost,ProxyPort));
 }
-try{using(HttpWebResponse response=(HttpWebResponse)GetResponse2(request)){
-object responseStream=GetResponseStream2(response);
+try{using(HttpWebResponse response=(HttpWebResponse)GetResponse(request)){
+object responseStream=GetResponseStream(response);
 Encoding encoding;if(OverrideEncoding==null){
 string charset=((string)GetCharacterSet(response)??"").ToLower();
 if(charset==""){
@@ -60,7 +60,7 @@ if(AreEqual(charset.Substring(0,3),"iso")){encoding=(Encoding)GetDefaultEncoding
 }}else{encoding=(Encoding)GetEncodingByName(GetCharacterSet(response));
 }}else{encoding=OverrideEncoding;
 }StreamReader reader=new StreamReader((Stream)responseStream,encoding);
-result.Label=(string)ReadToEnd2(reader);
+result.Label=(string)ReadToEnd(reader);
 reader.Close();
 // Position is set to 1 only after the whole body has been read, so 1 marks success and 0 marks
 // failure or skipped input.
@@ -79,7 +79,7 @@ return result;
 try{
 // The form body is encoded with OverrideEncoding, so a client built without an encoding fails
 // here, and the outer catch reports it.
-byte[] data=(byte[])GetBytes2(OverrideEncoding,ad);
+byte[] data=(byte[])GetBytes(OverrideEncoding,ad);
 HttpWebRequest request=(HttpWebRequest)CreateRequest(s);
 SetMethod(request,"POST");
 SetContentType(request,"application/x-www-form-urlencoded");
@@ -97,7 +97,7 @@ requestStream.Close();}
 // and both write the message into Label.
 try{
 using(HttpWebResponse response=(HttpWebResponse)request.GetResponse()){
-object responseStream=GetResponseStream2(response);
+object responseStream=GetResponseStream(response);
 Encoding encoding;
 if(OverrideEncoding==null){string charset=(response.CharacterSet??"").ToLower();
 if(AreEqual(charset,"")){
@@ -108,7 +108,7 @@ encoding=(Encoding)GetDefaultEncoding();
 encoding=(Encoding)GetEncodingByName(GetCharacterSet(response));}
 }else{
 encoding=OverrideEncoding;
-}StreamReader reader=new StreamReader((Stream)responseStream,encoding);result.Label=(string)ReadToEnd2(reader);
+}StreamReader reader=new StreamReader((Stream)responseStream,encoding);result.Label=(string)ReadToEnd(reader);
 reader.Close();
 result.Position=1;
 }}catch
@@ -152,10 +152,10 @@ internal static void SetProxy(object s,object ad)
 {
 ((WebRequest)s).Proxy=(IWebProxy)ad;
 }
-internal static object GetResponse2(object s)
+internal static object GetResponse(object s)
 {
 return ((WebRequest)s).GetResponse();}
-internal static object GetResponseStream2(object s)
+internal static object GetResponseStream(object s)
 {
 return ((WebResponse)s).GetResponseStream();
 }
@@ -171,7 +171,7 @@ return Encoding.Default;}
 internal static object GetEncodingByName(object s)
 {
 return Encoding.GetEncoding((string)s);}
-internal static object ReadToEnd2(object s)
+internal static object ReadToEnd(object s)
 {
 return ((TextReader)s).ReadToEnd();
 }
@@ -181,7 +181,7 @@ return ((Exception)s).Message;}
 internal static object ConcatText(object s,object ad)
 {
 return (string)s+(string)ad;}
-internal static object GetBytes2(object s,object ad)
+internal static object GetBytes(object s,object ad)
 {
 return ((Encoding)s).GetBytes((string)ad);}
 internal static void SetContentType(object s,object ad)

@@ -205,7 +205,7 @@ public class DesktopTests
     {
         var scope = new ImpersonationScope();
         Assert.True(scope.ImpersonateUser(".", Environment.UserName, ""));
-        scope.Undo2();
+        scope.Undo();
         Assert.False(new ImpersonationScope().ImpersonateUser(".", "no_such_account_x", ""));
     }
 
