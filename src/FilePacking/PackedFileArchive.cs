@@ -109,13 +109,13 @@ namespace FilePacking
             // are the index offset, padded with underscores. These characters are decoded as
             // UTF-8, so the character count matches the byte count only while the header is
             // single-byte text.
-            String PackType = new String(f.ReadChars(50));
-            String PackType2 = (String)SliceString(PackType, 0, 20);
+            String PackHeader = new String(f.ReadChars(50));
+            String PackType = (String)SliceString(PackHeader, 0, 20);
             // Removing the padding turns something like "__________________________4096" into
             // "4096". A field that is empty or non-numeric after this makes ParseLong throw.
-            Object VerOffsetStr = ReplaceText(SliceString(PackType, 20, 30), "_", "");
-            if (PackType2 == "aSfot_FilePack_Ver1:") this.ptype = 1;
-            if (PackType2 == "aSfot_FilePack_Ver2:") this.ptype = 2;
+            Object VerOffsetStr = ReplaceText(SliceString(PackHeader, 20, 30), "_", "");
+            if (PackType == "aSfot_FilePack_Ver1:") this.ptype = 1;
+            if (PackType == "aSfot_FilePack_Ver2:") this.ptype = 2;
             Int64 VerOffset = ParseLong(VerOffsetStr);
             // The index runs from this offset to the end of the pack, so stored file data must sit
             // before it.
@@ -125,15 +125,15 @@ namespace FilePacking
             byte[] VesListBytes = (byte[])ReadBytes(f, ToIntSize(pack.Length - VerOffset));
             // The index is stored as Base64 text that decodes to UTF-8 XML. Any non-Base64
             // character makes FromBase64String throw FormatException.
-            byte[] VesListBytes2 = Convert.FromBase64String((String)DecodeString(GetUtf8Encoding(), VesListBytes));
-            String VesListXml = (String)DecodeString(GetUtf8Encoding(), VesListBytes2);
+            byte[] VesListXmlBytes = Convert.FromBase64String((String)DecodeString(GetUtf8Encoding(), VesListBytes));
+            String VesListXml = (String)DecodeString(GetUtf8Encoding(), VesListXmlBytes);
             LoadManifest(this.filesXml, VesListXml);
             f.Close();
             CloseStream(pinput);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public XmlNode get_VerFile(String name)
+        public XmlNode GetVerFile(String name)
         {
             XmlNode FileNode = null;
             // Both sides are lowercased with the current culture before comparing, so matching
@@ -157,17 +157,17 @@ namespace FilePacking
         public byte[] ReadFile(String name)
         {
             byte[] RetDat = default(byte[]);
-            var VerFile = get_VerFile(name);
+            var VerFile = GetVerFile(name);
             if (VerFile == null)
                 return null;
             // Only "a" and "e" are used below, but all seven attributes are dereferenced. An entry
             // missing any of them makes this method throw NullReferenceException.
-            var HashSrt = GetValue(GetAttribute(((XmlNode)VerFile).Attributes, "h"));
-            String RefSig = ((XmlNode)GetAttribute(((XmlNode)VerFile).Attributes, "s")).Value;
-            String FileName = ((XmlNode)GetAttribute(((XmlNode)VerFile).Attributes, "n")).Value;
-            String Checksum = ((XmlNode)GetAttribute(((XmlNode)VerFile).Attributes, "c")).Value;
-            String Update = ((XmlNode)GetAttribute(((XmlNode)VerFile).Attributes, "u")).Value;
-            String PackLen = ((XmlNode)GetAttribute(((XmlNode)VerFile).Attributes, "e")).Value;
+            var Hash = GetValue(GetAttribute(VerFile.Attributes, "h"));
+            String Size = ((XmlNode)GetAttribute(VerFile.Attributes, "s")).Value;
+            String FileName = ((XmlNode)GetAttribute(VerFile.Attributes, "n")).Value;
+            String Created = ((XmlNode)GetAttribute(VerFile.Attributes, "c")).Value;
+            String Update = ((XmlNode)GetAttribute(VerFile.Attributes, "u")).Value;
+            String PackLen = ((XmlNode)GetAttribute(VerFile.Attributes, "e")).Value;
             String PackOffsetStr = ((XmlAttributeCollection)GetAttributes(VerFile))["a"].Value;
 
             MemoryStream pinput = new System.IO.MemoryStream(this.pack);
@@ -195,9 +195,9 @@ namespace FilePacking
             for (int i = 0; i < FilesCount; i++)
             {
                 String FileName = Files.ChildNodes[i].Attributes["n"].Value;
-                String Signature = Files.ChildNodes[i].Attributes["s"].Value;
+                String Size = Files.ChildNodes[i].Attributes["s"].Value;
                 String PackOffsetStr = Files.ChildNodes[i].Attributes["a"].Value;
-                String CheckSum = Files.ChildNodes[i].Attributes["c"].Value;
+                String Created = Files.ChildNodes[i].Attributes["c"].Value;
                 String Update = Files.ChildNodes[i].Attributes["u"].Value;
                 String FileHash = Files.ChildNodes[i].Attributes["h"].Value;
                 String PackLen = Files.ChildNodes[i].Attributes["e"].Value;
