@@ -20,27 +20,27 @@ UserAgent="";
 ProxyHost="";
 ProxyPort=8080;
 }
-public TextHttpClient(Encoding s)
+public TextHttpClient(Encoding encoding)
 {
 Timeout=60000;
 UserAgent="";
 ProxyHost="";
 ProxyPort=8080;
-OverrideEncoding=s;
+OverrideEncoding=encoding;
 }
-public App.Models.ModelBase Get(string s)
+public App.Models.ModelBase Get(string url)
 {
 App.Models.ModelBase result=new App.Models.ModelBase();
 result.Label="";
 result.Position=0;
 // A blank or whitespace-only address returns Label "" and Position 0 without sending anything, so
 // callers cannot tell it apart from an empty failure except by checking the input.
-if(AreEqual(TrimText(s),"")){
+if(AreEqual(TrimText(url),"")){
 return result;
 }
 // Request creation sits outside the try, so a malformed address throws to the caller instead of
 // returning an error label.
-HttpWebRequest request=(HttpWebRequest)CreateRequest(s);
+HttpWebRequest request=(HttpWebRequest)CreateRequest(url);
 SetTimeout(request,Timeout);
 SetUserAgent(request,UserAgent);
 SetMethod(request,"GET");
@@ -70,17 +70,17 @@ catch(Exception ex){result.Label=(string)ConcatText("错误:",GetMessage(ex));
 }
 return result;
 }
-public App.Models.ModelBase Post(string s,string ad){App.Models.ModelBase result=new App.Models.ModelBase();
+public App.Models.ModelBase Post(string url,string postData){App.Models.ModelBase result=new App.Models.ModelBase();
 result.Label="";
 result.Position=0;
-if(AreEqual(TrimText(s),"")){
+if(AreEqual(TrimText(url),"")){
 return result;
 }
 try{
 // The form body is encoded with OverrideEncoding, so a client built without an encoding fails
 // here, and the outer catch reports it.
-byte[] data=(byte[])GetBytes(OverrideEncoding,ad);
-HttpWebRequest request=(HttpWebRequest)CreateRequest(s);
+byte[] data=(byte[])GetBytes(OverrideEncoding,postData);
+HttpWebRequest request=(HttpWebRequest)CreateRequest(url);
 SetMethod(request,"POST");
 SetContentType(request,"application/x-www-form-urlencoded");
 // ContentLength must be set before the request stream is opened; with 0 bytes, for example, an
