@@ -13,12 +13,12 @@ namespace FileHashing
         /// empty string when the file does not exist.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public string GetFileHash(string s)
+        public string GetFileHash(string path)
         {
             string md5_sum = "";
-            if (File.Exists(s))
+            if (File.Exists(path))
             {
-                md5_sum = BitConverter.ToString(new MD5CryptoServiceProvider().ComputeHash(File.ReadAllBytes(s)));
+                md5_sum = BitConverter.ToString(new MD5CryptoServiceProvider().ComputeHash(File.ReadAllBytes(path)));
                 md5_sum = md5_sum.Replace("-", "");
             }
             return md5_sum;
@@ -29,21 +29,21 @@ namespace FileHashing
         /// (65 characters), or an empty string when the file is missing.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public string GetCombinedHash(string s)
+        public string GetCombinedHash(string path)
         {
             string md5_sha1_sum = "";
-            if (File.Exists(s))
+            if (File.Exists(path))
             {
                 MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
                 SHA1 sha1 = new SHA1CryptoServiceProvider();
-                string md5_sum = BitConverter.ToString(md5.ComputeHash(File.ReadAllBytes(s)));
-                string sha1_sum = BitConverter.ToString(sha1.ComputeHash(File.ReadAllBytes(s)));
-                string s2 = md5_sum.Replace("-", "");
+                string md5_sum = BitConverter.ToString(md5.ComputeHash(File.ReadAllBytes(path)));
+                string sha1_sum = BitConverter.ToString(sha1.ComputeHash(File.ReadAllBytes(path)));
+                string md5_hex = md5_sum.Replace("-", "");
                 sha1_sum = sha1_sum.Replace("-", "");
                 // SHA-1 gives 40 hex digits, so this always cuts it to 32 to match the MD5 part's
                 // length.
                 if (sha1_sum.Length > 32) sha1_sum = sha1_sum.Substring(0, 32);
-                md5_sha1_sum = (s2 + "-" + sha1_sum);
+                md5_sha1_sum = (md5_hex + "-" + sha1_sum);
             }
             return md5_sha1_sum;
         }
@@ -53,10 +53,10 @@ namespace FileHashing
         /// matches. A missing file matches only an empty expected value.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public bool VerifyFileHash(string s, string md5_sum)
+        public bool VerifyFileHash(string path, string md5_sum)
         {
             bool result = false;
-            if (GetFileHash(s) == md5_sum)
+            if (GetFileHash(path) == md5_sum)
                 result = true;
             return result;
         }
@@ -67,31 +67,31 @@ namespace FileHashing
         /// bytes.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public string ComputeListHash(string[] s)
+        public string ComputeListHash(string[] paths)
         {
             string md5 = "";
-            for (int k = 0; k < s.Length; k++)
+            for (int k = 0; k < paths.Length; k++)
             {
-                md5 = (md5 + GetFileHash(s[k]) + "\r\n");
+                md5 = (md5 + GetFileHash(paths[k]) + "\r\n");
             }
             return BitConverter.ToString(new MD5CryptoServiceProvider().ComputeHash(Encoding.UTF8.GetBytes(md5))).Replace("-", "");
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public bool VerifyListHash(string[] s, string md5)
+        public bool VerifyListHash(string[] paths, string md5)
         {
             bool result = false;
-            if (ComputeListHash(s) == md5)
+            if (ComputeListHash(paths) == md5)
                 result = true;
             return result;
         }
 
         /// <summary>
-        /// Builds "name1?name2?*HASH". The hash covers the files with s prefixed to each name,
+        /// Builds "name1?name2?*HASH". The hash covers the files with prefix put before each name,
         /// while the names in the pattern stay unprefixed.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public string BuildSearchPattern(string s, string[] files)
+        public string BuildSearchPattern(string prefix, string[] files)
         {
             string result = "";
             for (int j = 0; j < files.Length; j++)
@@ -100,9 +100,9 @@ namespace FileHashing
             }
             // This writes the prefix into the caller's array, so the caller sees prefixed names
             // after the call.
-            for (int i2 = 0; i2 < files.Length; i2++)
+            for (int i = 0; i < files.Length; i++)
             {
-                files[i2] = (s + files[i2]);
+                files[i] = (prefix + files[i]);
             }
             result = (result + "*" + ComputeListHash(files));
             return result;
@@ -113,13 +113,13 @@ namespace FileHashing
         /// and throws. Names containing '?' or '*' split wrongly.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public bool MatchHashPattern(string s, string pat)
+        public bool MatchHashPattern(string prefix, string pat)
         {
             string[] pair = pat.Split('*');
             string[] files = pair[0].Split(new char[] { '?' }, StringSplitOptions.RemoveEmptyEntries);
             for (int p = 0; p < files.Length; p++)
             {
-                files[p] = (s + files[p]);
+                files[p] = (prefix + files[p]);
             }
             return VerifyListHash(files, pair[1]);
         }

@@ -19,9 +19,9 @@ namespace FilePack
         /// keeps its document, so each call appends more entries to it.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public FilePackWriter(int s)
+        public FilePackWriter(int version)
         {
-            FormatVersion = s;
+            FormatVersion = version;
             XmlElement root = document.CreateElement(null, "xr", null);
             XmlElement info = document.CreateElement(null, "info", null);
             XmlElement files = document.CreateElement(null, "files", null);
@@ -36,14 +36,14 @@ namespace FilePack
             XmlNode files = document.GetElementsByTagName("files").Item(0), info = document.GetElementsByTagName("info").Item(0);
             MemoryStream ms = new MemoryStream();
             BinaryWriter writer = new BinaryWriter(ms);
-            string desc = "";
+            string header = "";
             // Only versions 1 and 2 write a header. Version 2 also passes each file's data through
             // the decryptor call before writing it.
             if (FormatVersion == 1)
-            desc = "evviNo_FilePack_Ver1:______________________________";
+            header = "evviNo_FilePack_Ver1:______________________________";
             if (FormatVersion == 2)
-            desc = "evviNo_FilePack_Ver2:______________________________";
-            writer.Write(desc.ToCharArray(), 0, desc.Length);
+            header = "evviNo_FilePack_Ver2:______________________________";
+            writer.Write(header.ToCharArray(), 0, header.Length);
             long size = 0;
             long sizeEnc = 0;
             foreach (KeyValuePair<string, byte[]> f in data)

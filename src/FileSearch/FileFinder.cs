@@ -12,25 +12,25 @@ namespace FileSearch
         /// filters is added once per filter.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public List<string> FindFiles(string s, string filters, SearchOption option)
+        public List<string> FindFiles(string folder, string filters, SearchOption option)
         {
             List<string> files = new List<string>();
             foreach (string filter in filters.Split(";".ToCharArray(), StringSplitOptions.RemoveEmptyEntries))
             {
-                foreach (string file in Directory.GetFiles(s, filter, option))
+                foreach (string file in Directory.GetFiles(folder, filter, option))
                     files.Add(file);
             }
             return files;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void ScanDirectories(string s)
+        public void ScanDirectories(string folder)
         {
-            Directory.GetDirectories(s, "*.*", SearchOption.AllDirectories);
+            Directory.GetDirectories(folder, "*.*", SearchOption.AllDirectories);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void ProcessFiles(List<string> files, string s, string filter)
+        public void ProcessFiles(List<string> files, string folder, string filter)
         {
         }
     }

@@ -24,38 +24,38 @@ namespace Impersonation
 		/// </summary>
 		public bool ImpersonateUser(string Domain, string Username, string Password)
 		{
-			IntPtr intPtr = IntPtr.Zero;
-			IntPtr zero = IntPtr.Zero;
+			IntPtr token = IntPtr.Zero;
+			IntPtr impersonationToken = IntPtr.Zero;
 			// Drops any impersonation already on this thread so the logon runs as the process
 			// account.
 			if (ImpersonationScope.RevertToSelf())
 			{
 				// Logon type 2 is an interactive logon and provider 0 is the default one.
-				if (ImpersonationScope.LogonUserA(Username, Domain, Password, 2, 0, ref intPtr) != 0)
+				if (ImpersonationScope.LogonUserA(Username, Domain, Password, 2, 0, ref token) != 0)
 				{
 					// Level 2 yields an impersonation token that Impersonate can use.
-					if (ImpersonationScope.DuplicateToken(intPtr, 2, ref zero) != 0)
+					if (ImpersonationScope.DuplicateToken(token, 2, ref impersonationToken) != 0)
 					{
-						this.identity = new WindowsIdentity(zero);
+						this.identity = new WindowsIdentity(impersonationToken);
 						this.impersonationContext = identity.Impersonate();
 						if (this.impersonationContext != null)
 						{
 							// The handles can be closed once impersonation starts, because
 							// WindowsIdentity keeps its own copy of the token.
-							ImpersonationScope.CloseHandle(intPtr);
-							ImpersonationScope.CloseHandle(zero);
+							ImpersonationScope.CloseHandle(token);
+							ImpersonationScope.CloseHandle(impersonationToken);
 							return true;
 						}
 					}
 				}
 			}
-			if (ImpersonationScope.HandleNotEqual(intPtr, IntPtr.Zero))
+			if (ImpersonationScope.HandleNotEqual(token, IntPtr.Zero))
 			{
-				ImpersonationScope.CloseHandle(intPtr);
+				ImpersonationScope.CloseHandle(token);
 			}
-			if (ImpersonationScope.HandleNotEqual(zero, IntPtr.Zero))
+			if (ImpersonationScope.HandleNotEqual(impersonationToken, IntPtr.Zero))
 			{
-				ImpersonationScope.CloseHandle(zero);
+				ImpersonationScope.CloseHandle(impersonationToken);
 			}
 			return false;
 		}

@@ -63,14 +63,14 @@ namespace MultipartUpload
             // Text parts use TextEncoding while boundaries and file headers use code page 1252, so
             // non-ASCII field values depend on TextEncoding.
             binaryWriter.Write(TextEncoding.GetBytes(text));
-            for (int index2 = 0; index2 < FileFields.Count; index2++)
+            for (int fileIndex = 0; fileIndex < FileFields.Count; fileIndex++)
             {
                 binaryWriter.Write(latin.GetBytes("--" + boundary + "\r\n"));
-                binaryWriter.Write(latin.GetBytes(string.Concat("Content-Disposition: form-data; name=\"", FileFields[index2][0], "\"; filename=\"", FileFields[index2][1], "\"\r\n")));
+                binaryWriter.Write(latin.GetBytes(string.Concat("Content-Disposition: form-data; name=\"", FileFields[fileIndex][0], "\"; filename=\"", FileFields[fileIndex][1], "\"\r\n")));
                 binaryWriter.Write(latin.GetBytes("Content-Type:  image/pjpeg\r\n\r\n"));
                 // The second element serves both as the filename sent in the header and as the
                 // path read from disk, so it must be a readable local path.
-                binaryWriter.Write(ReadFileBytes(FileFields[index2][1]));
+                binaryWriter.Write(ReadFileBytes(FileFields[fileIndex][1]));
                 binaryWriter.Write(latin.GetBytes("\r\n"));
             }
             // The closing boundary with trailing "--" ends the body; it is written even when both
