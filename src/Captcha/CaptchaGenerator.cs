@@ -90,8 +90,7 @@ namespace Captcha
 			// same font.
 			Random random = new Random(CurrentTime().Millisecond);
 			// Upper bound is exclusive, so the index stays within fontNames.
-			int index = RandomInt(random, 0, fontNames.Length);
-			return fontNames[index];
+			return fontNames[RandomInt(random, 0, fontNames.Length)];
 		}
 
 		/// <summary>

@@ -43,8 +43,7 @@ namespace CookieSerialization
             // create. Writing needs no check.
             try
             {
-                System.Net.CookieContainer cookies = (System.Net.CookieContainer)new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter() { Binder = new CookieTypeBinder() }.Deserialize(fs);
-                return cookies;
+                return (System.Net.CookieContainer)new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter() { Binder = new CookieTypeBinder() }.Deserialize(fs);
             }
             finally
             {
@@ -52,7 +51,7 @@ namespace CookieSerialization
             }
         }
 
-        public String SerializeToString(System.Net.CookieContainer cookies) { System.IO.MemoryStream ms = new System.IO.MemoryStream(); new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(ms, cookies); Object obj = Convert.ToBase64String(ms.ToArray()); ms.Close(); return (String)obj; }
+        public String SerializeToString(System.Net.CookieContainer cookies) { System.IO.MemoryStream ms = new System.IO.MemoryStream(); new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(ms, cookies); String text = Convert.ToBase64String(ms.ToArray()); ms.Close(); return text; }
         /// <summary>
         /// Input must be Base64 as made by SerializeToString. Other text throws a FormatException
         /// before deserialization starts.

@@ -79,10 +79,9 @@ namespace FilePack
             // Start of the Base64 index that follows all file data. Its decimal digits are later
             // written into the header.
             long pos = ms.Position;
-            byte[] b = Encoding.UTF8.GetBytes(document.InnerXml);
-            string base64 = Convert.ToBase64String(b, 0, b.Length);
-            byte[] xml = Encoding.UTF8.GetBytes(base64);
-            writer.Write(xml);
+            byte[] index = Encoding.UTF8.GetBytes(document.InnerXml);
+            string base64 = Convert.ToBase64String(index, 0, index.Length);
+            writer.Write(Encoding.UTF8.GetBytes(base64));
             long length = ms.Length;
             byte[] output = new byte[length];
             // GetBuffer can be longer than the data, so only the written length is copied.

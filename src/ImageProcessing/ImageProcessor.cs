@@ -171,7 +171,7 @@ namespace ImageProcessing
 			// images can reach zero width or height.
 			int width = GetImageWidth(srcImage) * percent / 100;
 			int height = GetImageHeight(srcImage) * percent / 100;
-			return new Bitmap(srcImage, IntToInt(width), Convert.ToInt32(height));
+			return new Bitmap(srcImage, IntToInt(width), height);
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
