@@ -69,12 +69,12 @@ namespace FileHashing
         [MethodImpl(MethodImplOptions.NoInlining)]
         public string ComputeListHash(string[] paths)
         {
-            string md5 = "";
+            string hashList = "";
             for (int k = 0; k < paths.Length; k++)
             {
-                md5 = (md5 + GetFileHash(paths[k]) + "\r\n");
+                hashList = (hashList + GetFileHash(paths[k]) + "\r\n");
             }
-            return BitConverter.ToString(new MD5CryptoServiceProvider().ComputeHash(Encoding.UTF8.GetBytes(md5))).Replace("-", "");
+            return BitConverter.ToString(new MD5CryptoServiceProvider().ComputeHash(Encoding.UTF8.GetBytes(hashList))).Replace("-", "");
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
